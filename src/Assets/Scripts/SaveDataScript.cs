@@ -1,0 +1,574 @@
+using UnityEngine;
+using System.IO;
+using System;
+
+public static class SaveDataScript {
+
+	static int Vtoto = 0;
+	static byte[] MyTotoBuf = new byte[512];
+	static byte[] tempobuff = new byte[512];
+
+	private static void writerWrite(int a){
+		byte[] temp = System.BitConverter.GetBytes(a);
+
+		for (int i = 0; i < temp.Length; i++) {
+			MyTotoBuf[Vtoto++] = temp [i];
+		}
+
+	}
+
+	private static void writerWrite(uint a){
+		byte[] temp = System.BitConverter.GetBytes(a);
+		
+		for (int i = 0; i < temp.Length; i++) {
+			MyTotoBuf[Vtoto++] = temp [i];
+		}
+		
+	}
+
+	
+	private static void writerWrite(double a){
+		byte[] temp = System.BitConverter.GetBytes(a);
+		
+		for (int i = 0; i < temp.Length; i++) {
+			MyTotoBuf[Vtoto++] = temp [i];
+		}
+
+	}
+
+
+	private static void writerWrite(float a){
+		byte[] temp = System.BitConverter.GetBytes(a);
+		
+		for (int i = 0; i < temp.Length; i++) {
+			MyTotoBuf[Vtoto++] = temp [i];
+		}
+		
+	}
+
+
+	private static void writerWrite(byte a){
+		
+		MyTotoBuf[Vtoto++] = a;
+		
+		
+	}
+
+	private static void writerWrite(byte[] a,int start,int nb){
+		
+		for (int i = 0; i < nb; i++) {
+			MyTotoBuf[Vtoto++] = a [start+i];
+		}
+		
+	}
+
+
+	private static void writerWriteR(ref int a){
+		
+		a = System.BitConverter.ToInt32(MyTotoBuf, Vtoto);
+		
+		Vtoto += 4;
+	}
+
+
+	private static void writerWriteR(ref uint a){
+		
+		a = System.BitConverter.ToUInt32(MyTotoBuf, Vtoto);
+		
+		Vtoto += 4;
+	}
+
+	private static void writerWriteR(ref double a){
+		
+		a = System.BitConverter.ToDouble(MyTotoBuf, Vtoto);
+		
+		Vtoto += 8;
+	}
+
+
+	private static void writerWriteR(ref float a){
+		
+		a = System.BitConverter.ToSingle(MyTotoBuf, Vtoto);
+		
+		Vtoto += 4;
+	}
+
+
+	private static void writerWriteR(ref byte[] a, int nb){
+		
+		for (int i = 0; i < nb; i++) {
+			a [i] = MyTotoBuf [Vtoto++];
+		}
+		
+	}
+
+	private static void writerWriteR(ref byte a){
+		
+		a = MyTotoBuf [Vtoto++];
+		
+		
+	}
+
+	
+	
+	private static void ResetVtoto() {
+		int i;
+		Vtoto = 0;
+		for (i = 0; i < MyTotoBuf.Length; i++) { MyTotoBuf [i] = 0; }
+	}
+	
+	private static void DataVtoto() {
+		int version =5;
+		int i, j, k;
+		byte hours, minutes;
+		DateTime Vdate;
+		
+		writerWrite (version);
+
+		Vdate = DateTime.UtcNow;
+
+		hours = (byte)Vdate.Hour;
+
+		minutes = (byte)DateTime.UtcNow.Minute;
+		
+		writerWrite (hours);
+		writerWrite (minutes);
+
+		
+
+
+		writerWrite (GameController.DataOption.LevelLoaded);
+		writerWrite (GameController.DataOption.Level);
+		writerWrite (GameController.DataOption.SfxVolume);
+		writerWrite (GameController.DataOption.MusicVolume);
+		writerWrite (GameController.DataOption.TopPercentageLevel);
+		writerWrite (GameController.DataOption.NbHint);
+		writerWrite (GameController.DataOption.NbVentilo);
+		writerWrite (GameController.DataOption.HintUsedMode);
+		writerWrite (GameController.DataOption.HintPosDisplay);
+
+		for (i = 0; i < 3; i++) {
+			writerWrite (GameController.DataOption.HintPosBrule [i].x);
+			writerWrite (GameController.DataOption.HintPosBrule [i].y);
+			writerWrite (GameController.DataOption.HintPosBrule [i].z);
+		}
+
+		writerWrite (GameController.DataOption.BonusLevel);
+		writerWrite (GameController.DataOption.BonusLevelExtra);
+		writerWrite (GameController.DataOption.CoffreTotalBonus);
+		writerWrite (GameController.DataOption.RoueTotalBonus);
+		
+		writerWrite (GameController.DataOption.ScoreMultiplicateur);
+		writerWrite (GameController.DataOption.BetMultiplicateur);
+		writerWrite (GameController.DataOption.CoffreAlreadyBurned);
+		writerWrite (GameController.DataOption.RoueAlreadyBurned);
+		writerWrite (GameController.DataOption.RocketAlreadyBurned);
+		writerWrite (GameController.DataOption.WePaidForTheLevel);
+		writerWrite (GameController.DataOption.WeAlreadyPassedTheLevel);
+		writerWrite (GameController.DataOption.NumeroTentative);
+		
+		writerWrite (GameController.DataOption.LevelValeurAllumette);
+		writerWrite (GameController.DataOption.MiseEnJeuAllumetteRed);
+		writerWrite (GameController.DataOption.MiseEnJeuAllumettePink);
+		writerWrite (GameController.DataOption.MiseEnJeuAllumetteBlue);
+		writerWrite (GameController.DataOption.MiseEnJeuAllumetteGreen);
+		writerWrite (GameController.DataOption.MiseEnJeuAllumetteOrange);
+		writerWrite (GameController.DataOption.TotalAllumetteRed);
+		writerWrite (GameController.DataOption.TotalAllumettePink);
+		writerWrite (GameController.DataOption.TotalAllumetteBlue);
+		writerWrite (GameController.DataOption.TotalAllumetteGreen);
+		writerWrite (GameController.DataOption.TotalAllumetteOrange);
+		
+		
+		writerWrite (GameController.DataOption.Sticker1);
+		writerWrite (GameController.DataOption.Sticker2);
+		writerWrite (GameController.DataOption.Sticker3);
+		writerWrite (GameController.DataOption.Sticker4);
+		writerWrite (GameController.DataOption.Sticker5);
+		writerWrite (GameController.DataOption.Sticker6);
+		writerWrite (GameController.DataOption.Sticker7);
+		writerWrite (GameController.DataOption.Sticker8);
+		writerWrite (GameController.DataOption.Sticker9);
+		writerWrite (GameController.DataOption.Sticker10);
+		writerWrite (GameController.DataOption.Sticker11);
+		writerWrite (GameController.DataOption.Sticker12);
+		writerWrite (GameController.DataOption.CurrentSticker);
+		writerWrite (GameController.DataOption.CurrentAB);
+
+
+		writerWrite (GameController.DataOption.TimeOutCadeaux);
+		writerWrite (GameController.DataOption.LevelMinimumToPass);
+		writerWrite (GameController.DataOption.Score);
+
+		for (k = 0; k < 64; k++) {
+			writerWrite (GameController.DataOption.LastConfiguration [k]);
+		}
+		
+		for (j = 0; j < 56; j++) {
+			writerWrite (GameController.DataOption.AchievementList [j]);
+		}
+
+		writerWrite (GameController.DataOption.TotalPerfectInARaw);
+		writerWrite (GameController.DataOption.TotalPerfect);
+
+
+		writerWrite (GameController.DataOption.CompletetedGame);
+
+
+		writerWrite (GameController.DataOption.Par1);
+		writerWrite (GameController.DataOption.Par2);
+		writerWrite (GameController.DataOption.Par3);
+		writerWrite (GameController.DataOption.Par4);
+		writerWrite (GameController.DataOption.Par5);
+		writerWrite (GameController.DataOption.Par6);
+		writerWrite (GameController.DataOption.Par7);
+
+		for (k = 0; k < GameController.DataOption.BitPlayed.Length ; k++) {	writerWrite (GameController.DataOption.BitPlayed[k]); }
+		
+		writerWrite (GameController.DataOption.BoughtMatchiizColor);
+
+		writerWrite (GameController.DataOption.ChallengeLevel);
+		writerWrite (GameController.DataOption.ChallengeCounter);
+
+
+		writerWrite (GameController.DataOption.FanPowerUpTime);
+		writerWrite (GameController.DataOption.FanPowerUpValue);
+
+		writerWrite (GameController.DataOption.ScoreCollection);
+
+	}
+
+
+
+
+	private static void VtotoData() {
+		int version =0;
+		int i, j, k;
+		byte hours = 0, minutes = 0;
+		DateTime Vdate;
+
+		writerWriteR (ref version);
+		
+		writerWriteR (ref hours);
+		writerWriteR (ref minutes);
+		
+		writerWriteR (ref GameController.DataOption.LevelLoaded);
+		writerWriteR (ref GameController.DataOption.Level);
+		writerWriteR (ref GameController.DataOption.SfxVolume);
+		writerWriteR (ref GameController.DataOption.MusicVolume);
+		writerWriteR (ref GameController.DataOption.TopPercentageLevel);
+		writerWriteR (ref GameController.DataOption.NbHint);
+		writerWriteR (ref GameController.DataOption.NbVentilo);
+		writerWriteR (ref GameController.DataOption.HintUsedMode);
+		writerWriteR (ref GameController.DataOption.HintPosDisplay);
+		
+		for (i = 0; i < 3; i++) {
+			writerWriteR (ref GameController.DataOption.HintPosBrule [i].x);
+			writerWriteR (ref GameController.DataOption.HintPosBrule [i].y);
+			writerWriteR (ref GameController.DataOption.HintPosBrule [i].z);
+		}
+		
+		
+		writerWriteR (ref GameController.DataOption.BonusLevel);
+		writerWriteR (ref GameController.DataOption.BonusLevelExtra);
+		writerWriteR (ref GameController.DataOption.CoffreTotalBonus);
+		writerWriteR (ref GameController.DataOption.RoueTotalBonus);
+		
+		writerWriteR (ref GameController.DataOption.ScoreMultiplicateur);
+		writerWriteR (ref GameController.DataOption.BetMultiplicateur);
+		writerWriteR (ref GameController.DataOption.CoffreAlreadyBurned);
+		writerWriteR (ref GameController.DataOption.RoueAlreadyBurned);
+		writerWriteR (ref GameController.DataOption.RocketAlreadyBurned);
+		writerWriteR (ref GameController.DataOption.WePaidForTheLevel);
+		writerWriteR (ref GameController.DataOption.WeAlreadyPassedTheLevel);
+		writerWriteR (ref GameController.DataOption.NumeroTentative);
+		
+		writerWriteR (ref GameController.DataOption.LevelValeurAllumette);
+		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteRed);
+		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumettePink);
+		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteBlue);
+		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteGreen);
+		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteOrange);
+		writerWriteR (ref GameController.DataOption.TotalAllumetteRed);
+		writerWriteR (ref GameController.DataOption.TotalAllumettePink);
+		writerWriteR (ref GameController.DataOption.TotalAllumetteBlue);
+		writerWriteR (ref GameController.DataOption.TotalAllumetteGreen);
+		writerWriteR (ref GameController.DataOption.TotalAllumetteOrange);
+		
+		
+		writerWriteR (ref GameController.DataOption.Sticker1);
+		writerWriteR (ref GameController.DataOption.Sticker2);
+		writerWriteR (ref GameController.DataOption.Sticker3);
+		writerWriteR (ref GameController.DataOption.Sticker4);
+		writerWriteR (ref GameController.DataOption.Sticker5);
+		writerWriteR (ref GameController.DataOption.Sticker6);
+		writerWriteR (ref GameController.DataOption.Sticker7);
+		writerWriteR (ref GameController.DataOption.Sticker8);
+		writerWriteR (ref GameController.DataOption.Sticker9);
+		writerWriteR (ref GameController.DataOption.Sticker10);
+		writerWriteR (ref GameController.DataOption.Sticker11);
+		writerWriteR (ref GameController.DataOption.Sticker12);
+		writerWriteR (ref GameController.DataOption.CurrentSticker);
+		writerWriteR (ref GameController.DataOption.CurrentAB);
+		
+		
+		writerWriteR (ref GameController.DataOption.TimeOutCadeaux);
+		writerWriteR (ref GameController.DataOption.LevelMinimumToPass);
+		writerWriteR (ref GameController.DataOption.Score);
+		
+		for (k = 0; k < 64; k++) {
+			writerWriteR (ref GameController.DataOption.LastConfiguration [k]);
+		}
+		
+		for (j = 0; j < 56; j++) {
+			writerWriteR (ref GameController.DataOption.AchievementList [j]);
+		}
+		
+		writerWriteR (ref GameController.DataOption.TotalPerfectInARaw);
+		writerWriteR (ref GameController.DataOption.TotalPerfect);
+		
+		
+		writerWriteR (ref GameController.DataOption.CompletetedGame);
+		
+		
+		writerWriteR (ref GameController.DataOption.Par1);
+		writerWriteR (ref GameController.DataOption.Par2);
+		writerWriteR (ref GameController.DataOption.Par3);
+		writerWriteR (ref GameController.DataOption.Par4);
+		writerWriteR (ref GameController.DataOption.Par5);
+		writerWriteR (ref GameController.DataOption.Par6);
+		writerWriteR (ref GameController.DataOption.Par7);
+		
+		for (k = 0; k < GameController.DataOption.BitPlayed.Length ; k++) {	writerWriteR (ref GameController.DataOption.BitPlayed[k]); }
+		
+		writerWriteR (ref GameController.DataOption.BoughtMatchiizColor);
+
+		if (version >= 2) {
+			writerWriteR (ref GameController.DataOption.ChallengeLevel);
+		}
+		
+		if (version >= 3) {
+			writerWriteR (ref GameController.DataOption.ChallengeCounter);
+		}
+
+		if (version >= 4) {
+			writerWriteR (ref GameController.DataOption.FanPowerUpTime);
+			writerWriteR (ref GameController.DataOption.FanPowerUpValue);
+		}
+		
+		if (version >= 5) {
+			writerWriteR (ref GameController.DataOption.ScoreCollection);
+		}
+
+
+	}
+
+
+
+
+	private static void ApplyC(int start, bool useid) {
+		int somme = 0;
+		int temp;
+		for (int i = start; i < Vtoto; i++) {
+			somme += 7;
+			somme += MyTotoBuf [i];
+			somme &= 0x0fffffff;
+
+			temp = MyTotoBuf[i];
+			temp += somme & 0xFF;
+			if (temp >= 256) temp -= 256;
+			if (useid) {
+				temp += GooglePlayDownloader.UserID[i%48];
+				if (temp >= 256) temp -= 256;
+			}
+			MyTotoBuf[i] = (byte)temp;
+		}
+
+		MyTotoBuf [Vtoto++] = (byte)(0xFF & somme);
+		somme >>= 8;
+		MyTotoBuf [Vtoto++] = (byte)(0xFF & somme);
+		somme >>= 8;
+		MyTotoBuf [Vtoto++] = (byte)(0xFF & somme);
+	}
+
+	private static  bool RemoveC(int size, int until, bool usid) {
+		int somme = 0;
+		size -= 3;
+		somme = MyTotoBuf [size+2];
+		somme <<= 8;
+		somme |= MyTotoBuf [size+1];
+		somme <<= 8;
+		somme |= MyTotoBuf [size];
+		size--;
+
+		int temp;
+		for (; size >= until; size--) {
+			temp = MyTotoBuf[size];
+			temp -= (somme & 0xFF);
+			if (temp < 0) temp += 256;
+			if (usid) {
+				temp -= GooglePlayDownloader.UserID[size%48];
+				if (temp < 0) temp += 256;
+			}
+			MyTotoBuf[size] = (byte)temp;
+
+			somme -= temp;
+			somme -= 7;
+			somme &= 0x0fffffff;
+		}
+		return (somme == 0);
+	}
+	
+
+
+
+
+	public static void SaveOption() {
+		
+		
+
+		try {
+			string savePath = Application.persistentDataPath  + Path.DirectorySeparatorChar + "optionH.bin";
+			if (File.Exists(savePath)) File.Delete(savePath);
+			FileStream streamWriter = File.Create(savePath);
+			BinaryWriter writer = new BinaryWriter(streamWriter);
+			ResetVtoto();
+			DataVtoto ();
+			ApplyC(0,true);
+			writer.Write(Vtoto); 
+			writer.Write (MyTotoBuf,0,Vtoto);
+			writer.Flush();
+			writer.Close();
+			streamWriter.Close();
+		} catch (Exception e) { Debug.Log (e.ToString ()); }
+		
+		
+		
+}
+
+
+	public static void LoadOption() {
+		
+		try {
+			string savePath = Application.persistentDataPath + Path.DirectorySeparatorChar + "optionH.bin";
+			if (!File.Exists(savePath)) return;
+			
+			FileStream streamReader = File.OpenRead(savePath);
+			BinaryReader reader = new BinaryReader(streamReader);
+			int Nelement = reader.ReadInt32();
+			reader.Read(MyTotoBuf,0,Nelement);
+			
+			if (RemoveC(Nelement,0,true)) {
+			
+				Vtoto = 0;
+				VtotoData();
+				HighscoreScript.PreviousScore = GameController.DataOption.Score;
+				HighscoreScript.PreviousRanking = -1;
+			}
+			
+			reader.Close();
+			streamReader.Close();
+		} catch (Exception e) { Debug.Log (e.ToString ()); }
+		
+
+
+	}
+
+	
+	public static int SaveToCloud(int mode)  {
+		int retour = 3;
+		
+		
+		switch (mode) {
+		case 0: 
+			string Vmessage = "Matchiiz Level:" + GameController.DataOption.Level + " (" + GameController.DataOption.CompletetedGame +")";
+			
+			ResetVtoto();
+			int mylevel = GameController.DataOption.CompletetedGame*250 + GameController.DataOption.Level;
+			tempobuff[3] = (byte)(0xFF & mylevel);
+			mylevel >>= 8;
+			tempobuff[2] = (byte)(0xFF & mylevel);
+			mylevel >>= 8;
+			tempobuff[1] = (byte)(0xFF & mylevel);
+			mylevel >>= 8;
+			tempobuff[0] = (byte)(0xFF & mylevel);
+			DataVtoto ();
+			ApplyC(0,false);
+			int Ntoto = Vtoto;
+			tempobuff[7] = (byte)(0xFF & Ntoto);
+			Ntoto >>= 8;
+			tempobuff[6] = (byte)(0xFF & Ntoto);
+			Ntoto >>= 8;
+			tempobuff[5] = (byte)(0xFF & Ntoto);
+			Ntoto >>= 8;
+			tempobuff[4] = (byte)(0xFF & Ntoto);
+			for (int i = 0; i < Vtoto; i++)  tempobuff[8+i]= MyTotoBuf[i];
+			
+			GooglePlayDownloader.saveGame(tempobuff,Vmessage);
+			break;
+		case 3:
+			int markettransaction = GooglePlayDownloader.manageSave();
+			if (markettransaction == 1) break;
+			else if (markettransaction == -1) {	}
+			retour = 0;
+			break;
+		}
+		return retour;
+	}
+	
+	
+	public static int GetFromCloud(int mode) {
+		int retour = 2;
+		int markettransaction = 0;
+		
+		
+		switch (mode) {
+		case 0: 
+			GooglePlayDownloader.loadFromSnapshot();
+			break;
+		case 2:
+			if ((markettransaction = GooglePlayDownloader.getLoadState()) != 1)  {
+				if (markettransaction == 2) {
+					
+					byte[] Etoto  = GooglePlayDownloader.getCloudSaveData();
+					for (int i = 0; i < Etoto.Length; i++)  tempobuff[i] = Etoto[i];
+					
+					int mylevel = tempobuff[0];
+					mylevel <<= 8;
+					mylevel |= tempobuff[1];
+					mylevel <<= 8;
+					mylevel |= tempobuff[2];
+					mylevel <<= 8;
+					mylevel |= tempobuff[3];
+					int Ntoto = tempobuff[4];
+					Ntoto <<= 8;
+					Ntoto |= tempobuff[5];
+					Ntoto <<= 8;
+					Ntoto |= tempobuff[6];
+					Ntoto <<= 8;
+					Ntoto |= tempobuff[7];
+					
+					Vtoto = 0;
+					for (int i = 0; i < Ntoto; i++)  MyTotoBuf[i]= tempobuff[8+i];
+					
+					int subvalue = GameController.DataOption.CompletetedGame*250 + GameController.DataOption.Level;
+
+					bool sup = (mylevel > subvalue);
+					bool dechrypt = RemoveC(Ntoto,0,false);
+					if (sup && dechrypt != false) {
+						
+						VtotoData ();
+						SaveOption ();
+						GameController.PlayExtra3D (Vector3.zero, GameController.GCO.SOUND_message, 1.0f, 1.0f);
+						HighscoreScript.PreviousScore = GameController.DataOption.Score;
+						HighscoreScript.PreviousRanking = -1;
+					} else GameController.PlayExtra3D (Vector3.zero, GameController.GCO.SOUND_bad, 1.0f, 1.0f);
+				}
+				retour = 0;
+			}
+			break;
+		}
+		return retour;
+	}
+
+}
