@@ -113,7 +113,7 @@ public static class GameScript
 		}
 	}
 
-	public static void ChangeGAScreen(GASCREEN newga,int param) {
+	public static void ChangeGAScreen(GASCREEN newga,int param = -1) {
 		if ((newga!=LastGaScreen) || (param!=LastGaParam)) {
 			LastGaScreen=newga;
 			LastGaParam=param;

@@ -186,7 +186,7 @@ public static class CollectFreeScript {
                 CountDown = GameController.DataOption.TimeOutCadeaux - curtime;
                 if (CountDown < 0) CountDown = 0;
                 if (CountDown > TatimeValueMax) CountDown = TatimeValueMax;
-                Handle_collect = IconManagerScript.InsertIcon(new Vector3(650, 1200, 1), new Vector3(1, 1, 1), GameGameScript.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay, true);
+                Handle_collect = IconManagerScript.InsertIcon(new Vector3(650, 1200, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay, true);
                 Phase = 3;
                 GameController.PlayExtra3D(Vector3.zero, GameController.GCO.SOUND_gong, 0.5f, 1f);
             }
@@ -204,7 +204,7 @@ public static class CollectFreeScript {
             if (FireWork.GetComponent<MyFireWorkScript>().NbStillAlive < 3)
             {
                 Phase = 0;
-                Handle_collect = IconManagerScript.InsertIcon(new Vector3(400, 1000, 1), new Vector3(1, 1, 1), GameGameScript.SPR.SPR_BUTTON_collect, true, ref GameScript.SpriteOverlay, true);
+                Handle_collect = IconManagerScript.InsertIcon(new Vector3(400, 1000, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_collect, true, ref GameScript.SpriteOverlay, true);
                 GameController.PlayExtra3D(Vector3.zero, GameController.GCO.SOUND_gong, 0.5f, 1f);
                 PauseScript.BackHasBeenPressed = false;
                 PauseScript.BackRebond = true;
@@ -216,9 +216,9 @@ public static class CollectFreeScript {
             if (Alpha > 1) Alpha = 1;
             Color32 colalpha = new Color32(255, 255, 255, (byte)(255 * Alpha));
             GameController.MainLight.light.intensity = Mathf.Lerp(GameController.MainLight.light.intensity, 0.5f, dt * 3);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 100, 1), 1, colalpha, GameGameScript.SPR.SPR_please_collect);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 150, 1), 1, colalpha, GameGameScript.SPR.SPR_your_free_matchiiz);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 400, 1), 1, colalpha, GameGameScript.SPR.SPR_cadeau);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 100, 1), 1, colalpha, (int)EnumSprite.SPR.SPR_please_collect);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 150, 1), 1, colalpha, (int)EnumSprite.SPR.SPR_your_free_matchiiz);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 400, 1), 1, colalpha, (int)EnumSprite.SPR.SPR_cadeau);
             GameGameScript.AfficheNumberFoisAllumette(350, 700, cadeau, Alpha);
 
             if (IconManagerScript.GetPushed(Handle_collect) == true || PauseScript.BackHasBeenPressed == true)
@@ -259,7 +259,7 @@ public static class CollectFreeScript {
             if (Alpha > 1) Alpha = 1;
             Color32 colalpha = new Color32(255, 255, 255, (byte)(255 * Alpha));
             GameController.MainLight.light.intensity = Mathf.Lerp(GameController.MainLight.light.intensity, 0.25f, dt * 3); 
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 350, 1), 1, new Color32(255, 255, 255, (byte)(64 * Alpha)), GameGameScript.SPR.SPR_cadeau);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 350, 1), 1, new Color32(255, 255, 255, (byte)(64 * Alpha)), (int)EnumSprite.SPR.SPR_cadeau);
 
             int v = (int)CountDown;
             int vh = v / 3600;
@@ -270,18 +270,18 @@ public static class CollectFreeScript {
 
             float xoffset = 440;
 
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset - 140, 640, 1), new Vector3(1, 1, 1), new Color32(0, 255, 0, 255), (int)GameGameScript.SPR.SPR_font_score + vh);
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset - 70, 640, 1), new Vector3(1, 1, 1), new Color32(0, 255, 0, 255), (int)GameGameScript.SPR.SPR_font_score + vm / 10);
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset - 30, 640, 1), new Vector3(1, 1, 1), new Color32(0, 255, 0, 255), (int)GameGameScript.SPR.SPR_font_score + vm % 10);
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset + 30, 638, 1), new Vector3(1, 0.8f, 1), new Color32(0, 255, 0, 255), (int)GameGameScript.SPR.SPR_font_score + vs / 10);
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset + 70, 638, 1), new Vector3(1, 0.8f, 1), new Color32(0, 255, 0, 255), (int)GameGameScript.SPR.SPR_font_score + vs % 10);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset - 140, 640, 1), new Vector3(1, 1, 1), new Color32(0, 255, 0, 255), (int)EnumSprite.SPR.SPR_font_score + vh);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset - 70, 640, 1), new Vector3(1, 1, 1), new Color32(0, 255, 0, 255), (int)EnumSprite.SPR.SPR_font_score + vm / 10);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset - 30, 640, 1), new Vector3(1, 1, 1), new Color32(0, 255, 0, 255), (int)EnumSprite.SPR.SPR_font_score + vm % 10);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset + 30, 638, 1), new Vector3(1, 0.8f, 1), new Color32(0, 255, 0, 255), (int)EnumSprite.SPR.SPR_font_score + vs / 10);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(xoffset + 70, 638, 1), new Vector3(1, 0.8f, 1), new Color32(0, 255, 0, 255), (int)EnumSprite.SPR.SPR_font_score + vs % 10);
             drawpoint(xoffset, 605, new Color(0, 1, 0, 1));
             drawpoint(xoffset, 625, new Color(0, 1, 0, 1));
             drawpoint(xoffset - 102, 605, new Color(0, 1, 0, 1));
             drawpoint(xoffset - 102, 625, new Color(0, 1, 0, 1));
 
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 700, 1), 1, colalpha, GameGameScript.SPR.SPR_come_back_later);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 740, 1), 1, colalpha, GameGameScript.SPR.SPR_for_more_free_matchiiz);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 700, 1), 1, colalpha, (int)EnumSprite.SPR.SPR_come_back_later);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 740, 1), 1, colalpha, (int)EnumSprite.SPR.SPR_for_more_free_matchiiz);
 
             if (IconManagerScript.GetPushed(Handle_collect) == true || PauseScript.BackHasBeenPressed == true)
             {

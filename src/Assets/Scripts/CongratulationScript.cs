@@ -10,7 +10,7 @@ public static class CongratulationScript
     static int test = 1;
     public static void Begin()
     {
-        Handle_button = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), GameGameScript.SPR.SPR_BUTTON_next_level, true,ref GameScript.SpriteOverlay, true);
+        Handle_button = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true,ref GameScript.SpriteOverlay, true);
 
         Rebond = true;
         GameController.PlayMusic(GameController.MUSIC.MUSIC_none, false);
@@ -47,10 +47,10 @@ public static class CongratulationScript
 
 
         GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
-        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 240, 1), 1, new Color32(255,255,255,255), GameGameScript.SPR.SPR_congratulations);
-        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 440, 1), 1, new Color32(255,255,255,255), GameGameScript.SPR.SPR_congrat1);
-        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 600, 1), 1, new Color32(255,255,255,255), GameGameScript.SPR.SPR_congrat2);
-        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 940, 1), 1, new Color32(255, 255, 255, 255), GameGameScript.SPR.SPR_good_luck);
+        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 240, 1), 1, new Color32(255,255,255,255), (int)EnumSprite.SPR.SPR_congratulations);
+        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 440, 1), 1, new Color32(255,255,255,255), (int)EnumSprite.SPR.SPR_congrat1);
+        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 600, 1), 1, new Color32(255,255,255,255), (int)EnumSprite.SPR.SPR_congrat2);
+        GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 940, 1), 1, new Color32(255, 255, 255, 255), (int)EnumSprite.SPR.SPR_good_luck);
         return false;
     }
 

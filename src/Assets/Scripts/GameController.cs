@@ -466,11 +466,11 @@ void Init_Debut(){
 // LANGUAGE  
 
 Language=0; // FRENCH GD
-if(Application.systemLanguage==SystemLanguage.English){Language=1;}
-if(Application.systemLanguage==SystemLanguage.German){Language=2;}
+if(Application.systemLanguage==SystemLanguage.French){Language=1;}
+if(Application.systemLanguage==SystemLanguage.Japanese){Language=2;}
 if(Application.systemLanguage==SystemLanguage.Spanish){Language=3;}
-if(Application.systemLanguage==SystemLanguage.Italian){Language=4;}
-if(Application.systemLanguage==SystemLanguage.Danish){Language=5;}
+if(Application.systemLanguage==SystemLanguage.Russian){Language=4;}
+if(Application.systemLanguage==SystemLanguage.Chinese){Language=5;}
 
 GooglePlayDownloader AchieveClass=new GooglePlayDownloader();
  

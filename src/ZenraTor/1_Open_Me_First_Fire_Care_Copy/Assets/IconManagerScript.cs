@@ -107,7 +107,7 @@ public static class IconManagerScript
         }
     }
 
-    public static int InsertIcon(Vector3 pos, Vector3 scale, int spr, bool shadow, ref SpriteRenderer SR, bool applyratio)
+    public static int InsertIcon(Vector3 pos, Vector3 scale, int spr, bool shadow, ref SpriteRenderer SR, bool applyratio = true)
     {
         for (int n = 0; n < 16; n++)
         {
