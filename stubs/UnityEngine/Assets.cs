@@ -278,17 +278,46 @@ namespace UnityEngine
 
 		public int maxParticles = 1000;
 		public float time;
+		// Not simulated: Play emits a small burst whose lifetimes run down with Time, so scripts see it live and die.
+		System.Collections.Generic.List<Particle> live = new System.Collections.Generic.List<Particle>();
+		float last;
 
-		public void Play() { }
-		public bool IsAlive(bool withChildren) { return false; }
-		public int GetParticles(Particle[] particles) { return 0; }
-		public void SetParticles(Particle[] particles, int size) { }
+		public void Play()
+		{
+			live.Clear();
+			for (int n = 0; n < 3; n++) live.Add(new Particle { position = transform.position, lifetime = 1f + n * 0.5f });
+			last = Time.time;
+		}
+		void Step()
+		{
+			float dt = Time.time - last;
+			last = Time.time;
+			for (int n = 0; n < live.Count; n++) { Particle q = live[n]; q.lifetime -= dt; live[n] = q; }
+			live.RemoveAll(q => q.lifetime <= 0);
+		}
+		public bool IsAlive(bool withChildren) { Step(); return live.Count > 0; }
+		public int GetParticles(Particle[] particles)
+		{
+			Step();
+			int n = System.Math.Min(live.Count, particles.Length);
+			live.CopyTo(0, particles, 0, n);
+			return n;
+		}
+		public void SetParticles(Particle[] particles, int size)
+		{
+			live.Clear();
+			for (int n = 0; n < size; n++) if (particles[n].lifetime > 0) live.Add(particles[n]);
+		}
 	}
 
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
 		public void Simulate(float deltaTime) { }
+	}
+
+	public class EllipsoidParticleEmitter : ParticleEmitter
+	{
 	}
 
 	public class ParticleAnimator : Component

@@ -30,6 +30,7 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			resources.Clear();
 			Time.Reset();
+			Random.Reset();
 			Input.Reset();
 			Screen.width = 800;
 			Screen.height = 1280;

@@ -467,7 +467,8 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static readonly System.Random rng = new System.Random(1);
+		static System.Random rng = new System.Random(1);
+		internal static void Reset() { rng = new System.Random(1); }
 		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
