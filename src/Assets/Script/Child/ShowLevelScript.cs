@@ -1,0 +1,186 @@
+using UnityEngine;
+using System.IO;
+
+public static class ShowLevelScript
+{
+    public static bool Breaked = false;
+
+    static int GAME_handle_button_store;
+    static int GAME_handle_button_return;
+    static int GAME_handle_button_play;
+    static bool Rebond = false;
+
+    static int ChoixBetMultiplicateur;
+
+    // a bet is offered when its cost is within the matches owned (bet 1 always: GameGameScript.Begin sends a short player to TooShort)
+    static bool CanBet(int b)
+    {
+        return (b == 1) || (GameController.DataOption.LevelValeurAllumette * b <= GameGameScript.MyTotalAllumette());
+    }
+
+    public static void Begin()
+    {
+        float jf = 1.0f;
+        if (GameController.Language == 4)
+        {
+            jf = 0.9f;
+        }
+
+        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), 165, true, ref GameScript.SpriteOverlay, true);
+        GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), 37, true, ref GameScript.SpriteOverlay, true);
+        GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), 36, true, ref GameScript.SpriteOverlay, true);
+
+        GameGameScript.SpriteOverlay = GameScript.SpriteOverlay;
+        Breaked = false;
+        Rebond = true;
+
+        // the design of the level, read as GameScript.CanPlay reads it (LevelValeurAllumette still holds the previous level's)
+        MemoryStream stream = new MemoryStream(GameGameScript.GetLdata());
+        BinaryReader dd = new BinaryReader(stream);
+        int I = GameController.DataOption.Level;
+        int II = dd.ReadInt32();
+        if (I > II) I = II;
+        for (int i = 0; i < I; i++) PlayFieldScript.LoadDesignBinary(ref dd);
+        GameController.DataOption.LevelValeurAllumette = 0;
+        for (int i = 0; i < PlayFieldScript.TheLevelDesign.TotalObject; i++)
+        {
+            int t = PlayFieldScript.TheLevelDesign.LO[i].type;
+            if (t < 4) GameController.DataOption.LevelValeurAllumette += t;
+        }
+        GameController.DataOption.LevelMinimumToPass = PlayFieldScript.TheLevelDesign.MinimumPercentage;
+
+        ChoixBetMultiplicateur = GameController.DataOption.BetMultiplicateur;
+        if (ChoixBetMultiplicateur > 4) ChoixBetMultiplicateur = 4;
+        if (ChoixBetMultiplicateur < 1) ChoixBetMultiplicateur = 1;
+
+        GameScript.AllowShakingStore = true;
+    }
+
+    public static void End()
+    {
+        IconManagerScript.RemoveIcon(GAME_handle_button_return);
+        IconManagerScript.RemoveIcon(GAME_handle_button_store);
+        IconManagerScript.RemoveIcon(GAME_handle_button_play);
+
+        GameGameScript.SpriteOverlay = null;
+
+        GameScript.AllowShakingStore = false;
+    }
+
+    public static bool Run()
+    {
+        GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
+
+        if (IconManagerScript.StackPtr == 0)
+        {
+            if (TheJoyScript.TotalTouchFinger == 0)
+            {
+                Rebond = false;
+            }
+            while (CanBet(ChoixBetMultiplicateur) == false) ChoixBetMultiplicateur--;
+
+            // LEVEL n
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
+            GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 150, 1), 169);
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
+            string n = GameController.DataOption.Level.ToString();
+            for (int i = 0; i < n.Length; i++)
+            {
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400 + (120 * i) - (60 * (n.Length - 1)), 290, 1), 22 + (n[i] - '0'));
+            }
+
+            // goal
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 430, 1), 0.8f, 110);
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
+            GameGameScript.AffichePercentage(400, 490, 1, GameController.DataOption.LevelMinimumToPass, true);
+
+            // cost and maximum reward
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 600, 1), 0.6f, 0.8f, 111);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 600, 1), 0.6f, 0.8f, 126);
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
+            GameGameScript.AfficheNumberFoisAllumette(160, 660, 0.7f, (GameController.DataOption.LevelValeurAllumette * ChoixBetMultiplicateur));
+            GameGameScript.AfficheNumberFoisAllumette(560, 660, 0.7f, (GameGameScript.GetBonusLevelMaximum() * ChoixBetMultiplicateur));
+
+            // bet
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 770, 1), 0.6f, 0.6f, 127);
+
+            float y2 = 870;
+            for (int w = 0; w < 4; w++)
+            {
+                Color32 c1 = new Color32(255, 255, 255, 255);
+                Color32 c2 = new Color32(255, 255, 255, 255);
+
+                if (ChoixBetMultiplicateur != (w + 1))
+                {
+                    byte a = 255;
+                    if (CanBet(w + 1) == false) a = 64;
+                    c1 = new Color32(128, 128, 128, a);
+                    c2 = new Color32(200, 200, 200, a);
+                }
+
+                GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c2, 61);
+
+                GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c1, 57 + w);
+
+                if ((Rebond == false) && (ChoixBetMultiplicateur != (1 + w)) && CanBet(1 + w) && (TheJoyScript.TouchZone(120 + (190 * w) - (180 / 2), ((int)y2) - (90 / 2), 180, 90) == true))
+                {
+                    Rebond = true;
+
+                    ChoixBetMultiplicateur = 1 + w;
+                    GameGameScript.BeepSlot();
+                }
+            }
+
+            // stock
+            float y = 1030;
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220, y - 32, 1), 0.28f, 65);
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310, y - 32, 1), new Vector3(0.7f, 0.7f, 0.7f), 21);
+            GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
+            GameGameScript.AfficheNumberFoisAllumette(450, y, 0.7f, GameGameScript.MyTotalAllumette());
+
+            if (IconManagerScript.GetPushed(GAME_handle_button_play) == true)
+            {
+                GameGameScript.Beep();
+                IconManagerScript.ResetPushed(GAME_handle_button_play);
+
+                GameController.DataOption.BetMultiplicateur = ChoixBetMultiplicateur;
+                SaveDataScript.SaveOption();
+                Breaked = false;
+                return true;
+            }
+
+            if ((IconManagerScript.GetPushed(GAME_handle_button_return) == true) || (PauseScript.BackHasBeenPressed == true))
+            {
+                GameGameScript.Beep();
+                IconManagerScript.ResetPushed(GAME_handle_button_return);
+                PauseScript.BackHasBeenPressed = false;
+                PauseScript.BackRebond = true;
+                Breaked = true;
+                return true;
+            }
+        }
+
+        if ((IconManagerScript.GetPushed(GAME_handle_button_store) == true) || (TheJoyScript.ShakeTimeCpt >= 0.6f))
+        {
+            GameGameScript.Beep();
+            IconManagerScript.ResetPushed(GAME_handle_button_store);
+
+            if (BoiteAllumetteManagerScript.Active == false)
+            {
+                BoiteAllumetteManagerScript.VentiloOnlyMode = false;
+                BoiteAllumetteManagerScript.HintOnlyMode = false;
+
+                BoiteAllumetteManagerScript.CurrentItem = 0;
+                BoiteAllumetteManagerScript.Begin();
+            }
+        }
+
+        return false;
+    }
+}
