@@ -122,7 +122,7 @@ public static class PlayFieldScript
 
 	public static void InsertAllumette(int col, int ligne, int type, int angle, bool flag, float drop)
 	{
-		// the stake: type*bet matches, drawn from the colour with the largest stock left first, never more than the stock
+		// the stake (none in the tutorial): type*bet matches, drawn from the colour with the largest stock left first, never more than the stock
 		int[] stock = new int[5];
 		stock[0] = GameController.DataOption.TotalAllumetteRed - GameController.DataOption.MiseEnJeuAllumetteRed;
 		stock[1] = GameController.DataOption.TotalAllumettePink - GameController.DataOption.MiseEnJeuAllumettePink;
@@ -130,7 +130,7 @@ public static class PlayFieldScript
 		stock[3] = GameController.DataOption.TotalAllumetteGreen - GameController.DataOption.MiseEnJeuAllumetteGreen;
 		stock[4] = GameController.DataOption.TotalAllumetteOrange - GameController.DataOption.MiseEnJeuAllumetteOrange;
 		int[] take = new int[5];
-		int mise = type * Mathf.Max(1, GameController.DataOption.BetMultiplicateur);
+		int mise = (GameGameScript.TutorialMode == true) ? 0 : type * Mathf.Max(1, GameController.DataOption.BetMultiplicateur);
 		int colortype = -1;
 
 		while (mise > 0)
