@@ -881,7 +881,7 @@ public static class BoiteAllumetteManagerScript
                 {
                     PopulateMatchiiz();
                 }
-                if (!UseTrade)
+                if (!UseTrade && ModeBuySet==0)
                 if (CurrentItem>=22 && CurrentItem<=32)
                 {
                     GameController.DataOption.Par7=1;
