@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,8 +6,7 @@ public class JoyTests
     [Fact]
     public void FingersAndZonesComeFromTouchesAndMouseInTheGameLayout()
     {
-        Environment.SetEnvironmentVariable("MATCHIIZ_DATA", Path.Combine(Path.GetTempPath(), "matchiiz-joy-" + Guid.NewGuid()));
-        Scene.Load();
+        Game.Start();
         Screen.width = 400;     // half the layout: GameController.Start hands this size to TheJoyScript
         Screen.height = 640;
         Scene.Frames(2);

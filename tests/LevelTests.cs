@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,60 +7,11 @@ using Xunit;
 // on the pieces where the camera shows them.
 public class LevelTests
 {
-	static string Folder;
-
-	// GameGame's own phase: 1 turn matches, 2 light, 3 burning, 4 result, 6-14 tutorial
-	static int GamePhase()
-	{
-		return (int)typeof(GameGameScript).GetField("GamePhase", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-	}
-
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 3000 && !done(); i++) Game.Play("frames 1");
-		Assert.True(done());
-	}
-
-	static AllumetteScript Piece(int i)
-	{
-		return GameController.DynamicObject[GameScript.IndexDynamicAllumette + i].GetComponent<AllumetteScript>();
-	}
-
-	// where a world point shows in the game's 800x1280 layout (origin top-left), through the game's camera
-	static Vector3 OnScreen(Vector3 world)
-	{
-		Camera cam = GameController.TheCamera.camera;
-		Vector3 p = cam.WorldToScreenPoint(world);
-		return new Vector3(p.x / cam.pixelWidth * 800f, (1f - p.y / cam.pixelHeight) * 1280f, 1f);
-	}
-
-	static void Tap(Vector3 p)
-	{
-		Game.Play(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y));
-	}
-
 	// a tap on the middle of piece i
 	static void TapPiece(int i)
 	{
-		Tap(OnScreen(Piece(i).GetPosFeuSegment(Piece(i).NbSegment / 2)));
-		Until(() => Piece(i).CanBeFlipped);
-	}
-
-	// A new player (free matches collected) at the title, with `setup` as the saved game holds it and the tutorial seen
-	// this run; Play, then the level screen's Play: back once the board has landed.
-	static void ToLevel(int level, Action setup)
-	{
-		Folder = Path.Combine(Path.GetTempPath(), "matchiiz-level-" + Guid.NewGuid());
-		Game.Start(Folder);
-		Game.ToTitle();
-		GameGameScript.TutorialModeFinish = true;
-		GameController.DataOption.Level = level;
-		if (setup != null) setup();
-		Game.Play("tap 400 640");
-		Until(() => Scene.Phase == 101);
-		Game.Play("frames 10\ntap 400 1185");
-		Until(() => (Scene.Phase == 0) && (GamePhase() == 1));
-		Game.Play("frames 2");
+		Game.TapSegment(i, Game.Piece(i).NbSegment / 2);
+		Game.Until(() => Game.Piece(i).CanBeFlipped);
 	}
 
 	// the matches not lying as the level's solution, in the saved layout
@@ -82,25 +31,10 @@ public class LevelTests
 		foreach (int i in Wrong()) TapPiece(i);
 	}
 
-	// the matchbox, then the head of piece i: the fire starts
-	static void Light(int i)
-	{
-		Until(() => GameGameScript.BusyFlippingCpt == 0);
-		Game.Play("frames 2\ntap 550 1200");               // (the matchbox wakes up a frame after the last flip)
-		Until(() => (GamePhase() == 2) && !GameGameScript.AllumetteStarterBusy);
-		Tap(OnScreen(Piece(i).GetPosFeuSegment(0)));
-		Until(() => GamePhase() == 3);
-	}
-
 	// the burn is over and the result has paid out: its buttons are up
 	static void ToResult()
 	{
-		Until(() => (GamePhase() == 4) && PauseScript.CanPause);
-	}
-
-	static int Stock()
-	{
-		return GameGameScript.MyTotalAllumette();
+		Game.Until(() => (Game.LevelPhase() == 4) && PauseScript.CanPause);
 	}
 
 	[Fact]
@@ -108,86 +42,86 @@ public class LevelTests
 	{
 		Game.Start();
 		Game.ToTitle();
-		int stock = Stock(), hints = GameController.DataOption.NbHint, fans = GameController.DataOption.NbVentilo;
+		int stock = Game.Stock, hints = GameController.DataOption.NbHint, fans = GameController.DataOption.NbVentilo;
 		Game.Play("tap 400 640");
-		Until(() => GamePhase() == 7);
+		Game.Until(() => Game.LevelPhase() == 7);
 		Assert.True(GameGameScript.TutorialMode);
-		Assert.Equal(stock, Stock());                      // the tutorial is free: nothing staked
+		Assert.Equal(stock, Game.Stock);                   // the tutorial is free: nothing staked
 
 		// twice: first trying the free hint and fan, which move on by themselves, then with Next only
 		for (int round = 0; round < 2; round++)
 		{
 			Game.Play("tap 650 1050");                     // welcome -> turn a match
-			Until(() => GamePhase() == 8);
+			Game.Until(() => Game.LevelPhase() == 8);
 			Game.Play("frames 60\ntap 650 1050");          // -> the hint
-			Until(() => GamePhase() == 11);
+			Game.Until(() => Game.LevelPhase() == 11);
 			Game.Play(round == 0 ? "frames 30\ntap 400 65" : "frames 60\ntap 650 1050");
-			Until(() => GamePhase() == 9);
+			Game.Until(() => Game.LevelPhase() == 9);
 			Assert.Equal(hints, GameController.DataOption.NbHint);
 			Game.Play("frames 30\ntap 550 1200");          // scratch me
-			Until(() => (GamePhase() == 10) && !GameGameScript.AllumetteStarterBusy);
-			Tap(PlayFieldScript.BestTutoMatchiiz2DPos(0)); // light where the hand points
-			Until(() => GamePhase() == 12);
+			Game.Until(() => (Game.LevelPhase() == 10) && !GameGameScript.AllumetteStarterBusy);
+			Game.Tap(PlayFieldScript.BestTutoMatchiiz2DPos(0)); // light where the hand points
+			Game.Until(() => Game.LevelPhase() == 12);
 			Game.Play(round == 0 ? "frames 60\ntap 650 1200" : "frames 60\ntap 650 1050");
 			if (round == 0) Assert.NotEqual(0, VentiloScript.Phase);
-			Until(() => GamePhase() == 13);
+			Game.Until(() => Game.LevelPhase() == 13);
 			Assert.Equal(fans, GameController.DataOption.NbVentilo);
 			Game.Play("frames 60\ntap 650 1050");          // hold to speed up -> good luck
-			Until(() => GamePhase() == 14);
+			Game.Until(() => Game.LevelPhase() == 14);
 			Game.Play("frames 30");
 			if (round == 0)
 			{
 				Game.Play("tap 150 1050");                 // retry: the tutorial again
-				Until(() => GamePhase() == 7);
+				Game.Until(() => Game.LevelPhase() == 7);
 				Assert.True(GameGameScript.TutorialMode);
 				Assert.Equal(0, Scene.Phase);
 			}
 		}
 
 		Game.Play("tap 650 1050");                         // next: the real level 1, through the level screen
-		Until(() => Scene.Phase == 101);
+		Game.Until(() => Scene.Phase == 101);
 		Assert.True(GameGameScript.TutorialModeFinish);
 		Assert.False(GameGameScript.TutorialMode);
 		Assert.Equal(1, GameController.DataOption.Level);
-		Assert.Equal(stock, Stock());
+		Assert.Equal(stock, Game.Stock);
 		Assert.Equal(0, GameController.DataOption.WePaidForTheLevel);
 	}
 
 	[Fact]
 	public void TappingTurnsTheMatchesAndTheLevelResumesWithThatLayout()
 	{
-		ToLevel(1, null);
+		Game.ToLevel(1, null);
 		int[] wrong = Wrong();
 		Assert.NotEmpty(wrong);
 		int m = wrong[0];
-		Vector3 tail = Piece(m).GetPosFeuSegment(Piece(m).NbSegment - 1);
+		Vector3 tail = Game.Piece(m).GetPosFeuSegment(Game.Piece(m).NbSegment - 1);
 		Solve();
 		Assert.Empty(Wrong());
-		Assert.True((Piece(m).GetPosFeuSegment(0) - tail).magnitude < 1f);   // the head is where the tail was
-		int stock = Stock();
+		Assert.True((Game.Piece(m).GetPosFeuSegment(0) - tail).magnitude < 1f);   // the head is where the tail was
+		int stock = Game.Stock;
 
 		// pause, quit to the title, play again: the same board, paid once
 		Game.Play("back\nframes 10\ntap 200 550");
-		Until(() => Scene.Phase == 100);
+		Game.Until(() => Scene.Phase == 100);
 		Game.Play("frames 10\ntap 400 640");
-		Until(() => (Scene.Phase == 0) && (GamePhase() == 1));
+		Game.Until(() => (Scene.Phase == 0) && (Game.LevelPhase() == 1));
 		Assert.Empty(Wrong());
-		Assert.True((Piece(m).GetPosFeuSegment(0) - tail).magnitude < 1f);
-		Assert.Equal(stock, Stock());
+		Assert.True((Game.Piece(m).GetPosFeuSegment(0) - tail).magnitude < 1f);
+		Assert.Equal(stock, Game.Stock);
 	}
 
 	[Fact]
 	public void HintTurnsTheMatchesToTheSolutionThenMarksWhereToLight()
 	{
-		ToLevel(1, () => GameController.DataOption.NbHint = 2);
+		Game.ToLevel(1, () => GameController.DataOption.NbHint = 2);
 		Assert.NotEmpty(Wrong());
 		Game.Play("tap 400 65");
 		Assert.Equal(1, GameController.DataOption.NbHint);
-		Until(() => GameController.DataOption.HintUsedMode == 2);
+		Game.Until(() => GameController.DataOption.HintUsedMode == 2);
 
 		Assert.Empty(Wrong());
 		Assert.InRange(GameController.DataOption.HintPosDisplay, 1, 3);
-		Assert.True((GameController.DataOption.HintPosBrule[0] - OnScreen(Piece(0).GetPosFeuSegment(0))).magnitude < 10f);
+		Assert.True((GameController.DataOption.HintPosBrule[0] - Game.OnScreen(Game.Piece(0).GetPosFeuSegment(0))).magnitude < 10f);
 
 		// used up for this level: no second hint, and the matches no longer turn
 		byte[] layout = (byte[])GameController.DataOption.LastConfiguration.Clone();
@@ -200,22 +134,21 @@ public class LevelTests
 	[Fact]
 	public void LightingStartsTheFireAndCountsTheAttempt()
 	{
-		ToLevel(1, null);
+		Game.ToLevel(1, null);
 		Game.Play("tap 550 1200");
-		Until(() => (GamePhase() == 2) && !GameGameScript.AllumetteStarterBusy);
+		Game.Until(() => (Game.LevelPhase() == 2) && !GameGameScript.AllumetteStarterBusy);
 		Game.Play("tap 400 1000\nframes 30");               // no head there: nothing
-		Assert.Equal(2, GamePhase());
+		Assert.Equal(2, Game.LevelPhase());
 		Assert.Equal(0, GameController.DataOption.NumeroTentative);
 
-		Tap(OnScreen(Piece(0).GetPosFeuSegment(0)));
-		Until(() => GamePhase() == 3);
+		Game.TapSegment(0, 0);
+		Game.Until(() => Game.LevelPhase() == 3);
 		Assert.True(PauseScript.LooseBet);
 		Assert.True(PlayFieldScript.NbSegmentBurned > 0);
-		Assert.True(Array.Exists(IconManagerScript.ListeIcon, i => i.Spr == 34));     // the fan button
+		Assert.True(Game.Shown(34));     // the fan button
 
 		// counted and saved at once: a new start of the app reads it back
-		Game.Start(Folder);
-		Until(() => Scene.Phase >= 90);
+		Game.Restart();
 		Assert.Equal(1, GameController.DataOption.NumeroTentative);
 		Assert.Equal(5, GameController.DataOption.ScoreMultiplicateur);
 		Assert.Equal(3, GameController.DataOption.Par6);
@@ -225,9 +158,9 @@ public class LevelTests
 	[Fact]
 	public void HoldingAFingerDoublesTheBurnSpeed()
 	{
-		ToLevel(2, null);
+		Game.ToLevel(2, null);
 		Solve();
-		Light(0);
+		Game.Light(0);
 		Game.Play("down 400 900\nframes 1");
 		Assert.Equal(4, GameGameScript.NbLoopGame);
 		int start = PlayFieldScript.NbSegmentBurned;
@@ -244,16 +177,16 @@ public class LevelTests
 	public void FanBlowsTheFireIntoAMatchTurnedTheWrongWay()
 	{
 		// level 1 as it starts: match 1 lies tail to tail with match 0, so the fire alone stops after match 0
-		ToLevel(1, null);
+		Game.ToLevel(1, null);
 		Assert.Equal(new int[] { 1 }, Wrong());
-		Light(0);
+		Game.Light(0);
 		// the fan on the last but one segment of match 0: in its slow motion the fire reaches match 0's tail as it blows
-		Until(() => PlayFieldScript.NbSegmentBurned == Piece(0).NbSegment - 1);
+		Game.Until(() => PlayFieldScript.NbSegmentBurned == Game.Piece(0).NbSegment - 1);
 		Game.Play("tap 650 1200");
 		Assert.Equal(0, GameController.DataOption.NbVentilo);
 		Assert.True(GameGameScript.VentiloInProgress);
 		Assert.NotEqual(0, VentiloScript.Phase);
-		Until(() => VentiloScript.Phase == 0);
+		Game.Until(() => VentiloScript.Phase == 0);
 		ToResult();
 		Assert.Equal(PlayFieldScript.TotalGameSegment, PlayFieldScript.NbSegmentBurned);
 	}
@@ -261,12 +194,12 @@ public class LevelTests
 	[Fact]
 	public void BurningFillsTheFanMeterUntilItGivesAFan()
 	{
-		ToLevel(2, () => GameController.DataOption.FanPowerUpValue = 0.9995f);
+		Game.ToLevel(2, () => GameController.DataOption.FanPowerUpValue = 0.9995f);
 		Solve();
-		Light(0);
+		Game.Light(0);
 		Game.Play("frames 5");
 		Assert.True(GameController.DataOption.FanPowerUpValue > 0.9995f);
-		Until(() => GameController.DataOption.NbVentilo == 2);
+		Game.Until(() => GameController.DataOption.NbVentilo == 2);
 		float v = GameController.DataOption.FanPowerUpValue;
 		Assert.True(v < 0.001f);
 		Game.Play("frames 5");
@@ -277,43 +210,40 @@ public class LevelTests
 	public void FireReachingTheChestPaysItsMatchesOncePerLevel()
 	{
 		// level 41 (41 & 7 == 1: a chest, second piece) as it starts: the fire goes through the chest, then stops
-		ToLevel(41, null);
-		Assert.Equal(5, Piece(1).Type);
+		Game.ToLevel(41, null);
+		Assert.Equal(5, Game.Piece(1).Type);
 		int bonus = GameController.DataOption.CoffreTotalBonus;
 		Assert.Equal(1 + 41 / 20, bonus);
-		Light(0);
-		int red = GameController.DataOption.TotalAllumetteRed;
-		Until(() => GamePhase() == 4);
-		Assert.Equal(red + bonus, GameController.DataOption.TotalAllumetteRed);
+		Game.Light(0);
+		int red = Game.Red;
+		Game.Until(() => Game.LevelPhase() == 4);
+		Assert.Equal(red + bonus, Game.Red);
 
 		// again on the same level: the chest burns, and pays nothing
 		ToResult();
 		Game.Play("tap 650 1200");
-		Until(() => Scene.Phase == 101);
-		Game.Play("frames 10\ntap 400 1185");
-		Until(() => GamePhase() == 1);
-		Game.Play("frames 2");
-		Light(0);
-		red = GameController.DataOption.TotalAllumetteRed;
-		Until(() => GamePhase() == 4);
-		Assert.False(Piece(1).SegmentCanBurn(1));
-		Assert.Equal(red, GameController.DataOption.TotalAllumetteRed);
+		Game.IntroToLevel();
+		Game.Light(0);
+		red = Game.Red;
+		Game.Until(() => Game.LevelPhase() == 4);
+		Assert.False(Game.Piece(1).SegmentCanBurn(1));
+		Assert.Equal(red, Game.Red);
 	}
 
 	[Fact]
 	public void FullBurnPaysTheBetBackWithItsBonusesAndContinueOpensTheNextLevel()
 	{
-		ToLevel(2, () => GameController.DataOption.BetMultiplicateur = 2);
+		Game.ToLevel(2, () => GameController.DataOption.BetMultiplicateur = 2);
 		int value = GameController.DataOption.LevelValeurAllumette;
-		int stock = Stock() + 2 * value;
+		int stock = Game.Stock + 2 * value;
 		Solve();
-		Light(0);
+		Game.Light(0);
 		ToResult();
 
 		// 100 % at the first attempt: the stake back, +10 % for 100 %, +10 % for a perfect, all counted twice (bet 2)
 		int extra = Math.Max(1, value / 10);
 		int paid = 2 * (value + 2 * extra);
-		Assert.Equal(stock - 2 * value + paid, Stock());
+		Assert.Equal(stock - 2 * value + paid, Game.Stock);
 		Assert.Equal(5 * paid, GameController.DataOption.Score);
 		Assert.Equal(1000, GameController.DataOption.TopPercentageLevel);
 		Assert.Equal(1, GameController.DataOption.TotalPerfect);
@@ -324,12 +254,12 @@ public class LevelTests
 		string line = Array.Find(Game.Out.ToString().Split('\n'), l => l.StartsWith("share "));
 		Assert.NotNull(line);
 		string jpg = line.Substring(6).Trim();
-		Assert.StartsWith(Folder, jpg);
+		Assert.StartsWith(Game.Folder, jpg);
 		Assert.Matches(@"Matchiiz\d+\.jpg$", jpg);
 		Assert.False(File.Exists(jpg));
 
 		Game.Play("tap 650 1200");
-		Until(() => Scene.Phase == 101);
+		Game.Until(() => Scene.Phase == 101);
 		Assert.Equal(3, GameController.DataOption.Level);
 		Assert.Equal(0, GameController.DataOption.NumeroTentative);
 		Assert.Equal(6, GameController.DataOption.ScoreMultiplicateur);
@@ -345,7 +275,7 @@ public class LevelTests
 		Assert.Equal(102, Scene.Phase);
 		Game.Play("tap 120 920\nframes 10");                // bet 1
 		Game.Play("tap 400 1185");
-		Until(() => Scene.Phase == 101);
+		Game.Until(() => Scene.Phase == 101);
 		Assert.Equal(1, GameController.DataOption.BetMultiplicateur);
 	}
 
@@ -360,7 +290,7 @@ public class LevelTests
 		GameController.DataOption.BetMultiplicateur = 2;
 		GameController.DataOption.WePaidForTheLevel = 1;
 		Game.Play("tap 400 640");
-		Until(() => Scene.Phase == 102);
+		Game.Until(() => Scene.Phase == 102);
 		Game.Play("frames 10");
 	}
 
@@ -369,12 +299,12 @@ public class LevelTests
 	{
 		ToTooShort(3);                                      // affordable at bet 1
 		Game.Play("tap 650 1150");
-		Until(() => Scene.Phase != 102);
+		Game.Until(() => Scene.Phase != 102);
 		Assert.Equal(100, Scene.Phase);
 
 		ToTooShort(1);                                      // not even at bet 1: the gift screen or a challenge
 		Game.Play("tap 650 1150");
-		Until(() => Scene.Phase != 102);
+		Game.Until(() => Scene.Phase != 102);
 		Assert.Contains(Scene.Phase, new[] { 99, 105 });
 	}
 
@@ -382,41 +312,42 @@ public class LevelTests
 	public void OnlyABurnUpToTheMinimumPassesAndOnlyTheFirstAttemptCanBePerfect()
 	{
 		// level 19: three matches in a row, the last one turned round; 600 per mille to pass
-		ToLevel(19, () => GameController.DataOption.TotalPerfectInARaw = 2);
+		Game.ToLevel(19, () => GameController.DataOption.TotalPerfectInARaw = 2);
 		Assert.Equal(600, GameController.DataOption.LevelMinimumToPass);
 		Assert.Equal(new int[] { 2 }, Wrong());
 
 		// 1: match 1 turned too, the fire stops after match 0 (333): failed, Retry only, the level stays
 		TapPiece(1);
-		Light(0);
+		Game.Light(0);
 		ToResult();
 		Assert.Equal(333, GameController.DataOption.TopPercentageLevel);
 		Assert.Equal(0, GameController.DataOption.TotalPerfectInARaw);
 		Game.Play("tap 150 1200\nframes 10");               // no button there
-		Assert.Equal(4, GamePhase());
+		Assert.Equal(4, Game.LevelPhase());
 		Game.Play("tap 650 1200");
-		Until(() => Scene.Phase == 101);
+		Game.Until(() => Scene.Phase == 101);
 		Assert.Equal(19, GameController.DataOption.Level);
-		Game.Play("frames 10\ntap 400 1185");
-		Until(() => GamePhase() == 1);
-		Game.Play("frames 2");
+		Game.IntroToLevel();
 
-		// 2: match 1 back (666): passed, below 100 % Retry is offered too, and keeps the level
+		// 2: match 1 back: the fire runs head to head through matches 0 and 1, not into match 2 (666, and the fire is
+		// out): passed, below 100 % Retry is offered too, and keeps the level
 		TapPiece(1);
-		Light(0);
+		Game.Light(0);
 		ToResult();
+		Assert.True(PlayFieldScript.TimeOut <= 0f);
+		for (int i = 0; i < 3; i++)
+			for (int q = 0; q < Game.Piece(i).NbSegment; q++) Assert.Equal(i == 2, Game.Piece(i).SegmentCanBurn(q));
+		Assert.Equal(Game.Piece(0).NbSegment + Game.Piece(1).NbSegment, PlayFieldScript.NbSegmentBurned);
 		Assert.Equal(666, GameController.DataOption.TopPercentageLevel);
 		Assert.Equal(1, GameController.DataOption.WeAlreadyPassedTheLevel);
 		Game.Play("tap 150 1200");
-		Until(() => Scene.Phase == 101);
+		Game.Until(() => Scene.Phase == 101);
 		Assert.Equal(19, GameController.DataOption.Level);
-		Game.Play("frames 10\ntap 400 1185");
-		Until(() => GamePhase() == 1);
-		Game.Play("frames 2");
+		Game.IntroToLevel();
 
 		// 3: solved (1000) at the third attempt: no perfect
 		Solve();
-		Light(0);
+		Game.Light(0);
 		ToResult();
 		Assert.Equal(1000, GameController.DataOption.TopPercentageLevel);
 		Assert.Equal(0, GameController.DataOption.TotalPerfect);
@@ -426,7 +357,7 @@ public class LevelTests
 	[Fact]
 	public void EmptyHintOrFanButtonOpensTheStoreForThatItemOnly()
 	{
-		ToLevel(2, () =>
+		Game.ToLevel(2, () =>
 		{
 			GameController.DataOption.NbHint = 0;
 			GameController.DataOption.NbVentilo = 0;
@@ -442,13 +373,13 @@ public class LevelTests
 		Assert.Equal(15, BoiteAllumetteManagerScript.CurrentItem);
 		GooglePlayDownloader.BuyAnswer = 1 + 15;
 		Game.Play("frames 30\ntap 400 1175");               // buy, once the box is in
-		Until(() => !BoiteAllumetteManagerScript.Active);
-		Until(() => GameController.DataOption.HintUsedMode == 2);
+		Game.Until(() => !BoiteAllumetteManagerScript.Active);
+		Game.Until(() => GameController.DataOption.HintUsedMode == 2);
 		Assert.Equal(1, GameController.DataOption.NbHint);
 		Assert.Empty(Wrong());
 
 		// no fan: the store, fans only
-		Light(0);
+		Game.Light(0);
 		Game.Play("tap 650 1200\nframes 30");
 		Assert.True(BoiteAllumetteManagerScript.Active);
 		Assert.True(BoiteAllumetteManagerScript.VentiloOnlyMode);

@@ -1,7 +1,5 @@
 using System;
-using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,78 +7,79 @@ using Xunit;
 // quitting; then the save file, the gift timing and the cloud load checks they rest on.
 public class MenuTests
 {
-	static string Folder()
-	{
-		return Path.Combine(Path.GetTempPath(), "matchiiz-menu-" + Guid.NewGuid());
-	}
-
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 3000 && !done(); i++) Game.Play("frames 1");
-		Assert.True(done());
-	}
-
 	static double Now()
 	{
 		return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000d;
 	}
 
-	static int LevelPhase()
-	{
-		return (int)typeof(GameGameScript).GetField("GamePhase", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-	}
-
-	// From the title into level 2 (no tutorial), bet 1, up to turning matches.
-	static void StartLevel2()
+	// ---- J1 (and the save file's checks: one from another UserID, a corrupt one, or one whose length is over the buffer
+	// is ignored, the defaults stay)
+	[Fact]
+	public void BootRestoresPurchasesThenTheNextStartLoadsTheSaveUnlessForeignOrCorrupt()
 	{
 		Game.Start();
-		Game.ToTitle();
-		GameController.DataOption.Level = 2;
-		Game.Play("tap 400 640");
-		Until(() => Scene.Phase == 101);
-		Game.Play("frames 10\ntap 400 1185");
-		Until(() => Scene.Phase == 0 && LevelPhase() == 1);
-	}
-
-	// ---- J1
-	[Fact]
-	public void BootRestoresPurchasesThenTheNextStartLoadsTheSave()
-	{
-		string dir = Folder();
-		Game.Start(dir);
-		Until(() => Scene.Phase == 99);
+		Game.Until(() => Scene.Phase == 99);
 		// nothing bought: nothing granted, ads stay on, and the restore saved (nothing else has saved yet)
 		Assert.Contains("restore purchases: nothing bought", Game.Out.ToString());
 		Assert.Equal(0, GameController.DataOption.Par7);
-		Assert.Equal(504, new FileInfo(Path.Combine(dir, "optionH.bin")).Length);
+		string path = Path.Combine(Game.Folder, "optionH.bin");
+		Assert.Equal(504, new FileInfo(path).Length);
 
 		GameController.DataOption.Level = 7;
+		GameController.DataOption.TotalAllumetteRed = 333;
 		GameController.DataOption.Par7 = 1;     // bought once: no ads
 		SaveDataScript.SaveOption();
-		Game.Start(dir);
-		Until(() => Scene.Phase == 99);
+		byte[] good = File.ReadAllBytes(path);
+
+		Game.Start(Game.Folder);
+		GooglePlayDownloader.UserID[5] = 1;         // another device's ID
+		Game.Play("frames 1");
+		Assert.Equal(1, GameController.DataOption.Level);
+		Assert.Equal(0, Game.Red);
+
+		byte[] bad = (byte[])good.Clone();
+		bad[4 + 100] ^= 0x10;
+		File.WriteAllBytes(path, bad);
+		Game.Restart();
+		Assert.Equal(1, GameController.DataOption.Level);
+		Assert.Equal(0, Game.Red);
+
+		bad = (byte[])good.Clone();
+		BitConverter.GetBytes(600).CopyTo(bad, 0);
+		File.WriteAllBytes(path, bad);
+		Game.Restart();
+		Assert.Equal(1, GameController.DataOption.Level);
+
+		File.WriteAllBytes(path, good);
+		Game.Restart();
+		Game.Until(() => Scene.Phase == 99);
 		Assert.Equal(7, GameController.DataOption.Level);
+		Assert.Equal(333, Game.Red);
 		Assert.Equal(1, GameController.DataOption.Par7);   // an empty restore takes nothing back
 	}
 
-	// ---- J2
+	// ---- J2 (and the gift timing: the next gift is due 30 minutes after the last; back before then, the countdown)
 	[Fact]
 	public void FreeMatchesAreCollectedAndSavedThenTheCountdownLeadsToTheTitle()
 	{
-		string dir = Folder();
-		Game.Start(dir);
+		Game.Start();
 		Game.Play("frames 300");
 		Assert.Equal(99, Scene.Phase);
-		Assert.Equal(0, GameController.DataOption.TotalAllumetteRed);
+		Assert.Equal(0, Game.Red);
 		Game.Play("tap 400 1000\nframes 30");
-		Assert.Equal(45, GameController.DataOption.TotalAllumetteRed);
+		Assert.Equal(45, Game.Red);
 		Assert.Equal(99, Scene.Phase);      // the countdown screen
 		Game.Play("tap 650 1200\nframes 30");
 		Assert.Equal(100, Scene.Phase);
+		Assert.InRange(GameController.DataOption.TimeOutCadeaux - Now(), 1790, 1800);
 
-		Game.Start(dir);
-		Game.Play("frames 1");
-		Assert.Equal(45, GameController.DataOption.TotalAllumetteRed);
+		Game.Restart();
+		Assert.Equal(45, Game.Red);
+		Game.Play("frames 300\ntap 400 1000\nframes 30");     // no gift: the countdown
+		Assert.Equal(99, Scene.Phase);
+		Assert.Equal(45, Game.Red);
+		Game.Play("tap 650 1200\nframes 30");
+		Assert.Equal(100, Scene.Phase);
 	}
 
 	// ---- J3
@@ -113,9 +112,9 @@ public class MenuTests
 	[Fact]
 	public void SoundTogglesAreSavedOnTheTitleButNotInPause()
 	{
-		string dir = Folder(), path = Path.Combine(dir, "optionH.bin");
-		Game.Start(dir);
+		Game.Start();
 		Game.ToTitle();
+		string path = Path.Combine(Game.Folder, "optionH.bin");
 		byte[] saved = File.ReadAllBytes(path);
 		Game.Play("tap 150 780\nframes 5");
 		Assert.Equal(0f, GameController.DataOption.SfxVolume);
@@ -132,8 +131,7 @@ public class MenuTests
 		Assert.Equal(1f, GameController.DataOption.SfxVolume);
 		Assert.Equal(1f, GameController.DataOption.MusicVolume);
 
-		Game.Start(dir);
-		Game.Play("frames 1");
+		Game.Restart();
 		Assert.Equal(0f, GameController.DataOption.SfxVolume);
 		Assert.Equal(0f, GameController.DataOption.MusicVolume);
 	}
@@ -181,29 +179,41 @@ public class MenuTests
 		Assert.Equal(1234, HighscoreScript.PreviousScore);   // the player's line the board showed
 	}
 
-	// ---- J8
+	// ---- J8 (and the cloud load's checks: it needs a strictly higher progress and a sound checksum)
 	[Fact]
-	public void CloudSaveThenLoadOnANewDeviceAppliesTheHigherProgress()
+	public void CloudSaveThenLoadOnANewDeviceAppliesOnlyAHigherProgressWithASoundChecksum()
 	{
-		string a = Folder(), b = Folder();
-		Game.Start(a);
+		Game.Start();
+		string a = Game.Folder;
 		GooglePlayDownloader.UserID[7] = 2;         // this device
 		Game.ToTitle();
 		GameController.DataOption.Level = 12;
 		GameController.DataOption.TotalAllumetteRed = 300;
 		Game.Play("tap 110 421\nframes 10\ncloud save\ntap 400 1180\nframes 10");
 		Assert.Contains("cloud saved: Matchiiz Level:12 (0)", Game.Out.ToString());
+		GameController.DataOption.TotalAllumetteRed = 5;    // same progress (12) since the save: refused
+		Game.Play("cloud load\ntap 400 1180\nframes 10");
+		Assert.Equal(5, Game.Red);
 
-		Directory.CreateDirectory(b);
-		File.Copy(Path.Combine(a, "cloudsave.bin"), Path.Combine(b, "cloudsave.bin"));
-		Game.Start(b);
-		GooglePlayDownloader.UserID[5] = 1;         // another device
+		Game.Start();
+		GooglePlayDownloader.UserID[5] = 1;         // another device, the save corrupt first: refused
+		string cloud = Path.Combine(Game.Folder, "cloudsave.bin");
+		byte[] data = File.ReadAllBytes(Path.Combine(a, "cloudsave.bin"));
+		data[8 + 150] ^= 0x10;
+		Directory.CreateDirectory(Game.Folder);
+		File.WriteAllBytes(cloud, data);
 		Game.ToTitle();
 		Game.Play("tap 110 421\nframes 10\ncloud load\ntap 400 1180\nframes 10");
-		Assert.Equal(12, GameController.DataOption.Level);
-		Assert.Equal(300, GameController.DataOption.TotalAllumetteRed);
+		Assert.Equal(1, GameController.DataOption.Level);
+		Assert.Equal(45, Game.Red);
 
-		Game.Start(b);
+		data[8 + 150] ^= 0x10;
+		File.WriteAllBytes(cloud, data);
+		Game.Play("tap 400 1180\nframes 10");
+		Assert.Equal(12, GameController.DataOption.Level);
+		Assert.Equal(300, Game.Red);
+
+		Game.Start(Game.Folder);
 		GooglePlayDownloader.UserID[5] = 1;
 		Game.Play("frames 1");
 		Assert.Equal(12, GameController.DataOption.Level);   // and saved
@@ -229,7 +239,7 @@ public class MenuTests
 	[Fact]
 	public void BackOrAppResumePausesALevelResumeGoesOnAndQuitReturnsToTheTitle()
 	{
-		StartLevel2();
+		Game.ToLevel(2, null);
 		Game.Play("back\nframes 20");
 		Assert.Equal(2, PauseScript.PauseStatus);
 		Game.Play("tap 600 550\nframes 5");
@@ -258,14 +268,8 @@ public class MenuTests
 	[Fact]
 	public void QuitWithTheFireBurningAsksAboutTheBet()
 	{
-		StartLevel2();
-		Game.Play("tap 550 1200");
-		Until(() => LevelPhase() == 2 && !GameGameScript.AllumetteStarterBusy);
-		AllumetteScript head = GameController.DynamicObject[GameScript.IndexDynamicAllumette].GetComponent<AllumetteScript>();
-		Camera cam = GameController.TheCamera.camera;
-		Vector3 p = cam.WorldToScreenPoint(head.GetPosFeuSegment(0));
-		Game.Play(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x / cam.pixelWidth * 800f, (1f - p.y / cam.pixelHeight) * 1280f));
-		Until(() => LevelPhase() == 3);
+		Game.ToLevel(2, null);
+		Game.Light(0);
 
 		Game.Play("back\nframes 20\ntap 200 550\nframes 10");
 		Assert.Equal(3, PauseScript.PauseStatus);
@@ -273,63 +277,6 @@ public class MenuTests
 		Assert.Equal(2, PauseScript.PauseStatus);
 		Assert.Equal(0, Scene.Phase);
 		Game.Play("tap 200 550\nframes 10\ntap 200 730\nframes 30");   // Quit, Yes
-		Assert.Equal(100, Scene.Phase);
-	}
-
-	// A save from another UserID, a corrupt one, or one whose length is over the buffer is ignored: defaults stay.
-	[Fact]
-	public void SaveFileFromAnotherUserOrCorruptIsIgnored()
-	{
-		string dir = Folder(), path = Path.Combine(dir, "optionH.bin");
-		Game.Start(dir);
-		Game.Play("frames 1");
-		GameController.DataOption.Level = 9;
-		GameController.DataOption.TotalAllumetteRed = 333;
-		SaveDataScript.SaveOption();
-		byte[] good = File.ReadAllBytes(path);
-
-		Game.Start(dir);
-		GooglePlayDownloader.UserID[5] = 1;         // another device's ID
-		Game.Play("frames 1");
-		Assert.Equal(1, GameController.DataOption.Level);
-		Assert.Equal(0, GameController.DataOption.TotalAllumetteRed);
-
-		byte[] bad = (byte[])good.Clone();
-		bad[4 + 100] ^= 0x10;
-		File.WriteAllBytes(path, bad);
-		Game.Start(dir);
-		Game.Play("frames 1");
-		Assert.Equal(1, GameController.DataOption.Level);
-		Assert.Equal(0, GameController.DataOption.TotalAllumetteRed);
-
-		bad = (byte[])good.Clone();
-		BitConverter.GetBytes(600).CopyTo(bad, 0);
-		File.WriteAllBytes(path, bad);
-		Game.Start(dir);
-		Game.Play("frames 1");
-		Assert.Equal(1, GameController.DataOption.Level);
-
-		File.WriteAllBytes(path, good);
-		Game.Start(dir);
-		Game.Play("frames 1");
-		Assert.Equal(9, GameController.DataOption.Level);
-		Assert.Equal(333, GameController.DataOption.TotalAllumetteRed);
-	}
-
-	// Back before the period: the countdown, no gift; the next gift is due 30 minutes after the last.
-	[Fact]
-	public void NoGiftBeforeThePeriodPasses()
-	{
-		string dir = Folder();
-		Game.Start(dir);
-		Game.ToTitle();
-		Assert.InRange(GameController.DataOption.TimeOutCadeaux - Now(), 1790, 1800);
-
-		Game.Start(dir);
-		Game.Play("frames 300\ntap 400 1000\nframes 30");
-		Assert.Equal(99, Scene.Phase);
-		Assert.Equal(45, GameController.DataOption.TotalAllumetteRed);
-		Game.Play("tap 650 1200\nframes 30");
 		Assert.Equal(100, Scene.Phase);
 	}
 
@@ -359,30 +306,6 @@ public class MenuTests
 		Game.Play("pause\nresume\nframes 10");
 		Assert.Equal(99, Scene.Phase);
 		Game.Play("frames 300\ntap 400 1000\nframes 30");
-		Assert.Equal(11, GameController.DataOption.TotalAllumetteRed);
-	}
-
-	// Cloud load needs a strictly higher progress and a sound checksum; otherwise nothing changes.
-	[Fact]
-	public void CloudLoadIsRefusedWhenNotNewerOrCorrupt()
-	{
-		string dir = Folder(), cloud = Path.Combine(dir, "cloudsave.bin");
-		Game.Start(dir);
-		Game.ToTitle();
-		GameController.DataOption.Level = 12;
-		GameController.DataOption.TotalAllumetteRed = 300;
-		Game.Play("tap 110 421\nframes 10\ncloud save\ntap 400 1180\nframes 10");
-
-		GameController.DataOption.TotalAllumetteRed = 5;    // same progress (12) since the save
-		Game.Play("cloud load\ntap 400 1180\nframes 10");
-		Assert.Equal(5, GameController.DataOption.TotalAllumetteRed);
-
-		byte[] data = File.ReadAllBytes(cloud);
-		data[8 + 150] ^= 0x10;
-		File.WriteAllBytes(cloud, data);
-		GameController.DataOption.Level = 1;
-		Game.Play("tap 400 1180\nframes 10");
-		Assert.Equal(1, GameController.DataOption.Level);
-		Assert.Equal(5, GameController.DataOption.TotalAllumetteRed);
+		Assert.Equal(11, Game.Red);
 	}
 }

@@ -1,67 +1,52 @@
-using System;
-using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The screens around a level: the level intro (ShowLevelScript), the interstitial ad (AdScript), the golden chest
-// (OldCoffreScript) and the achievements (AchievementManagerScript).
+// The screens around a level: the level intro (ShowLevelScript) and the level it loads (PlayFieldScript), the
+// interstitial ad (AdScript) and the achievements (AchievementManagerScript); the golden chest is in StoreChallengeTests.
 public class ScreenTests
 {
-	static void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 3000 && !done(); i++) Scene.Frames(1);
-		Assert.True(done());
-	}
-
-	static object Field(Type t, string name)
-	{
-		return t.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-	}
-
-	static void SetField(Type t, string name, int v)
-	{
-		t.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, v);
-	}
-
-	// From the title (a saved game on level 2: no tutorial) to the level intro.
-	static void ToLevelIntro(int matches)
-	{
-		Game.Start();
-		Game.ToTitle();
-		GameController.DataOption.Level = 2;
-		GameController.DataOption.TotalAllumetteRed = matches;
-		Game.Play("tap 400 640\nframes 10");
-		Assert.Equal(101, Scene.Phase);
-	}
-
 	[Fact]
 	public void TheBetChosenOnTheLevelIntroIsWhatTheLevelStakes()
 	{
-		ToLevelIntro(0);
-		int cost = GameController.DataOption.LevelValeurAllumette;
+		Game.ToLevelIntro(2, null);
+		// level 2 of Ldata4 (the pack of a new player) as its file holds it
+		BinaryReader r = new BinaryReader(new MemoryStream(GameController.GCO.Ldata4.bytes));
+		r.ReadInt32();
+		PlayFieldScript.LoadDesignBinary(ref r);
+		PlayFieldScript.LoadDesignBinary(ref r);
+		LevelDesign design = PlayFieldScript.TheLevelDesign;
+		int cost = 0;
+		foreach (LevelObject o in design.LO) cost += o.type;
 		Assert.True(cost > 0);
-		GameController.DataOption.TotalAllumetteRed = cost * 3;
+		GameController.DataOption.TotalAllumetteRed = cost;
+		GameController.DataOption.TotalAllumetteBlue = cost * 2;
 
 		// x3 taken; x4 costs more than the stock: refused; then Play
 		Game.Play("tap 500 870\nframes 5\ntap 690 870\nframes 5\ntap 400 1185\nframes 10");
 		Assert.Equal(0, Scene.Phase);
 		Assert.Equal(3, GameController.DataOption.BetMultiplicateur);
+
+		// every piece of the level, staked at cost x 3 from the two colours held, never more than each holds
+		Assert.Equal(design.TotalObject, PlayFieldScript.TotalRecordObject);
 		Assert.Equal(cost, GameController.DataOption.LevelValeurAllumette);
 		GameController.OptionS d = GameController.DataOption;
-		Assert.Equal(cost * 3, d.MiseEnJeuAllumetteRed + d.MiseEnJeuAllumettePink + d.MiseEnJeuAllumetteBlue + d.MiseEnJeuAllumetteGreen + d.MiseEnJeuAllumetteOrange);
-		Assert.Equal(0, GameGameScript.MyTotalAllumette());
+		Assert.Equal(cost, d.MiseEnJeuAllumetteRed);
+		Assert.Equal(cost * 2, d.MiseEnJeuAllumetteBlue);
+		Assert.Equal(0, d.MiseEnJeuAllumettePink + d.MiseEnJeuAllumetteGreen + d.MiseEnJeuAllumetteOrange);
+		Assert.Equal(0, d.TotalAllumetteRed);
+		Assert.Equal(0, d.TotalAllumetteBlue);
+		for (int i = 0; i < design.TotalObject; i++) Assert.Contains(Game.Piece(i).TheColorType, new[] { 0, 2 });
 	}
 
 	[Fact]
 	public void BackOnTheLevelIntroReturnsToTheTitle()
 	{
-		ToLevelIntro(100);
+		Game.ToLevelIntro(2, () => GameController.DataOption.TotalAllumetteRed = 100);
 		Game.Play("back\nframes 10");
 		Assert.Equal(100, Scene.Phase);
 		Assert.False(Host.QuitRequested);
-		Assert.Equal(100, GameGameScript.MyTotalAllumette());
+		Assert.Equal(100, Game.Stock);
 		Assert.Equal(0, GameController.DataOption.WePaidForTheLevel);
 	}
 
@@ -69,49 +54,21 @@ public class ScreenTests
 	public void AnAdReadyIsShownAfterTheLevelAndNoneIsSkipped()
 	{
 		// at the start no ad is loaded yet: skipped
-		ToLevelIntro(100);
+		Game.ToLevelIntro(2, () => GameController.DataOption.TotalAllumetteRed = 100);
 		Assert.DoesNotContain("ad interstitial shown", Game.Out.ToString());
 
 		// Play on the title started the preloading; the last free attempt is burnt in this level
 		GameController.DataOption.Par6 = 1;
-		Game.Play("frames 330\ntap 400 1185");
-		Until(() => (int)Field(typeof(GameGameScript), "GamePhase") == 1);
-		Game.Play("frames 2\ntap 550 1200");
-		Until(() => (int)Field(typeof(GameGameScript), "GamePhase") == 2 && !GameGameScript.AllumetteStarterBusy);
-		Camera cam = GameController.TheCamera.camera;
-		Vector3 p = cam.WorldToScreenPoint(GameController.DynamicObject[GameScript.IndexDynamicAllumette].GetComponent<AllumetteScript>().GetPosFeuSegment(0));
-		Scene.Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x / cam.pixelWidth * 800f, (1f - p.y / cam.pixelHeight) * 1280f));
-		Until(() => (int)Field(typeof(GameGameScript), "GamePhase") == 4);
+		Game.Play("frames 330");
+		Game.IntroToLevel();
+		Game.Light(0);
+		Game.Until(() => Game.LevelPhase() == 4);
 
 		// continue or retry (both at 650,1200), then the ad, then the next level's intro
-		Until(() => Array.Exists(IconManagerScript.ListeIcon, i => i.Spr == 36 || i.Spr == 37));
+		Game.Until(() => Game.Shown(36) || Game.Shown(37));
 		Game.Play("tap 650 1200");
-		Until(() => Scene.Phase == 101);
+		Game.Until(() => Scene.Phase == 101);
 		Assert.Equal(2, Game.Out.ToString().Split("ad interstitial shown").Length);   // shown once
-	}
-
-	[Fact]
-	public void TheGoldenChestPaysThePrizeTheChallengeDrew()
-	{
-		string data = Path.Combine(Path.GetTempPath(), "matchiiz-chest-" + Guid.NewGuid());
-		Game.Start(data);
-		Until(() => Scene.Phase >= 90);
-		// a won challenge that cost 50 and drew matches, then back to the title
-		SelectChallengeScript.CostChallenge = 50;
-		SelectChallengeScript.ChallengeCadeau = 1;
-		SetField(typeof(GameScript), "AfterChallengeJump", 100);
-		SetField(typeof(GameScript), "GamePhaseSub", 0);
-		SetField(typeof(GameScript), "GamePhase", 107);
-		int red = GameController.DataOption.TotalAllumetteRed;
-		Game.Play("frames 30");
-		Assert.Equal(107, Scene.Phase);
-		Assert.Equal(red + 100, GameController.DataOption.TotalAllumetteRed);
-
-		Game.Play("tap 400 1185\nframes 5");
-		Assert.Equal(100, Scene.Phase);
-		Game.Start(data);       // kept in the save
-		Scene.Frames(1);
-		Assert.Equal(red + 100, GameController.DataOption.TotalAllumetteRed);
 	}
 
 	[Fact]

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using BitMiracle.LibJpeg;
 
 namespace UnityEngine
@@ -92,7 +91,7 @@ namespace UnityEngine
 		public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Bilinear }
 
 	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
@@ -119,10 +118,7 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
 		{
@@ -131,8 +127,6 @@ namespace UnityEngine
 				for (int i = 0; i < blockWidth; i++) c[j * blockWidth + i] = pixels[(y + j) * width + x + i];
 			return c;
 		}
-
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
 
 		public Color32[] GetPixels32()
 		{
@@ -180,7 +174,6 @@ namespace UnityEngine
 
 		public TextAsset(byte[] bytes) { m_Bytes = bytes; }
 		public byte[] bytes { get { return m_Bytes; } }
-		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 	}
 
 	public class AudioClip : Object

@@ -8,18 +8,13 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		float m_Aspect;
-
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public int eventMask = -1;
 		public int cullingMask = -1;
-		public float depth;
 
-		public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; } set { m_Aspect = value; } }
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 
@@ -42,7 +37,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LightType { Spot, Directional, Point, Area }
+	public enum LightType { Directional, Point }
 
 	public class Light : Behaviour
 	{
@@ -56,12 +51,10 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		int m_FingerId;
 		Vector2 m_Position;
 		TouchPhase m_Phase;
 
-		public Touch(int fingerId, Vector2 position, TouchPhase phase) { m_FingerId = fingerId; m_Position = position; m_Phase = phase; }
-		public int fingerId { get { return m_FingerId; } }
+		public Touch(int fingerId, Vector2 position, TouchPhase phase) { m_Position = position; m_Phase = phase; }
 		public Vector2 position { get { return m_Position; } }
 		public TouchPhase phase { get { return m_Phase; } }
 	}
@@ -79,7 +72,6 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] t) { m_Touches = t ?? new Touch[0]; }
 		public static int touchCount { get { return m_Touches.Length; } }
 		public static Touch GetTouch(int index) { return m_Touches[index]; }
-		public static Touch[] touches { get { return (Touch[])m_Touches.Clone(); } }
 
 		public static void SetMouse(bool down, Vector3 position) { m_MouseDown = down; m_MousePosition = position; }
 		public static bool GetMouseButton(int button) { return button == 0 && m_MouseDown; }
@@ -100,17 +92,16 @@ namespace UnityEngine
 		}
 	}
 
-	// Advanced by Host.Frame(): deltaTime = 1 / targetFrameRate (30 when unset).
+	// Advanced by Host.Frame(): 1 / targetFrameRate a frame (30 when unset).
 	public static class Time
 	{
 		internal static double now;
 
-		public static float deltaTime { get; internal set; }
 		public static float time { get { return (float)now; } }
 		public static float timeSinceLevelLoad { get { return (float)now; } }
 		public static int frameCount { get; internal set; }
 
-		internal static void Reset() { deltaTime = 0f; now = 0; frameCount = 0; }
+		internal static void Reset() { now = 0; frameCount = 0; }
 	}
 
 	public static class Screen
@@ -122,10 +113,7 @@ namespace UnityEngine
 
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, Unknown
+		Chinese, English, French, Japanese, Russian, Spanish
 	}
 
 	public static class Application
@@ -187,7 +175,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("error: " + message); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}

@@ -50,7 +50,6 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.frameCount++;
-			Time.deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 			Time.now += 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
 			MonoBehaviour[] list = behaviours.ToArray();
 			foreach (MonoBehaviour b in list)
@@ -59,7 +58,7 @@ namespace UnityEngine
 				if (Runs(b) && b.started) Send(b, "Update");
 			foreach (Coroutine c in coroutines.ToArray())
 			{
-				if (!coroutines.Contains(c) || c.frame >= Time.frameCount || Time.now < c.until - 1e-6) continue;
+				if (!coroutines.Contains(c) || c.frame >= Time.frameCount) continue;
 				bool more;
 				try { more = c.Step(); }
 				catch (Exception e) { Debug.LogError(e); more = false; }

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { Self }
 
 	public class Object
 	{
@@ -30,7 +30,6 @@ namespace UnityEngine
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
-		public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
 
 		// Clones the whole hierarchy as Unity does: each component is new (its constructor runs) and gets the original's
 		// serialized (public) fields; references to objects inside the hierarchy point to the clones.
@@ -176,7 +175,7 @@ namespace UnityEngine
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public bool active { get { return activeInHierarchy; } }
 
 		public void SetActive(bool value)
 		{
@@ -296,7 +295,7 @@ namespace UnityEngine
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform m_Parent;
 		internal List<Transform> children = new List<Transform>();
@@ -336,8 +335,6 @@ namespace UnityEngine
 		// Unity's parent setter keeps the world position, rotation and scale.
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
-
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -356,24 +353,6 @@ namespace UnityEngine
 			if (!was && gameObject.activeInHierarchy) gameObject.Activated();
 			if (was && !gameObject.activeInHierarchy) gameObject.Deactivated();
 		}
-
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-
-		public Transform Find(string name)
-		{
-			Transform t = this;
-			foreach (string part in name.Split('/'))
-			{
-				Transform found = null;
-				foreach (Transform c in t.children) if (c.gameObject.name == part) { found = c; break; }
-				if (found == null) return null;
-				t = found;
-			}
-			return t;
-		}
-
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -433,26 +412,17 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal int frame;
-		internal double until;
 
 		// Runs up to the next yield; false once the routine has ended.
 		internal bool Step()
 		{
 			if (!routine.MoveNext()) return false;
 			frame = Time.frameCount;
-			WaitForSeconds w = routine.Current as WaitForSeconds;
-			until = w != null ? Time.now + w.seconds : 0;
 			return true;
 		}
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
-	{
-		internal float seconds;
-		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 }
