@@ -1,6 +1,6 @@
 // Stand-in of the Unity engine: meshes, materials, shaders, textures, text assets, audio, renderers, animation and
-// particles. Not Unity: only what Matchiiz's scripts and its host call. Nothing is drawn, heard or simulated; meshes
-// and textures keep their data, and EncodeToJPG really encodes (BitMiracle.LibJpeg.NET).
+// particles. Not Unity: only what Matchiiz's scripts and its host call. Nothing is drawn, heard or simulated (a particle
+// system only emits a burst that dies out); meshes and textures keep their data, and EncodeToJPG really encodes (BitMiracle.LibJpeg.NET).
 using System;
 using System.Collections.Generic;
 using System.IO;
