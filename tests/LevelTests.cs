@@ -355,6 +355,23 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void PassingLevel250AndRetryingItCompletesNoGame()
+	{
+		Game.ToLevel(250, () => GameController.DataOption.TotalAllumetteRed = 500);
+		Solve();
+		TapPiece(9);                                       // the fire stops there: passed, below 100 %
+		Game.Light(0);
+		ToResult();
+		Assert.Equal(1, GameController.DataOption.WeAlreadyPassedTheLevel);
+		Assert.True(GameController.DataOption.TopPercentageLevel < 1000);
+		Game.Play("tap 150 1200");
+		Game.Until(() => Scene.Phase == 101);
+		Assert.Equal(250, GameController.DataOption.Level);
+		Assert.Equal(0, GameController.DataOption.CompletetedGame);
+		Assert.Equal(1, GameController.DataOption.AchievementList[7]);   // the achievement is for passing it
+	}
+
+	[Fact]
 	public void EmptyHintOrFanButtonOpensTheStoreForThatItemOnly()
 	{
 		Game.ToLevel(2, () =>

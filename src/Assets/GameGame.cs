@@ -1322,6 +1322,7 @@ public static class GameGameScript
 			if (GameController.DataOption.Level > 250)
 			{
 				GameController.DataOption.Level = 1;
+				GameController.DataOption.CompletetedGame += 1;
 				ok = true;
 			}
 

@@ -13,7 +13,6 @@ public static class AchievementManagerScript
     static int Showing = -1;
     static float Delay;
     static int ToShow;                // bit i: achievement i unlocked and not shown yet
-    static bool CompleteCounted;
 
     // achievement i has the title sprite SPR_achievement_your_first_perfect+i; AchievementList[i]: 0 locked, 1 unlocked, 2 uploaded
     static bool Met(int i)
@@ -47,7 +46,6 @@ public static class AchievementManagerScript
     // what the two flags chose is lost: every figure is checked at every call. True while a pop-up is shown.
     public static bool CheckNewAchievement(bool a, bool b)
     {
-        if (GameController.DataOption.Level != 250) CompleteCounted = false;
         for (int i = 0; i < 8; i++) if (Met(i)) Unlock(i);
 
         if (Showing < 0)
@@ -79,14 +77,8 @@ public static class AchievementManagerScript
         Unlock(4);
     }
 
-    // called at every frame of level 250's result: the completion is counted once (until the level changes)
     public static void ManualUnlockCompleteAllGame()
     {
-        if (CompleteCounted == false)
-        {
-            CompleteCounted = true;
-            GameController.DataOption.CompletetedGame++;
-        }
         Unlock(7);
     }
 
