@@ -29,25 +29,19 @@ namespace UnityEngine
 
 		internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 
 		// Clones the whole hierarchy as Unity does: each component is new (its constructor runs) and gets the original's
 		// serialized (public) fields; references to objects inside the hierarchy point to the clones.
-		static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
+		static Object Clone(Object original, Vector3 position, Quaternion rotation)
 		{
-			GameObject srcGo = original is Component ? ((Component)original).gameObject : original as GameObject;
-			if (srcGo == null)
-			{
-				Object copy = original.ShallowCopy();
-				copy.destroyed = false;
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject srcGo = original is Component ? ((Component)original).gameObject : (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			List<GameObject> made = new List<GameObject>();
 			GameObject root = CloneObject(srcGo, null, map, made);
 			root.m_Name = srcGo.m_Name + "(Clone)";
-			if (place) { root.transform.m_LocalPosition = position; root.transform.m_LocalRotation = rotation; }
+			root.transform.m_LocalPosition = position;
+			root.transform.m_LocalRotation = rotation;
 			foreach (KeyValuePair<Object, Object> kv in map)
 				if (kv.Value is MonoBehaviour) CopyFields(kv.Key, kv.Value, map);
 			foreach (GameObject g in made) Host.objects.Add(g);
@@ -193,9 +187,7 @@ namespace UnityEngine
 			foreach (Component c in components.ToArray())
 			{
 				MonoBehaviour b = c as MonoBehaviour;
-				if (b == null || !b) continue;
-				if (!b.awoken) { b.awoken = true; Host.Send(b, "Awake"); }
-				if (b.m_Enabled && b) Host.Send(b, "OnEnable");
+				if (b != null && b) b.Wake();
 			}
 			foreach (Transform child in m_Transform.children.ToArray()) child.gameObject.Activated();
 		}
@@ -225,7 +217,7 @@ namespace UnityEngine
 			if (b != null)
 			{
 				Host.behaviours.Add(b);
-				if (activeInHierarchy && inScene) { b.awoken = true; Host.Send(b, "Awake"); if (b.m_Enabled && b) Host.Send(b, "OnEnable"); }
+				if (activeInHierarchy && inScene) b.Wake();
 			}
 			return c;
 		}
@@ -333,33 +325,27 @@ namespace UnityEngine
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		// Unity's parent setter keeps the world position, rotation and scale.
-		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-
-		public void SetParent(Transform p, bool worldPositionStays)
+		public Transform parent
 		{
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
-			bool was = gameObject.activeInHierarchy;
-			if (m_Parent != null) m_Parent.children.Remove(this);
-			m_Parent = p;
-			if (p != null) p.children.Add(this);
-			if (worldPositionStays)
+			get { return m_Parent; }
+			set
 			{
+				Vector3 pos = position, scale = lossyScale;
+				Quaternion rot = rotation;
+				bool was = gameObject.activeInHierarchy;
+				if (m_Parent != null) m_Parent.children.Remove(this);
+				m_Parent = value;
+				if (value != null) value.children.Add(this);
 				position = pos;
 				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+				Vector3 ps = value == null ? Vector3.one : value.lossyScale;
 				m_LocalScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
+				if (!was && gameObject.activeInHierarchy) gameObject.Activated();
+				if (was && !gameObject.activeInHierarchy) gameObject.Deactivated();
 			}
-			if (!was && gameObject.activeInHierarchy) gameObject.Activated();
-			if (was && !gameObject.activeInHierarchy) gameObject.Deactivated();
 		}
 
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-			else rotation = q * rotation;
-		}
+		public void Rotate(Vector3 eulers, Space relativeTo) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
 
 		public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
 
@@ -387,6 +373,13 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
+
+		// Its object became active in a scene: Awake the first time, then OnEnable.
+		internal void Wake()
+		{
+			if (!awoken) { awoken = true; Host.Send(this, "Awake"); }
+			if (m_Enabled && this) Host.Send(this, "OnEnable");
+		}
 
 		public Coroutine StartCoroutine(string methodName)
 		{
