@@ -269,7 +269,7 @@ public class LevelTests
 	[Fact]
 	public void TooShortLowersTheBetToWhatTheStockAllows()
 	{
-		// level 1 (worth 2) left after paying for it at bet 2; 3 matches no longer cover that bet
+		// level 1 (worth 2) at bet 4 with 3 matches: short
 		ToTooShort(3);
 		Game.Play("tap 400 1185\nframes 10");               // play: not with this bet
 		Assert.Equal(102, Scene.Phase);
@@ -277,20 +277,17 @@ public class LevelTests
 		Game.Play("tap 400 1185");
 		Game.Until(() => Scene.Phase == 101);
 		Assert.Equal(1, GameController.DataOption.BetMultiplicateur);
+		Game.IntroToLevel();                                // played at bet 1
+		Assert.Equal(1, Game.Stock);
 	}
 
-	// a saved game on level 1 (worth 2), paid at bet 2, `red` matches in stock: Play on the title resumes the level,
-	// which is short
+	// level 1 (worth 2) with `red` matches in stock: its intro, bet 4, Play
 	static void ToTooShort(int red)
 	{
-		Game.Start();
-		Game.ToTitle();
-		GameGameScript.TutorialModeFinish = true;
-		GameController.DataOption.TotalAllumetteRed = red;
-		GameController.DataOption.BetMultiplicateur = 2;
-		GameController.DataOption.WePaidForTheLevel = 1;
-		Game.Play("tap 400 640");
+		Game.ToLevelIntro(1, () => GameController.DataOption.TotalAllumetteRed = red);
+		Game.Play("tap 690 870\nframes 5\ntap 400 1185");
 		Game.Until(() => Scene.Phase == 102);
+		Assert.Equal(4, GameController.DataOption.BetMultiplicateur);
 		Game.Play("frames 10");
 	}
 

@@ -22,8 +22,8 @@ public class ScreenTests
 		GameController.DataOption.TotalAllumetteRed = cost;
 		GameController.DataOption.TotalAllumetteBlue = cost * 2;
 
-		// x3 taken; x4 costs more than the stock: refused; then Play
-		Game.Play("tap 500 870\nframes 5\ntap 690 870\nframes 5\ntap 400 1185\nframes 10");
+		// x3 taken, then Play
+		Game.Play("tap 500 870\nframes 5\ntap 400 1185\nframes 10");
 		Assert.Equal(0, Scene.Phase);
 		Assert.Equal(3, GameController.DataOption.BetMultiplicateur);
 

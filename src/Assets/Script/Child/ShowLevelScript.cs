@@ -12,12 +12,6 @@ public static class ShowLevelScript
 
     static int ChoixBetMultiplicateur;
 
-    // a bet is offered when its cost is within the matches owned (bet 1 always: GameGameScript.Begin sends a short player to TooShort)
-    static bool CanBet(int b)
-    {
-        return (b == 1) || (GameController.DataOption.LevelValeurAllumette * b <= GameGameScript.MyTotalAllumette());
-    }
-
     public static void Begin()
     {
         float jf = 1.0f;
@@ -77,7 +71,6 @@ public static class ShowLevelScript
             {
                 Rebond = false;
             }
-            while (CanBet(ChoixBetMultiplicateur) == false) ChoixBetMultiplicateur--;
 
             // LEVEL n
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
@@ -115,10 +108,8 @@ public static class ShowLevelScript
 
                 if (ChoixBetMultiplicateur != (w + 1))
                 {
-                    byte a = 255;
-                    if (CanBet(w + 1) == false) a = 64;
-                    c1 = new Color32(128, 128, 128, a);
-                    c2 = new Color32(200, 200, 200, a);
+                    c1 = new Color32(128, 128, 128, 255);
+                    c2 = new Color32(200, 200, 200, 255);
                 }
 
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
@@ -127,7 +118,7 @@ public static class ShowLevelScript
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
                 GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c1, 57 + w);
 
-                if ((Rebond == false) && (ChoixBetMultiplicateur != (1 + w)) && CanBet(1 + w) && (TheJoyScript.TouchZone(120 + (190 * w) - (180 / 2), ((int)y2) - (90 / 2), 180, 90) == true))
+                if ((Rebond == false) && (ChoixBetMultiplicateur != (1 + w)) && (TheJoyScript.TouchZone(120 + (190 * w) - (180 / 2), ((int)y2) - (90 / 2), 180, 90) == true))
                 {
                     Rebond = true;
 
