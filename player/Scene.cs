@@ -184,7 +184,13 @@ public static class Scene
 		gc.CoffreBasePrefab = Allumette("CoffreBasePrefab", 5, "basecoffre", "porte", "TNT");
 
 		gc.WheelBasePrefab = Allumette("WheelBasePrefab", 6);
-		Child(Child(gc.WheelBasePrefab, "FerrisWheel"), "WheelRot");
+		GameObject wheel = Child(Child(gc.WheelBasePrefab, "FerrisWheel"), "WheelRot");
+		for (int i = 0; i < 4; i++)     // the cabins round the wheel stay upright as it turns
+		{
+			GameObject cabin = Child(wheel, "Cabin" + i);
+			cabin.transform.localPosition = Quaternion.Euler(0f, 0f, 90f * i) * Vector3.up;
+			cabin.AddComponent<CabinScript>();
+		}
 		Lit(Child(gc.WheelBasePrefab, "PointLight")).SetActive(false);
 
 		gc.RoueBasePrefab = Allumette("RoueBasePrefab", 7, "rouetourne", "bras", "pointe");

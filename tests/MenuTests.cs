@@ -144,9 +144,15 @@ public class MenuTests
 		Game.ToTitle();
 		Game.Play("tap 110 421\nframes 10");
 		Assert.Equal(2, GooglePlayDownloader.GetGMSSignedIn());
+		Game.Restart();                          // the next start signs back in
+		Assert.Equal(2, GooglePlayDownloader.GetGMSSignedIn());
+		Game.Play("frames 300\ntap 650 1200\nframes 30");
+		Assert.Equal(100, Scene.Phase);
 		Game.Play("tap 110 421\nframes 10");     // now the sign-out icon
 		Assert.Equal(0, GooglePlayDownloader.GetGMSSignedIn());
 		Assert.Contains("signed out", Game.Out.ToString());
+		Game.Restart();
+		Assert.Equal(0, GooglePlayDownloader.GetGMSSignedIn());
 	}
 
 	// ---- J6
@@ -163,10 +169,12 @@ public class MenuTests
 
 	// ---- J7
 	[Fact]
-	public void HighscoreBoardShowsTheSubmittedScoreAndContinueReturnsToTheTitle()
+	public void HighscoreBoardListsTheLeaderboardSortedWithThePlayersRankScrollsAndContinueReturnsToTheTitle()
 	{
 		Game.Start();
 		Game.ToTitle();
+		File.WriteAllLines(Path.Combine(Game.Folder, "leaderboard.txt"), new[] { "ann 300", "bob 5000", "cid 100", "dan 2000",
+			"eve 700", "fay 9000", "gus 50", "hal 1500", "ivy 4000", "jon 900" });
 		GameController.DataOption.Score = 1234;
 		Game.Play("tap 110 421\nframes 10\ntap 600 1060\nframes 10");
 		Assert.Equal(108, Scene.Phase);
@@ -174,9 +182,23 @@ public class MenuTests
 		Assert.Equal(100, Scene.Phase);
 		Assert.Contains("score 1234 submitted", Game.Out.ToString());   // the title's upload, now signed in
 
-		Game.Play("tap 600 1060\nframes 70\ntap 700 1200\nframes 10");
+		// the best first, then this player's own entry: 6th
+		Game.Play("tap 600 1060\nframes 70");
+		Assert.Equal(new[] { "fay", "bob", "ivy", "dan", "hal", "me", "jon", "eve", "ann", "cid", "gus", "me" },
+			(string[])Game.Private(typeof(HighscoreScript), "ListeID"));
+		Assert.Equal(new[] { 9000, 5000, 4000, 2000, 1500, 1234, 900, 700, 300, 100, 50, 1234 },
+			((int[])Game.Private(typeof(HighscoreScript), "ListeScore"))[..12]);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 6 }, ((int[])Game.Private(typeof(HighscoreScript), "ListeRank"))[..12]);
+
+		// the board has moved down to the player's line; a drag down scrolls back up the list
+		float y = (float)Game.Private(typeof(HighscoreScript), "OffsetScrollY");
+		Assert.True(y > 500, "at " + y);
+		Game.Play("down 400 500\nframes 2\ndown 400 800\nframes 2");
+		Assert.InRange((float)Game.Private(typeof(HighscoreScript), "OffsetScrollY"), y - 310, y - 290);
+		Game.Play("up\nframes 2\ntap 700 1200\nframes 10");
 		Assert.Equal(100, Scene.Phase);
 		Assert.Equal(1234, HighscoreScript.PreviousScore);   // the player's line the board showed
+		Assert.Equal(6, HighscoreScript.PreviousRanking);
 	}
 
 	// ---- J8 (and the cloud load's checks: it needs a strictly higher progress and a sound checksum)

@@ -142,6 +142,30 @@ public class StoreChallengeTests
 	}
 
 	[Fact]
+	public void APaidCustomStickerTakesTheGalleryPictureOntoTheBox()
+	{
+		StoreFromTitle(45, 0, 0, 0, 0);
+		for (int i = 0; i < 12; i++) Game.Play("tap 400 388");     // the stickers, to the last: the custom one
+		Assert.Equal(32, BoiteAllumetteManagerScript.CurrentItem);
+
+		// the picture the gallery hands over: 4 bytes a pixel, R G B in bytes 1-3
+		byte[] picture = new byte[512 * 512 * 4];
+		new System.Random(7).NextBytes(picture);
+		File.WriteAllBytes(Path.Combine(Game.Folder, "gallery.bin"), picture);
+		GooglePlayDownloader.BuyAnswer = 1 + 32;
+		StoreTap("400 1175");
+		Assert.Contains("gallery picture picked", Game.Out.ToString());
+		Assert.Equal(11, GameController.DataOption.CurrentSticker);
+		Assert.True(File.Exists(Path.Combine(Game.Folder, "stickerH.bin")));
+
+		// saved by StmScript, loaded back onto the box's label
+		GameObject box = (GameObject)Game.Private(typeof(BoiteAllumetteManagerScript), "ba");
+		Color32[] label = ((Texture2D)GameController.GetChild(box, "etiquette").renderer.material.mainTexture).GetPixels32();
+		for (int i = 0; i < 512 * 512; i += 997)
+			Assert.Equal(new Color32(picture[i * 4 + 1], picture[i * 4 + 2], picture[i * 4 + 3], 255), label[i]);
+	}
+
+	[Fact]
 	public void StoreClampsColoursAt9999AndHintsAndFansAt99()
 	{
 		StoreFromTitle(9900, 0, 0, 0, 0);

@@ -1,7 +1,7 @@
 // STAND-IN of the Android bridge GooglePlayDownloader (Java plugin: Google Play Games sign-in, achievements,
 // leaderboard, saved games; AdMob; in-app billing; share; gallery; analytics). There is no Android here:
-// this class holds the state, prints one line on stdout per outside action, and keeps the leaderboard,
-// the achievements and the cloud save in files under Application.persistentDataPath.
+// this class holds the state, prints one line on stdout per outside action, and keeps the sign-in, the leaderboard,
+// the achievements, the cloud save and the gallery's picture in files under Application.persistentDataPath.
 using System;
 using System.IO;
 using System.Linq;
@@ -25,8 +25,9 @@ public class GooglePlayDownloader {
 		return Application.persistentDataPath + Path.DirectorySeparatorChar + name;
 	}
 
-	// ---- sign-in
+	// ---- sign-in (signedin.txt: 2 signed in, 0 signed out)
 	public static void DoGMSAutoSignIn() {
+		if (File.Exists(DataFile("signedin.txt")) && File.ReadAllText(DataFile("signedin.txt")) == "2") DoGMSOuthSignIn();
 	}
 
 	public static int GetGMSSignedIn() {
@@ -35,11 +36,13 @@ public class GooglePlayDownloader {
 
 	public static void DoGMSOuthSignIn() {
 		SignedIn = 2;
+		File.WriteAllText(DataFile("signedin.txt"), "2");
 		Console.WriteLine("signed in");
 	}
 
 	public static void DoGMSSignOut() {
 		SignedIn = 0;
+		File.WriteAllText(DataFile("signedin.txt"), "0");
 		Console.WriteLine("signed out");
 	}
 
@@ -55,19 +58,31 @@ public class GooglePlayDownloader {
 		Console.WriteLine("achievements shown: " + (list == "" ? "none unlocked" : list));
 	}
 
-	// ---- leaderboard (this player only: the best score submitted)
-	static int BestScore() {
+	// ---- leaderboard (leaderboard.txt: one "name score" a line; this player is "me")
+	static string[][] Leaderboard() {
 		string path = DataFile("leaderboard.txt");
-		return File.Exists(path) ? int.Parse(File.ReadAllText(path)) : 0;
+		if (!File.Exists(path)) return new string[0][];
+		return File.ReadAllLines(path).Where(l => l.Trim() != "").Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).OrderByDescending(w => long.Parse(w[1])).ToArray();
+	}
+
+	static int MyIndex() {
+		return Array.FindIndex(Leaderboard(), w => w[0] == "me");
 	}
 
 	public static void DoGMSSubmitScore(int score, string leaderboardId) {
-		if (score > BestScore()) File.WriteAllText(DataFile("leaderboard.txt"), score.ToString());
+		int me = MyIndex();
+		if (me < 0 || score > long.Parse(Leaderboard()[me][1]))
+			File.WriteAllLines(DataFile("leaderboard.txt"), Leaderboard().Where(w => w[0] != "me").Select(w => w[0] + " " + w[1]).Append("me " + score));
 		Console.WriteLine("score " + score + " submitted");
 	}
 
 	public static void DoGMSShowLeaderboard(string leaderboardId) {
-		Console.WriteLine("leaderboard shown: " + (BestScore() > 0 ? "1. me " + BestScore() : "no score"));
+		long[] rank = GetRawRank();
+		long[] score = GetRawScore();
+		string[] id = GetPlayerID();
+		string list = "";
+		for (int i = 0; i < id.Length - 1; i++) list += rank[i] + ". " + id[i] + " " + score[i] + ", ";
+		Console.WriteLine("leaderboard shown: " + list + (MyIndex() < 0 ? "me: no score" : "me: rank " + rank[id.Length - 1]));
 	}
 
 	public static void DoGMSLoadTopLeaderboard(int forceReload, byte scoreCollection) {
@@ -91,22 +106,30 @@ public class GooglePlayDownloader {
 		return 0;
 	}
 
-	// the top list (this player, once a score was submitted) then the current player's own entry
+	// the top entries by score (at most 24), then the current player's own entry
 	public static int GetTotalScores() {
-		return BestScore() > 0 ? 2 : 1;
+		return Math.Min(24, Leaderboard().Length) + 1;
 	}
 
 	public static long[] GetRawRank() {
-		return BestScore() > 0 ? new long[] { 1, 1 } : new long[] { -1 };
+		int n = GetTotalScores() - 1;
+		long[] rank = new long[n + 1];
+		for (int i = 0; i < n; i++) rank[i] = i + 1;
+		rank[n] = MyIndex() < 0 ? -1 : MyIndex() + 1;
+		return rank;
 	}
 
 	public static long[] GetRawScore() {
-		int s = BestScore();
-		return s > 0 ? new long[] { s, s } : new long[] { 0 };
+		string[][] board = Leaderboard();
+		int n = GetTotalScores() - 1;
+		long[] score = new long[n + 1];
+		for (int i = 0; i < n; i++) score[i] = long.Parse(board[i][1]);
+		score[n] = MyIndex() < 0 ? 0 : long.Parse(board[MyIndex()][1]);
+		return score;
 	}
 
 	public static string[] GetPlayerID() {
-		return BestScore() > 0 ? new string[] { "me", "me" } : new string[] { "me" };
+		return Leaderboard().Take(24).Select(w => w[0]).Append("me").ToArray();
 	}
 
 	// 96x96 0xRRGGBB per player: blank, and no player has an icon
@@ -201,18 +224,19 @@ public class GooglePlayDownloader {
 		return 0;
 	}
 
-	// ---- gallery: the user cancels
+	// ---- gallery: the picture in gallery.bin (512x512, 4 bytes a pixel, R G B in bytes 1-3, as the Android side gives
+	// it) is picked; without one the user cancels
 	public static void startGetImageData() {
-		Console.WriteLine("gallery cancelled");
+		Console.WriteLine(File.Exists(DataFile("gallery.bin")) ? "gallery picture picked" : "gallery cancelled");
 	}
 
 	// 1 busy, 2 ready, 0 cancelled
 	public static int getImageState() {
-		return 0;
+		return File.Exists(DataFile("gallery.bin")) ? 2 : 0;
 	}
 
 	public static byte[] getImageData() {
-		return null;
+		return File.ReadAllBytes(DataFile("gallery.bin"));
 	}
 
 	// ---- analytics

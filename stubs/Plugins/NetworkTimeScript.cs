@@ -1,7 +1,8 @@
+// STAND-IN of the network time service: time in seconds since the Unix epoch. No time server can be reached here:
+// the network time is this machine's clock.
 using UnityEngine;
 using System;
 
-// Time in seconds since the Unix epoch. No time server can be reached here: the network time is this machine's clock.
 public static class NetworkTimeScript {
 
 	static bool TimeAnswered = false;
