@@ -27,7 +27,8 @@ public class GooglePlayDownloader {
 
 	// ---- sign-in (signedin.txt: 2 signed in, 0 signed out)
 	public static void DoGMSAutoSignIn() {
-		if (File.Exists(DataFile("signedin.txt")) && File.ReadAllText(DataFile("signedin.txt")) == "2") DoGMSOuthSignIn();
+		string path = DataFile("signedin.txt");
+		if (File.Exists(path) && File.ReadAllText(path) == "2") DoGMSOuthSignIn();
 	}
 
 	public static int GetGMSSignedIn() {
@@ -65,14 +66,15 @@ public class GooglePlayDownloader {
 		return File.ReadAllLines(path).Where(l => l.Trim() != "").Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).OrderByDescending(w => long.Parse(w[1])).ToArray();
 	}
 
-	static int MyIndex() {
-		return Array.FindIndex(Leaderboard(), w => w[0] == "me");
+	static int MyIndex(string[][] board) {
+		return Array.FindIndex(board, w => w[0] == "me");
 	}
 
 	public static void DoGMSSubmitScore(int score, string leaderboardId) {
-		int me = MyIndex();
-		if (me < 0 || score > long.Parse(Leaderboard()[me][1]))
-			File.WriteAllLines(DataFile("leaderboard.txt"), Leaderboard().Where(w => w[0] != "me").Select(w => w[0] + " " + w[1]).Append("me " + score));
+		string[][] board = Leaderboard();
+		int me = MyIndex(board);
+		if (me < 0 || score > long.Parse(board[me][1]))
+			File.WriteAllLines(DataFile("leaderboard.txt"), board.Where(w => w[0] != "me").Select(w => w[0] + " " + w[1]).Append("me " + score));
 		Console.WriteLine("score " + score + " submitted");
 	}
 
@@ -82,7 +84,7 @@ public class GooglePlayDownloader {
 		string[] id = GetPlayerID();
 		string list = "";
 		for (int i = 0; i < id.Length - 1; i++) list += rank[i] + ". " + id[i] + " " + score[i] + ", ";
-		Console.WriteLine("leaderboard shown: " + list + (MyIndex() < 0 ? "me: no score" : "me: rank " + rank[id.Length - 1]));
+		Console.WriteLine("leaderboard shown: " + list + (rank[id.Length - 1] < 0 ? "me: no score" : "me: rank " + rank[id.Length - 1]));
 	}
 
 	public static void DoGMSLoadTopLeaderboard(int forceReload, byte scoreCollection) {
@@ -108,24 +110,19 @@ public class GooglePlayDownloader {
 
 	// the top entries by score (at most 24), then the current player's own entry
 	public static int GetTotalScores() {
-		return Math.Min(24, Leaderboard().Length) + 1;
+		return Leaderboard().Take(24).Count() + 1;
 	}
 
 	public static long[] GetRawRank() {
-		int n = GetTotalScores() - 1;
-		long[] rank = new long[n + 1];
-		for (int i = 0; i < n; i++) rank[i] = i + 1;
-		rank[n] = MyIndex() < 0 ? -1 : MyIndex() + 1;
-		return rank;
+		string[][] board = Leaderboard();
+		int me = MyIndex(board);
+		return board.Take(24).Select((w, i) => (long)i + 1).Append(me < 0 ? -1 : me + 1).ToArray();
 	}
 
 	public static long[] GetRawScore() {
 		string[][] board = Leaderboard();
-		int n = GetTotalScores() - 1;
-		long[] score = new long[n + 1];
-		for (int i = 0; i < n; i++) score[i] = long.Parse(board[i][1]);
-		score[n] = MyIndex() < 0 ? 0 : long.Parse(board[MyIndex()][1]);
-		return score;
+		int me = MyIndex(board);
+		return board.Take(24).Select(w => long.Parse(w[1])).Append(me < 0 ? 0 : long.Parse(board[me][1])).ToArray();
 	}
 
 	public static string[] GetPlayerID() {
