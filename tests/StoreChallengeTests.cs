@@ -119,6 +119,13 @@ public class StoreChallengeTests
 		Game.Play("shake 30");
 		Game.Until(() => BoiteAllumetteScript.Phase == 5);
 
+		// each match in the box is a closed stick: its end cap (the mesh's last 4 vertices) is where its sides end
+		GameObject inBox = ((GameObject[])Game.Private(typeof(BoiteAllumetteManagerScript), "AllumetteInBox"))[0];
+		Mesh stick = (Mesh)typeof(AllumetteInTheBoxScript).GetField("BoisBodyMesh", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(inBox.GetComponent<AllumetteInTheBoxScript>());
+		float far = float.MaxValue;
+		foreach (Vector3 p in stick.vertices) far = Mathf.Min(far, p.z);
+		for (int v = stick.vertices.Length - 4; v < stick.vertices.Length; v++) Assert.Equal(far, stick.vertices[v].z);
+
 		// blue, trade only: 100 of the stock for 50 blue
 		Game.Play("tap 400 144");
 		Assert.True(Game.Shown(174));

@@ -74,7 +74,7 @@ public partial class SpriteRenderer: MonoBehaviour
             if (this.cameraType == SpriteRenderer.CameraType.CameraType3DUniverseSpace)
                 //vertices should be in camera space
                 this.meshList[renderParamsIdx][spriteMeshIndex].verts[vertexId + i] =
-                this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(corners[i]);
+                this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(corners[i] - this.renderCamera.transform.position);
             else
                 //when vertices are already in camerapsace
                 this.meshList[renderParamsIdx][spriteMeshIndex].verts[vertexId + i] = corners[i];
@@ -95,7 +95,7 @@ public partial class SpriteRenderer: MonoBehaviour
             if (this.cameraType == SpriteRenderer.CameraType.CameraType3DUniverseSpace)
                 //vertices should be in camera space
                 this.meshList[renderParamsIdx][spriteMeshIndex].verts[vertexId + i] =
-                this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(corners[i]);
+                this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(corners[i] - this.renderCamera.transform.position);
             else
                 //when vertices are already in camerapsace
                 this.meshList[renderParamsIdx][spriteMeshIndex].verts[vertexId + i] = corners[i];
@@ -116,10 +116,10 @@ public partial class SpriteRenderer: MonoBehaviour
         if (cameraType == SpriteRenderer.CameraType.CameraType3DCameraSpace)
         {
             this.rotationQuat = Quaternion.LookRotation(upperLeftCorner);
-            this.boxCorners[0] = this.rotationQuat * this.boxCorners[0];
-            this.boxCorners[1] = this.rotationQuat * this.boxCorners[1];
-            this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
-            this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
+            this.boxCorners[0] = upperLeftCorner + this.rotationQuat * (this.boxCorners[0] - upperLeftCorner);
+            this.boxCorners[1] = upperLeftCorner + this.rotationQuat * (this.boxCorners[1] - upperLeftCorner);
+            this.boxCorners[2] = upperLeftCorner + this.rotationQuat * (this.boxCorners[2] - upperLeftCorner);
+            this.boxCorners[3] = upperLeftCorner + this.rotationQuat * (this.boxCorners[3] - upperLeftCorner);
         }
         Insert3DBox32 (this.boxCorners, color);
         return;
@@ -137,10 +137,10 @@ public partial class SpriteRenderer: MonoBehaviour
         if (cameraType == SpriteRenderer.CameraType.CameraType3DCameraSpace)
         {
             this.rotationQuat = Quaternion.LookRotation(upperLeftCorner);
-            this.boxCorners[0] = this.rotationQuat * this.boxCorners[0];
-            this.boxCorners[1] = this.rotationQuat * this.boxCorners[1];
-            this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
-            this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
+            this.boxCorners[0] = upperLeftCorner + this.rotationQuat * (this.boxCorners[0] - upperLeftCorner);
+            this.boxCorners[1] = upperLeftCorner + this.rotationQuat * (this.boxCorners[1] - upperLeftCorner);
+            this.boxCorners[2] = upperLeftCorner + this.rotationQuat * (this.boxCorners[2] - upperLeftCorner);
+            this.boxCorners[3] = upperLeftCorner + this.rotationQuat * (this.boxCorners[3] - upperLeftCorner);
         }
         Insert3DBox32(this.boxCorners, colors);
         return;

@@ -333,6 +333,7 @@ public partial class SpriteRenderer : MonoBehaviour {
 		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition);
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
 		int vertIdx = GetVertexIndex(atlas);
+		if (vertIdx < 0) return vertIdx;
 		boxCorners[0] = new Vector3(-drawData[spriteIndex].sprInfo.referencePixel.x * scale.x, drawData[spriteIndex].sprInfo.referencePixel.y * scale.y,  0);
 		boxCorners[1] = boxCorners[0]; boxCorners[1].y -= drawData[spriteIndex].sprInfo.height * scale.y;
 		boxCorners[2] = boxCorners[0]; boxCorners[2].x += drawData[spriteIndex].sprInfo.width * scale.x; boxCorners[2].y -= drawData[spriteIndex].sprInfo.height * scale.y;

@@ -247,10 +247,10 @@ public class AllumetteInTheBoxScript : MonoBehaviour {
         texture[ind_vertex + 3] = new Vector2(1, 1);
 
 
-        TheVertex[ind_vertex] = new Vector3(-0.4f, -0.4f, start_x - NbSquare);
-        TheVertex[ind_vertex + 1] = new Vector3(-0.4f, 0.4f, start_x - NbSquare);
-        TheVertex[ind_vertex + 2] = new Vector3(0.4f, -0.4f, start_x - NbSquare);
-        TheVertex[ind_vertex + 3] = new Vector3(0.4f, 0.4f, start_x - NbSquare);
+        TheVertex[ind_vertex] = new Vector3(-0.4f, -0.4f, start_x - (float)((taille_bois - 1) * division_segment));
+        TheVertex[ind_vertex + 1] = new Vector3(-0.4f, 0.4f, start_x - (float)((taille_bois - 1) * division_segment));
+        TheVertex[ind_vertex + 2] = new Vector3(0.4f, -0.4f, start_x - (float)((taille_bois - 1) * division_segment));
+        TheVertex[ind_vertex + 3] = new Vector3(0.4f, 0.4f, start_x - (float)((taille_bois - 1) * division_segment));
 
         ind_vertex += 4;
 

@@ -419,7 +419,7 @@ public partial class SpriteRenderer : MonoBehaviour
 			int vertexIndex = GetVertexIndex(texturePageIndex);
 			if (vertexIndex < 0)
 			{	// out of memory, bail out
-				return;
+				break;
 			}
 			meshList[renderParamsIdx][texturePageIndex].colors32[vertexIndex] = colors[i];
 			meshList[renderParamsIdx][texturePageIndex].colors32[vertexIndex+1] = colors[i+1];

@@ -98,6 +98,8 @@ public static class IconManagerScript
                 scale.x = scale.x * factor;
             }
 
+            ListeIcon[i].CenterPos = pos;
+
             ListeIcon[i].Tx *= scale.x;
             ListeIcon[i].Ty *= scale.y;
             pos.x -= ListeIcon[i].Tx * 0.5f; //I must recenter the pos

@@ -187,7 +187,7 @@ public partial class SpriteRenderer : MonoBehaviour
 
 		int i2 = 0;
 
-		for (int i = 0; i < MaxTri - 6; i += 6) {
+		for (int i = 0; i < MaxTri; i += 6) {
 			HeatEngineTriangles[i + 0] = i2 + 0;
 			HeatEngineTriangles[i + 1] = i2 + 1;
 			HeatEngineTriangles[i + 2] = i2 + 2;
@@ -848,6 +848,7 @@ public partial class SpriteRenderer : MonoBehaviour
 		for (int i = 0; i < renderParams.Length; i++) {
 			for (int nm = 0; nm < meshList[i].Length; nm++) {
 				Destroy(meshList[i][nm].material);
+				Destroy(meshList[i][nm].mesh);
 				meshList[i][nm].material = null;
 				meshList[i][nm].texture = null;
 			}
