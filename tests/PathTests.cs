@@ -47,5 +47,37 @@ public class PathTests
         Quaternion towards = Quaternion.identity;
         Assert.True(LevelPathManager.ClampPositionToPathSquare(plane, ref pos, ref towards, 1f, 1f));
         Assert.Equal(new Vector3(3, -2, 13), pos);
+        Assert.True(towards * Vector3.forward == new Vector3(3, -2, 0).normalized);  // facing that edge point
+
+        // The circle clamp hands its result back too (x and y within radiusX); world to relative: x and y as
+        // fractions of the radii, in z and w.
+        pos = new Vector3(5, -7, 13);
+        Assert.True(LevelPathManager.ClampPositionToPathCircle(plane, ref pos, ref towards, 1f));
+        Assert.Equal(new Vector3(3, -3, 13), pos);
+        Vector4 rel = Vector4.zero;
+        manager.MapWorld2Rel(plane, new Vector3(1.5f, -1, 13), ref rel);
+        Assert.Equal(0.5f, rel.z, 4);
+        Assert.Equal(-0.5f, rel.w, 4);
+    }
+
+    [Fact]
+    public void AReversedPathTurnsEachPlaneAboutItsOwnUp()
+    {
+        // Both planes banked 30 degrees about z, written out, then read back reversed.
+        LevelPathManager source = new LevelPathManager(WritePath(0, 2, 10, 2), 1f, false);
+        Quaternion bank = Quaternion.Euler(0, 0, 30);
+        for (int i = 0; i < 2; i++)
+        {
+            source.levelPath.pathPoints[i].pathPlane.localToWorldRotation = bank;
+            source.levelPath.pathPoints[i].pathPlane.worldToLocalRotation = Quaternion.Inverse(bank);
+        }
+        MemoryStream stream = new MemoryStream();
+        source.levelPath.Write(new BinaryWriter(stream));
+        MovementPathPlane plane = new LevelPathManager(stream.ToArray(), 1f, true).levelPath.pathPoints[0].pathPlane;
+
+        Vector3 local = new Vector3(1, 2, 3);
+        Assert.True(plane.worldToLocalRotation * (plane.localToWorldRotation * local) == local); // still each other's inverse
+        Assert.True(plane.localToWorldRotation * Vector3.forward == Vector3.back);            // facing back along the path
+        Assert.True(plane.localToWorldRotation * Vector3.up == bank * Vector3.up);            // with the same bank
     }
 }

@@ -101,7 +101,7 @@ public struct MovementPath
 			pathPoints[index].pathPlane.localToWorldRotation.w = (float)reader.ReadDouble();
 			if (reverse)
 			{
-				pathPoints[index].pathPlane.localToWorldRotation = Quaternion.Euler(0.0f, 180.0f, 0.0f) * pathPoints[index].pathPlane.localToWorldRotation;
+				pathPoints[index].pathPlane.localToWorldRotation = pathPoints[index].pathPlane.localToWorldRotation * Quaternion.Euler(0.0f, 180.0f, 0.0f);
 			}
 			if (pathPoints[index].pathPlane.localToWorldRotation.x == 0 && pathPoints[index].pathPlane.localToWorldRotation.y == 0 
 				&& pathPoints[index].pathPlane.localToWorldRotation.z == 0 && pathPoints[index].pathPlane.localToWorldRotation.w == 0)

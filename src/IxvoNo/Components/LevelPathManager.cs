@@ -93,7 +93,7 @@ public class LevelPathManager
             BinaryWriter w = new BinaryWriter(stream);
             levelManager.levelPath.Write(w);
             w.Close();
-            data = stream.GetBuffer();
+            data = stream.ToArray();
             stream.Close();
         }
         catch (Exception e)
@@ -148,7 +148,7 @@ public class LevelPathManager
             BinaryWriter w = new BinaryWriter(stream);
             levelManager.levelPath.Write(w);
             w.Close();
-            data = stream.GetBuffer();
+            data = stream.ToArray();
             stream.Close();
         }
         catch (Exception e)
@@ -276,7 +276,7 @@ public class LevelPathManager
         if (intersection)
         {
             Vector3 worldUp = pathData.pathPlane.localToWorldRotation * LevelPathManager.cachedUpVector;
-            MathFcns.GetRotationTowardPoint( pathData.pathPlane.planeCenter, pathPos2, worldUp, ref outRotationToIntersection);
+            MathFcns.GetRotationTowardPoint( pathData.pathPlane.planeCenter, pathData.pathPlane.localToWorldRotation * pathPos2 + pathData.pathPlane.planeCenter, worldUp, ref outRotationToIntersection);
 
             translatedPos = pathData.pathPlane.localToWorldRotation * pathPos2;
             pathPos = translatedPos + pathData.pathPlane.planeCenter;
@@ -285,13 +285,13 @@ public class LevelPathManager
         return intersection;
     }
 
-    public static bool ClampPositionToPathCircle( MovementPathData pathData, Vector3 pathPos, ref Quaternion outRotationToIntersection, float percPath)
+    public static bool ClampPositionToPathCircle( MovementPathData pathData, ref Vector3 pathPos, ref Quaternion outRotationToIntersection, float percPath)
     {
         bool intersection = false;
 
         Vector3 translatedPos = pathPos - pathData.pathPlane.planeCenter;
         Vector3 pathPos2 = pathData.pathPlane.worldToLocalRotation * translatedPos;
-        Vector3 worldBallPos = pathPos2 + pathData.pathPlane.planeCenter;
+        Vector3 worldBallPos = translatedPos + pathData.pathPlane.planeCenter;
         Vector3 worldUp = pathData.pathPlane.localToWorldRotation * LevelPathManager.cachedUpVector;
         MathFcns.GetRotationTowardPoint( pathData.pathPlane.planeCenter, worldBallPos, worldUp, ref outRotationToIntersection );
 
@@ -339,7 +339,7 @@ public class LevelPathManager
         return intersection;
     }
 
-    public void MapWorld2Rel( MovementPathData pathData, Vector3 pathPos, Vector4 relXY)
+    public void MapWorld2Rel( MovementPathData pathData, Vector3 pathPos, ref Vector4 relXY)
     {
         Vector3 translatedPos = pathPos - pathData.pathPlane.planeCenter;
         Vector3 pathPos2 = pathData.pathPlane.worldToLocalRotation * translatedPos;
@@ -931,7 +931,7 @@ public class LevelPathManager
                     float dist2 = MathFcns.CalculateDistanceNoSqrt(point, closestPoint);
 
                     //then it's wrong to not subtract
-                    if (dist1 <= dist2)
+                    if (i != lastI && dist1 <= dist2)
                     {
                         i = lastI;
                         localPerc = lastPerc;
@@ -960,7 +960,7 @@ public class LevelPathManager
                     float dist2 = MathFcns.CalculateDistanceNoSqrt(point, closestPoint);
 
                     //then it's wrong to add
-                    if (dist1 <= dist2)
+                    if (i != lastI && dist1 <= dist2)
                     {
                         i = lastI;
                         localPerc = lastPerc;

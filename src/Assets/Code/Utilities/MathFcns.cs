@@ -24,7 +24,7 @@ public class MathFcns
         float c1 = Vector3.Dot(v, v);
         float c2 = Vector3.Dot(w, v);
 
-        float b = c2 / c1;
+        float b = c1 > 0.0f ? c2 / c1 : 0.0f;
         b = Mathf.Clamp(b, 0, 1);
 
         Vector3 pointOnALine = leftPoint;
@@ -51,7 +51,7 @@ public class MathFcns
         float c1 = Vector3.Dot(v, v);
         float c2 = Vector3.Dot(w, v);
 
-        float b = c2 / c1;
+        float b = c1 > 0.0f ? c2 / c1 : 0.0f;
         b = Mathf.Clamp(b, 0, 1);
 
         return (b);
