@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -58,24 +59,44 @@ public class StoreChallengeTests
 		Game.Until(() => Game.Shown(170));
 	}
 
-	// A saved game on `level` (left during its burn), every match as its solution: the level intro, Play, lit at match
-	// 0's head, burnt whole, then Continue (`roll`: numbers of the engine's generator drawn first, as above).
+	// A saved game on `level` (left during its burn), every match as its solution
+	static void Solved(int level)
+	{
+		GameController.DataOption.TotalAllumetteRed = 100;
+		BinaryReader r = new BinaryReader(new MemoryStream(GameGameScript.GetLdata()));
+		r.ReadInt32();
+		for (int i = 0; i < level; i++) PlayFieldScript.LoadDesignBinary(ref r);
+		for (int i = 0; i < PlayFieldScript.TheLevelDesign.TotalObject; i++) GameController.DataOption.LastConfiguration[i] = (byte)(PlayFieldScript.TheLevelDesign.LO[i].angle / 90);
+		GameController.DataOption.LevelLoaded = 1;
+	}
+
+	// that game: the level intro, Play, lit at match 0's head, burnt whole, then Continue (`roll`: numbers of the
+	// engine's generator drawn first, as above).
 	static void PassLevel(int level, int roll)
 	{
 		Game.ToLevel(level, () =>
 		{
-			GameController.DataOption.TotalAllumetteRed = 100;
+			Solved(level);
 			GameController.DataOption.ChallengeCounter = 1;
-			BinaryReader r = new BinaryReader(new MemoryStream(GameGameScript.GetLdata()));
-			r.ReadInt32();
-			for (int i = 0; i < level; i++) PlayFieldScript.LoadDesignBinary(ref r);
-			for (int i = 0; i < PlayFieldScript.TheLevelDesign.TotalObject; i++) GameController.DataOption.LastConfiguration[i] = (byte)(PlayFieldScript.TheLevelDesign.LO[i].angle / 90);
-			GameController.DataOption.LevelLoaded = 1;
 		});
+		BurnAndContinue(roll);
+	}
+
+	static void BurnAndContinue(int roll)
+	{
 		Game.Light(0);
 		Game.Until(() => Game.Shown(36));
 		for (int i = 0; i < roll; i++) UnityEngine.Random.Range(0, 100);
 		Game.Play("tap 650 1200\nframes 10");
+	}
+
+	// yes to the dare, the power bar stopped `wait` frames late: the wheel picks the challenge
+	static void Dare(int wait)
+	{
+		Game.Play("tap 650 1150");
+		Game.Until(() => (byte)Game.Private(typeof(SelectChallengeScript), "ThePhase") == 6);
+		Game.Play("frames " + (5 + wait) + "\ntap 400 900");
+		Game.Until(() => Scene.Phase == 106);
 	}
 
 	[Fact]
@@ -305,5 +326,57 @@ public class StoreChallengeTests
 		Assert.Contains("screen CONGRAT", Game.Out.ToString());
 		Game.Play("frames 30\ntap 400 1185\nframes 5");
 		Assert.Equal(101, Scene.Phase);
+	}
+
+	// ---- J24 (a lost colour hunt leaves its count to find behind: a dare that follows on a challenge level of fewer
+	// matches still starts)
+	[Fact]
+	public async Task ADareAfterALostColourHuntStillStartsOnALevelOfFewerMatches()
+	{
+		for (int roll = 0; ; roll++)
+		{
+			// a dare after level 2 on challenge level 39 (14 matches, 4 to find), until the wheel gives the colour hunt
+			for (int wait = 0; ; wait++)
+			{
+				for (int r = 0; ; r++)
+				{
+					PassLevel(2, r);
+					if (Scene.Phase == 105) break;
+					Assert.True(r < 10);
+				}
+				Game.Until(() => Game.Shown(170));
+				GameController.DataOption.ChallengeLevel = 39;
+				Dare(wait);
+				if (SelectChallengeScript.ChallengeChoice == 3) break;
+				Assert.True(wait < 40);
+			}
+			// lost at once on a match of another colour: back to level 3's intro
+			Game.Until(() => (int)Game.Private(typeof(TimeChallengeScript), "GamePhase") == 6);
+			Game.Play("frames 2");
+			int wrong = 0;
+			while (Game.Piece(wrong).TheColorType == (int)Game.Private(typeof(TimeChallengeScript), "ColorToFind")) wrong++;
+			Game.TapSegment(wrong, 1);
+			Game.Until(() => Game.Shown(36));
+			Game.Play("tap 650 1200\nframes 5");
+			Assert.Equal(101, Scene.Phase);
+
+			// level 3 passed in the same run and dared again, on challenge level 1 (3 matches) as a pick past level 50
+			// can be
+			Solved(3);
+			GameController.DataOption.ChallengeCounter = 0;
+			GameController.DataOption.ChallengeLevel = 1;
+			Game.IntroToLevel();
+			BurnAndContinue(roll);
+			if (Scene.Phase == 105) break;
+			Assert.Equal(101, Scene.Phase);
+			Assert.True(roll < 10);
+		}
+		Game.Until(() => Game.Shown(170));
+		Dare(0);
+		Assert.Contains(SelectChallengeScript.ChallengeChoice, new[] { 1, 2, 4 });
+
+		// its 3 matches are laid out and it starts (on a thread of its own: a stalled frame would never return)
+		await Task.Run(() => Game.Until(() => (int)Game.Private(typeof(TimeChallengeScript), "GamePhase") == 1)).WaitAsync(TimeSpan.FromSeconds(30));
+		Assert.Equal(3, PlayFieldScript.TotalRecordObject);
 	}
 }

@@ -657,7 +657,7 @@ public static class GameGameScript
 			if (yy < 1) yy = 1;
 			
 			int base1 = 5;
-			int scoremult = UnityEngine.Random.Range(1, 5);
+			int scoremult = 4;
 
 			zou += (xx + yy + local) * base1 * scoremult * (1 + currentloop / 10);
 			if (ok == true) zou += 400 * scoremult;

@@ -167,13 +167,14 @@ public static class TimeChallengeScript {
 
     int j;
     int NbTarget=0;
+    int NbMatch=0;
     int [] Ltarget = new int[NbAllumette];
 	for(j=0;j<NbAllumette;j++)
 	{
 	  Ltarget[j] = -1;
 	}
 
-	for( j= 0;j<TotalToFind;j++)
+	for( j= 0;j<TotalToFind && j<NbAllumette;j++)
 	{
 		int r;
 		
@@ -206,7 +207,7 @@ public static class TimeChallengeScript {
 
             if (CurrentChallenge == 3)
             {
-				if (Ltarget[i]>=0)
+				if (Ltarget[NbMatch++]>=0)
 				{
 				  LocalColorAllumette = ColorToFind;
                   NbTarget++;

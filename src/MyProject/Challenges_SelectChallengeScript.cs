@@ -479,7 +479,7 @@ public static int Run(){
 			}
 			int div = (int)(SoundRoueFortune/15);
 			int div2 = (int)(SoundRoueFortune);
-			div2 &= 15;
+			div2 %= 15;
 			if(div >= 24){
 				div-=24; // faut pas déconner quand même
 			}
@@ -490,7 +490,7 @@ public static int Run(){
 			
 			// avec la roue de la fortune c'est possible de perde à tous les coups :D essaye pour voir
 			
-			if((div2 < 10)||(div2 > 5)||(SpeedRoueFortune > 30))
+			if((div2 < 5)||(div2 > 10)||(SpeedRoueFortune > 30))
 			{
 				SoundRoueFortune += SpeedRoueFortune*smallDT;
 			}

@@ -1899,7 +1899,7 @@ public class AllumetteScript : MonoBehaviour {
 					SoundRoueFortune-=360;
 
 				int spot=(int)(SoundRoueFortune/15);
-				int sspot=((int)SoundRoueFortune)&15;
+				int sspot=((int)SoundRoueFortune)%15;
 
 
 				if ( spot>=24 )
@@ -1909,7 +1909,7 @@ public class AllumetteScript : MonoBehaviour {
 
 				float inccpt=0;
 				
-				if (  sspot<10 || sspot>5 || SpeedRoueFortune>30 ) // si la vitesse est supérieur ne pas la changer
+				if (  sspot<5 || sspot>10 || SpeedRoueFortune>30 ) // si la vitesse est supérieur ne pas la changer
 					SoundRoueFortune+=SpeedRoueFortune*dt;
 
 
@@ -2434,6 +2434,10 @@ public class AllumetteScript : MonoBehaviour {
 			if ( Type==4 )
 			{
 				TheRocket.transform.localPosition=OriginalOffsetFusee;
+			}
+			if ( Type==5 )
+			{
+				TheCoffre.transform.localPosition=OriginalOffsetCoffre;
 			}
 			if ( Type==6 )
 			{

@@ -1384,8 +1384,8 @@ public static void PauseUnpauseMUSIC(bool v,bool quitotitle){
 	if(AudioSourceMusicPaused==true){
 			if(quitotitle==true){StopMusicNow();}else{
 				AudioSourceMusic.audio.Play();
-				if(MusicIsHalvedVolumeCounter>0){ AudioSourceMusic.volume=DataOption.MusicVolume*0.25f;
-				}else{ AudioSourceMusic.volume=DataOption.MusicVolume;
+				if(MusicIsHalvedVolumeCounter>0){ AudioSourceMusic.volume=OriginalVolume*DataOption.MusicVolume*0.25f;
+				}else{ AudioSourceMusic.volume=OriginalVolume*DataOption.MusicVolume;
 				
 				}
 			}

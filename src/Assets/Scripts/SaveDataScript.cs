@@ -453,7 +453,7 @@ public static class SaveDataScript {
 			string savePath = Application.persistentDataPath + Path.DirectorySeparatorChar + "optionH.bin";
 			if (!File.Exists(savePath)) return;
 			
-			FileStream streamReader = File.OpenRead(savePath);
+			using (FileStream streamReader = File.OpenRead(savePath)) {
 			BinaryReader reader = new BinaryReader(streamReader);
 			int Nelement = reader.ReadInt32();
 			reader.Read(MyTotoBuf,0,Nelement);
@@ -468,6 +468,7 @@ public static class SaveDataScript {
 			
 			reader.Close();
 			streamReader.Close();
+			}
 		} catch (Exception e) { Debug.Log (e.ToString ()); }
 		
 

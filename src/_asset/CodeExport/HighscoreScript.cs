@@ -377,6 +377,7 @@ public static class HighscoreScript
 				{
 					int swapi;
 					string swaps;
+					byte swapbc;
 					
 					Remapped=true;
 					
@@ -394,6 +395,11 @@ public static class HighscoreScript
 					swaps=ListeID[player];
 					ListeID[player]=ListeID[sort];
 					ListeID[sort]=swaps;
+					
+					// ===ICON===
+					swapbc=ListeIconIndex[player];
+					ListeIconIndex[player]=ListeIconIndex[sort];
+					ListeIconIndex[sort]=swapbc;
 					Remapped=true;					
 				}
 				

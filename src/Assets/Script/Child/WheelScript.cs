@@ -35,7 +35,7 @@ public class WheelMusicScript : MonoBehaviour
     {
         if (PauseScript.PauseStatus > 0)
         {
-            if (Paused == false)
+            if (Paused == false && aud.isPlaying == true)
             {
                 aud.Pause();
                 Paused = true;
