@@ -90,6 +90,19 @@ public class StoreChallengeTests
 		Game.Play("tap 650 1200\nframes 10");
 	}
 
+	// level 2 passed until the dare is offered (level 3 now, the challenge counter at 0: 41 % of dares)
+	static void DareOfferedAfterLevel2()
+	{
+		for (int roll = 0; ; roll++)
+		{
+			PassLevel(2, roll);
+			if (Scene.Phase == 105) break;
+			Assert.Equal(101, Scene.Phase);
+			Assert.True(roll < 10);
+		}
+		Game.Until(() => Game.Shown(170));
+	}
+
 	// yes to the dare, the power bar stopped `wait` frames late: the wheel picks the challenge
 	static void Dare(int wait)
 	{
@@ -268,14 +281,7 @@ public class StoreChallengeTests
 	[Fact]
 	public void DareMeAfterALevelIsPaidAndAWonChallengeOpensTheChest()
 	{
-		for (int roll = 0; ; roll++)
-		{
-			PassLevel(2, roll);                         // level 3 now, the challenge counter at 0: 41 % of dares
-			if (Scene.Phase == 105) break;
-			Assert.Equal(101, Scene.Phase);
-			Assert.True(roll < 10);
-		}
-		Game.Until(() => Game.Shown(170));
+		DareOfferedAfterLevel2();
 		int stock = Game.Stock;
 		Assert.Equal(20, SelectChallengeScript.CostChallenge);
 
@@ -338,13 +344,7 @@ public class StoreChallengeTests
 			// a dare after level 2 on challenge level 39 (14 matches, 4 to find), until the wheel gives the colour hunt
 			for (int wait = 0; ; wait++)
 			{
-				for (int r = 0; ; r++)
-				{
-					PassLevel(2, r);
-					if (Scene.Phase == 105) break;
-					Assert.True(r < 10);
-				}
-				Game.Until(() => Game.Shown(170));
+				DareOfferedAfterLevel2();
 				GameController.DataOption.ChallengeLevel = 39;
 				Dare(wait);
 				if (SelectChallengeScript.ChallengeChoice == 3) break;
