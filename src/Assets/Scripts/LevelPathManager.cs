@@ -725,7 +725,7 @@ public class LevelPathManager
     //NOTE: make SURE that the two points are sequential unless you want the percentage across the entire line
     public static float GetPercentageBetweenPathPoints(MovementPathData pathPointBehind, MovementPathData pathPointInFront, Vector3 position)
     {
-        return MathFcns.GetClosetPointOnALine(pathPointBehind.pathPlane.planeCenter, pathPointInFront.pathPlane.planeCenter, position );
+        return MathFcns.GetClosestPointOnALine(pathPointBehind.pathPlane.planeCenter, pathPointInFront.pathPlane.planeCenter, position );
     }
 
     public static void InterpolatePlane( MovementPathData pathPointBehind, MovementPathData pathPointInFront, int behindIndex, int frontIndex, float percentage, ref MovementPathData interpolatedPathPoint )
@@ -744,7 +744,7 @@ public class LevelPathManager
     public static void InterpolatePlane(MovementPathData pathPointBehind, MovementPathData pathPointInFront, int behindIndex, int frontIndex, Vector3 position, ref MovementPathData interpolatedPathPoint)
     {
         //find closest point and local percentage
-        float percentage = MathFcns.GetClosetPointOnALine(pathPointBehind.pathPlane.planeCenter, pathPointInFront.pathPlane.planeCenter, position);
+        float percentage = MathFcns.GetClosestPointOnALine(pathPointBehind.pathPlane.planeCenter, pathPointInFront.pathPlane.planeCenter, position);
         LevelPathManager.InterpolatePlane(pathPointBehind, pathPointInFront, behindIndex, frontIndex, percentage, ref interpolatedPathPoint);
     }
 
@@ -914,7 +914,7 @@ public class LevelPathManager
         {
             newClosestPoint = closestPoint;
             float lastPerc = localPerc;
-            localPerc = MathFcns.GetClosetPointOnALine(levelPath.pathPoints[i].pathPlane.planeCenter, levelPath.pathPoints[i + 1].pathPlane.planeCenter, point, ref closestPoint);
+            localPerc = MathFcns.GetClosestPointOnALine(levelPath.pathPoints[i].pathPlane.planeCenter, levelPath.pathPoints[i + 1].pathPlane.planeCenter, point, ref closestPoint);
 
             //look back one search in this case
             if (localPerc <= LevelPathManager.PATH_CHECK_NEXT_ITEM_EPSILON)

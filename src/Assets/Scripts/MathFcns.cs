@@ -16,7 +16,7 @@ public class MathFcns
     /// <param name="rightPoint">Right point.</param>
     /// <param name="searchPt">Search point.</param>
     /// <param name="outClosestPoint">Out closest point.</param>
-    public static float GetClosetPointOnALine(Vector3 leftPoint, Vector3 rightPoint, Vector3 searchPt, ref Vector3 outClosestPoint)
+    public static float GetClosestPointOnALine(Vector3 leftPoint, Vector3 rightPoint, Vector3 searchPt, ref Vector3 outClosestPoint)
     {
         Vector3 v = rightPoint - leftPoint;
         Vector3 w = searchPt - leftPoint;
@@ -43,7 +43,7 @@ public class MathFcns
     /// <param name="leftPoint">Left point.</param>
     /// <param name="rightPoint">Right point.</param>
     /// <param name="searchPt">Search point.</param>
-    public static float GetClosetPointOnALine(Vector3 leftPoint, Vector3 rightPoint, Vector3 searchPt)
+    public static float GetClosestPointOnALine(Vector3 leftPoint, Vector3 rightPoint, Vector3 searchPt)
     {
         Vector3 v = rightPoint - leftPoint;
         Vector3 w = searchPt - leftPoint;
