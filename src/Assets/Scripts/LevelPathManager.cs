@@ -408,7 +408,7 @@ public class LevelPathManager
         }
 
 
-        if ( (int)retCode != 0 )
+        if ( retCode != LevelPathManager.CollidingPlane.None )
         {
             translatedPos = pathData.pathPlane.localToWorldRotation * pathPos2;
             pathPos = translatedPos + pathData.pathPlane.planeCenter;
@@ -471,7 +471,7 @@ public class LevelPathManager
             pathPos2.y = percPath * pathData.pathPlane.radiusY;
         }
 
-        if ((int)retCode != 0)
+        if (retCode != LevelPathManager.CollidingPlane.None)
         {
             translatedPos = pathData.pathPlane.localToWorldRotation * pathPos2;
             pathPos = translatedPos + pathData.pathPlane.planeCenter;
@@ -513,7 +513,7 @@ public class LevelPathManager
         }
 
 
-        if ((int)retCode != 0)
+        if (retCode != LevelPathManager.CollidingPlane.None)
         {
             translatedPos = pathData.pathPlane.localToWorldRotation * pathPos2;
             pathPos = translatedPos + pathData.pathPlane.planeCenter;
@@ -549,7 +549,7 @@ public class LevelPathManager
             pathPos2.y = percPath * pathData.pathPlane.radiusY;
         }
 
-        if ((int)retCode != 0)
+        if (retCode != LevelPathManager.CollidingPlane.None)
         {
             translatedPos = pathData.pathPlane.localToWorldRotation * pathPos2;
             pathPos = translatedPos + pathData.pathPlane.planeCenter;
