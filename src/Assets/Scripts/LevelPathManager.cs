@@ -787,11 +787,11 @@ public class LevelPathManager
             }
 
             //even when interpolating, pathsplines may have discrepencies...
-            float actualPercentToIntersein = 0.0f;
+            float actualPercentBetweenPlanes = 0.0f;
             if (thisPlaneData - nextPlaneData > 0.0f)
-                actualPercentToIntersein = (thisPlaneData - percentage) / (thisPlaneData - nextPlaneData);
+                actualPercentBetweenPlanes = (thisPlaneData - percentage) / (thisPlaneData - nextPlaneData);
 
-            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i], levelPath.pathPoints[i+1], i, i+1, actualPercentToIntersein, ref pathPlane);
+            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i], levelPath.pathPoints[i+1], i, i+1, actualPercentBetweenPlanes, ref pathPlane);
             //inside the while loop it's now thisdist < dist & nextdist > dist which means we want to interpolate between "i" and "i+1" - to find the true percentage between i and i+1, we need to work backwards because we're [looking backwards] (aka finding the last ball i, you're actually looking at the restriction found in i+1)
         }
         else      //### SECOND CASE - LOOKING FORWARDS IF THRESHOLD IS GOING TO RIGHT ###
@@ -807,11 +807,11 @@ public class LevelPathManager
                 nextPlaneData = levelPath.pathPoints[i].pathPlane.percentage;
             }
 
-            float actualPercentToIntersein = 0.0f;
+            float actualPercentBetweenPlanes = 0.0f;
             if (nextPlaneData - thisPlaneData > 0.0f)
-                actualPercentToIntersein = (percentage - thisPlaneData) / (nextPlaneData - thisPlaneData);
+                actualPercentBetweenPlanes = (percentage - thisPlaneData) / (nextPlaneData - thisPlaneData);
 
-            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i-1], levelPath.pathPoints[i], i-1, i, actualPercentToIntersein, ref pathPlane);
+            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i-1], levelPath.pathPoints[i], i-1, i, actualPercentBetweenPlanes, ref pathPlane);
         }
     }
 
@@ -854,11 +854,11 @@ public class LevelPathManager
             }
 
             //even when interpolating, pathsplines may have discrepencies...
-            float actualPercentToIntersein = 0.0f;
+            float actualPercentBetweenPlanes = 0.0f;
             if (thisPlaneData - nextPlaneData > 0.0f)
-                actualPercentToIntersein = (thisPlaneData - distance) / (thisPlaneData - nextPlaneData);
+                actualPercentBetweenPlanes = (thisPlaneData - distance) / (thisPlaneData - nextPlaneData);
 
-            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i], levelPath.pathPoints[i+1], i, i+1, actualPercentToIntersein, ref pathPlane);
+            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i], levelPath.pathPoints[i+1], i, i+1, actualPercentBetweenPlanes, ref pathPlane);
             //inside the while loop it's now thisdist < dist & nextdist > dist which means we want to interpolate between "i" and "i+1" - to find the true percentage between i and i+1, we need to work backwards because we're [looking backwards] (aka finding the last ball i, you're actually looking at the restriction found in i+1)
         }
         else      //### SECOND CASE - LOOKING FORWARDS IF THRESHOLD IS GOING TO RIGHT ###
@@ -874,11 +874,11 @@ public class LevelPathManager
                 nextPlaneData = levelPath.pathPoints[i].pathPlane.distanceOnPath;
             }
 
-            float actualPercentToIntersein = 0.0f;
+            float actualPercentBetweenPlanes = 0.0f;
             if (nextPlaneData - thisPlaneData > 0.0f)
-                actualPercentToIntersein = (distance - thisPlaneData) / (nextPlaneData - thisPlaneData);
+                actualPercentBetweenPlanes = (distance - thisPlaneData) / (nextPlaneData - thisPlaneData);
 
-            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i-1], levelPath.pathPoints[i], i-1, i, actualPercentToIntersein, ref pathPlane);
+            LevelPathManager.InterpolatePlane(levelPath.pathPoints[i-1], levelPath.pathPoints[i], i-1, i, actualPercentBetweenPlanes, ref pathPlane);
         }
     }
 
