@@ -99,8 +99,8 @@ public class PathAssetCreator : MonoBehaviour
 		pathAnimation.Sample();
 		nextPosition = objectOnPath.transform.localPosition;
 		
-		float secondPrSpec = sampleTime * pathAnimation[pathAnimation.clip.name].length;
-		int numSamples = (int)Mathf.Ceil(pathAnimation[pathAnimation.clip.name].length / secondPrSpec) + 1;
+		float secondsPerSegment = sampleTime * pathAnimation[pathAnimation.clip.name].length;
+		int numSamples = (int)Mathf.Ceil(pathAnimation[pathAnimation.clip.name].length / secondsPerSegment) + 1;
 		
 		generatedPath.numPathPoints = numSamples;
 		generatedPath.pathPoints = new MovementPathData[numSamples];
@@ -133,7 +133,7 @@ public class PathAssetCreator : MonoBehaviour
 			generatedPath.pathPoints[i].pathPlane.radiusY = scaleExtents.y;
 			generatedPath.pathPoints[i].pathPlane.distanceOnPath = totalDistance;
 			generatedPath.pathPoints[i].indexToLeftPathPlane = (int)i;			
-			pathAnimation[pathAnimation.clip.name].time += secondPrSpec;
+			pathAnimation[pathAnimation.clip.name].time += secondsPerSegment;
 		}
 		
 		pathAnimation.Rewind();
