@@ -1,10 +1,8 @@
 using UnityEngine;
 
-// Token: 0x0200108F RID: 4239
 public partial class SpriteRenderer : MonoBehaviour
 {
-	// Token: 0x0600A6F3 RID: 42739
-	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, UnityEngine.Color32 c32, int spriteIndex)
+	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Color32 c32, int spriteIndex)
 	{
 		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
 		int vertexIndex = this.GetVertexIndex(num);
@@ -45,7 +43,6 @@ public partial class SpriteRenderer : MonoBehaviour
 		return true;
 	}
 
-	// Token: 0x0600A6F4 RID: 42740
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, float zRot, int spriteIndex)
 	{
 		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
@@ -57,8 +54,8 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.rotationQuat = Quaternion.LookRotation(universePosition);
 		if (zRot != 0f)
 		{
-			Quaternion lhs = Quaternion.AngleAxis(zRot, this.forwardVector);
-			this.rotationQuat *= lhs;
+			Quaternion zRotQuat = Quaternion.AngleAxis(zRot, this.forwardVector);
+			this.rotationQuat *= zRotQuat;
 		}
 		this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x;
 		this.boxCorners[0].y = this.drawData[spriteIndex].sprInfo.referencePixel.y;
@@ -92,7 +89,6 @@ public partial class SpriteRenderer : MonoBehaviour
 		return true;
 	}
 
-	// Token: 0x0600A6F5 RID: 42741
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, int spriteIndex)
 	{
 		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
@@ -134,10 +130,8 @@ public partial class SpriteRenderer : MonoBehaviour
 		return true;
 	}
 
-	// Token: 0x0600A6F6 RID: 42742
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Vector3 scale, int spriteIndex)
 	{
-		Vector3 lhs = universePosition;
 		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
 		int vertexIndex = this.GetVertexIndex(num);
 		if (vertexIndex < 0)
@@ -160,25 +154,24 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
 		this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = lhs + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = universePosition + this.boxCorners[0];
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = lhs + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = lhs + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = lhs + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 		return true;
 	}
 
-	// Token: 0x0600A6F7 RID: 42743
-	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Vector3 scale, UnityEngine.Color32 c32, int spriteIndex)
+	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Vector3 scale, Color32 c32, int spriteIndex)
 	{
 		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
 		int vertexIndex = this.GetVertexIndex(num);
@@ -219,8 +212,7 @@ public partial class SpriteRenderer : MonoBehaviour
 		return true;
 	}
 
-	// Token: 0x0600A6F8 RID: 42744
-	public bool Update3DSpriteRelCameraStreched32(Vector3[] positionCameraSpaceList, Vector3 scale, UnityEngine.Color32 c32, int spriteIndex, int vertexIndex, float zforw)
+	public bool Update3DSpriteRelCameraStreched32(Vector3[] positionCameraSpaceList, Vector3 scale, Color32 c32, int spriteIndex, int vertexIndex, float zforw)
 	{
 		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
 		this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x * scale.x;
@@ -235,17 +227,17 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[3].x = this.boxCorners[3].x + this.drawData[spriteIndex].sprInfo.width * scale.x;
 		for (int i = 0; i < positionCameraSpaceList.Length; i += 2)
 		{
-			Vector3 vector = this.cachedCameraMatrix.MultiplyVector(positionCameraSpaceList[i]);
-			Vector3 vector2 = this.cachedCameraMatrix.MultiplyVector(positionCameraSpaceList[i + 1]);
-			if (vector.z < 0f && vector2.z < 0f)
+			Vector3 start = this.cachedCameraMatrix.MultiplyVector(positionCameraSpaceList[i]);
+			Vector3 end = this.cachedCameraMatrix.MultiplyVector(positionCameraSpaceList[i + 1]);
+			if (start.z < 0f && end.z < 0f)
 			{
-				vector.z += zforw;
-				vector2.z += zforw;
+				start.z += zforw;
+				end.z += zforw;
 			}
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = vector + this.boxCorners[0];
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = vector + this.boxCorners[1];
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = vector2 + this.boxCorners[2];
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = vector2 + this.boxCorners[3];
+			this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = start + this.boxCorners[0];
+			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = start + this.boxCorners[1];
+			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = end + this.boxCorners[2];
+			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = end + this.boxCorners[3];
 			vertexIndex += 4;
 		}
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
@@ -253,13 +245,10 @@ public partial class SpriteRenderer : MonoBehaviour
 		return true;
 	}
 
-	// Token: 0x0600A6F9 RID: 42745
-	public bool Insert3DSprite32(Vector3 universePosition, float scale, UnityEngine.Color32 c32, float zRot, int spriteIndex)
+	public bool Insert3DSprite32(Vector3 universePosition, float scale, Color32 c32, float zRot, int spriteIndex)
 	{
-		Vector3 vector = universePosition;
-		Vector3 b = universePosition - this.cachedCameraPos;
-		vector = this.cachedCameraMatrix.MultiplyVector(b);
-		if (vector.z < 0f)
+		Vector3 cameraRelPos = this.cachedCameraMatrix.MultiplyVector(universePosition - this.cachedCameraPos);
+		if (cameraRelPos.z < 0f)
 		{
 			return false;
 		}
@@ -292,26 +281,23 @@ public partial class SpriteRenderer : MonoBehaviour
 			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
 		}
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = vector + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = cameraRelPos + this.boxCorners[0];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = vector + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = cameraRelPos + this.boxCorners[1];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = vector + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = cameraRelPos + this.boxCorners[2];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = vector + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = cameraRelPos + this.boxCorners[3];
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 		return true;
 	}
 
-	// Token: 0x0600A6FA RID: 42746
-	public bool Insert3DSprite32(Vector3 universePosition, Vector3 scale, UnityEngine.Color32 c32, float zRot, int spriteIndex)
+	public bool Insert3DSprite32(Vector3 universePosition, Vector3 scale, Color32 c32, float zRot, int spriteIndex)
 	{
-		Vector3 vector = universePosition;
-		Vector3 b = universePosition - this.cachedCameraPos;
-		vector = this.cachedCameraMatrix.MultiplyVector(b);
-		if (vector.z < 0f)
+		Vector3 cameraRelPos = this.cachedCameraMatrix.MultiplyVector(universePosition - this.cachedCameraPos);
+		if (cameraRelPos.z < 0f)
 		{
 			return false;
 		}
@@ -344,15 +330,15 @@ public partial class SpriteRenderer : MonoBehaviour
 			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
 		}
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = vector + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = cameraRelPos + this.boxCorners[0];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = vector + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = cameraRelPos + this.boxCorners[1];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = vector + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = cameraRelPos + this.boxCorners[2];
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = vector + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = cameraRelPos + this.boxCorners[3];
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 		return true;
 	}
