@@ -60,22 +60,22 @@ public partial class SpriteRenderer : MonoBehaviour
 		{
 			return;
 		}
-		float num2 = SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH * zoom;
-		float num3 = SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT * zoom;
+		float width = SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH * zoom;
+		float height = SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT * zoom;
 		Color32 color = col;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex].x = this.drawData[scrIndex].scrInfo.minUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex].y = this.drawData[scrIndex].scrInfo.maxUV.y;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = new Vector3(x - 8f - this.LocalOverscanPixelX, y - 8f - this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = color;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1] = this.drawData[scrIndex].scrInfo.minUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = new Vector3(x - 8f - this.LocalOverscanPixelX, y - 8f + num3 + 16f + this.LocalOverscanPixelY, 1f);
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = new Vector3(x - 8f - this.LocalOverscanPixelX, y - 8f + height + 16f + this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = color;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].x = this.drawData[scrIndex].scrInfo.maxUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].y = this.drawData[scrIndex].scrInfo.minUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = new Vector3(x - 8f + num2 + 16f + this.LocalOverscanPixelX, y - 8f + num3 + 16f + this.LocalOverscanPixelY, 1f);
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = new Vector3(x - 8f + width + 16f + this.LocalOverscanPixelX, y - 8f + height + 16f + this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = color;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2] = this.drawData[scrIndex].scrInfo.maxUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = new Vector3(x - 8f + num2 + 16f + this.LocalOverscanPixelX, y - 8f - this.LocalOverscanPixelY, 1f);
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = new Vector3(x - 8f + width + 16f + this.LocalOverscanPixelX, y - 8f - this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = color;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 	}
@@ -88,22 +88,22 @@ public partial class SpriteRenderer : MonoBehaviour
 		{
 			return;
 		}
-		float num2 = SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH * zoomx;
-		float num3 = SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT * zoomy;
+		float width = SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH * zoomx;
+		float height = SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT * zoomy;
 		Color32 color = col;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex].x = this.drawData[scrIndex].scrInfo.minUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex].y = this.drawData[scrIndex].scrInfo.maxUV.y;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = new Vector3(x - 8f - this.LocalOverscanPixelX, y - 8f - this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = color;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1] = this.drawData[scrIndex].scrInfo.minUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = new Vector3(x - 8f - this.LocalOverscanPixelX, y - 8f + num3 + 16f + this.LocalOverscanPixelY, 1f);
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = new Vector3(x - 8f - this.LocalOverscanPixelX, y - 8f + height + 16f + this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = color;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].x = this.drawData[scrIndex].scrInfo.maxUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].y = this.drawData[scrIndex].scrInfo.minUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = new Vector3(x - 8f + num2 + 16f + this.LocalOverscanPixelX, y - 8f + num3 + 16f + this.LocalOverscanPixelY, 1f);
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = new Vector3(x - 8f + width + 16f + this.LocalOverscanPixelX, y - 8f + height + 16f + this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = color;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2] = this.drawData[scrIndex].scrInfo.maxUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = new Vector3(x - 8f + num2 + 16f + this.LocalOverscanPixelX, y - 8f - this.LocalOverscanPixelY, 1f);
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = new Vector3(x - 8f + width + 16f + this.LocalOverscanPixelX, y - 8f - this.LocalOverscanPixelY, 1f);
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = color;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 	}
@@ -154,17 +154,17 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1] = this.drawData[scrIndex].scrInfo.minUV;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y + (float)this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y += this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].x = this.drawData[scrIndex].scrInfo.maxUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].y = this.drawData[scrIndex].scrInfo.minUV.y;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].x = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].x + (float)this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].y = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].y + (float)this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].x += this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].y += this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2] = this.drawData[scrIndex].scrInfo.maxUV;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x + (float)this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x += this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 	}
@@ -185,66 +185,66 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1] = this.drawData[scrIndex].scrInfo.minUV;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y + (float)this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y += this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].x = this.drawData[scrIndex].scrInfo.maxUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3].y = this.drawData[scrIndex].scrInfo.minUV.y;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].x = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].x + (float)this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].y = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].y + (float)this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].x += this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3].y += this.drawData[scrIndex].scrInfo.textureHeight * zoomy;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2] = this.drawData[scrIndex].scrInfo.maxUV;
 		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x = this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x + (float)this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x += this.drawData[scrIndex].scrInfo.textureWidth * zoomx;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 	}
 
 	public void Insert2DSprite32Center(Vector3 universePosition, int spriteIndex)
 	{
-		Vector4 zero = Vector4.zero;
-		this.GetSpriteInfoSize(ref zero, spriteIndex);
-		universePosition.x -= zero.z * 0.5f;
-		universePosition.y -= zero.w * 0.5f;
+		Vector4 size = Vector4.zero;
+		this.GetSpriteInfoSize(ref size, spriteIndex);
+		universePosition.x -= size.z * 0.5f;
+		universePosition.y -= size.w * 0.5f;
 		this.Insert2DSprite32(universePosition, spriteIndex);
 	}
 
 	public void Insert2DSprite32CenterScale(Vector3 universePosition, float zoom, int spriteIndex)
 	{
-		Vector4 zero = Vector4.zero;
-		this.GetSpriteInfoSize(ref zero, spriteIndex);
-		universePosition.x -= zero.z * 0.5f * zoom;
-		universePosition.y -= zero.w * 0.5f * zoom;
+		Vector4 size = Vector4.zero;
+		this.GetSpriteInfoSize(ref size, spriteIndex);
+		universePosition.x -= size.z * 0.5f * zoom;
+		universePosition.y -= size.w * 0.5f * zoom;
 		Vector3 dimensionRatio = new Vector3(zoom, zoom, 1f);
 		this.Insert2DSprite32(universePosition, dimensionRatio, spriteIndex);
 	}
 
 	public void Insert2DSprite32CenterScaleColor(Vector3 universePosition, float zoom, Color32 col, int spriteIndex)
 	{
-		Vector4 zero = Vector4.zero;
-		this.GetSpriteInfoSize(ref zero, spriteIndex);
-		universePosition.x -= zero.z * 0.5f * zoom;
-		universePosition.y -= zero.w * 0.5f * zoom;
+		Vector4 size = Vector4.zero;
+		this.GetSpriteInfoSize(ref size, spriteIndex);
+		universePosition.x -= size.z * 0.5f * zoom;
+		universePosition.y -= size.w * 0.5f * zoom;
 		Vector3 dimensionRatio = new Vector3(zoom, zoom, 1f);
 		this.Insert2DSprite32(universePosition, dimensionRatio, col, spriteIndex);
 	}
 
 	public void Insert2DSprite32CenterScale(Vector3 universePosition, float zoomx, float zoomy, int spriteIndex)
 	{
-		Vector4 zero = Vector4.zero;
-		this.GetSpriteInfoSize(ref zero, spriteIndex);
-		universePosition.x -= zero.z * 0.5f * zoomx;
-		universePosition.y -= zero.w * 0.5f * zoomy;
+		Vector4 size = Vector4.zero;
+		this.GetSpriteInfoSize(ref size, spriteIndex);
+		universePosition.x -= size.z * 0.5f * zoomx;
+		universePosition.y -= size.w * 0.5f * zoomy;
 		Vector3 dimensionRatio = new Vector3(zoomx, zoomy, 1f);
 		this.Insert2DSprite32(universePosition, dimensionRatio, spriteIndex);
 	}
 
 	public void Insert2DSprite32CenterScaleColor(Vector3 universePosition, float zoomx, float zoomy, Color32 col, int spriteIndex)
 	{
-		Vector4 zero = Vector4.zero;
-		this.GetSpriteInfoSize(ref zero, spriteIndex);
-		universePosition.x -= zero.z * 0.5f * zoomx;
-		universePosition.y -= zero.w * 0.5f * zoomy;
+		Vector4 size = Vector4.zero;
+		this.GetSpriteInfoSize(ref size, spriteIndex);
+		universePosition.x -= size.z * 0.5f * zoomx;
+		universePosition.y -= size.w * 0.5f * zoomy;
 		Vector3 dimensionRatio = new Vector3(zoomx, zoomy, 1f);
 		this.Insert2DSprite32(universePosition, dimensionRatio, col, spriteIndex);
 	}
@@ -257,39 +257,39 @@ public partial class SpriteRenderer : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = universePosition;
-		vector.x -= this.drawData[spriteIndex].sprInfo.referencePixel.x;
-		vector.y -= this.drawData[spriteIndex].sprInfo.referencePixel.y;
-		Vector3 v = vector;
-		v.x += this.drawData[spriteIndex].sprInfo.width;
-		v.y += this.drawData[spriteIndex].sprInfo.height;
+		Vector3 pos = universePosition;
+		pos.x -= this.drawData[spriteIndex].sprInfo.referencePixel.x;
+		pos.y -= this.drawData[spriteIndex].sprInfo.referencePixel.y;
+		Vector3 posBR = pos;
+		posBR.x += this.drawData[spriteIndex].sprInfo.width;
+		posBR.y += this.drawData[spriteIndex].sprInfo.height;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = vector;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = pos;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].x = vector.x;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y = v.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].z = vector.z;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].x = pos.x;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y = posBR.y;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].z = pos.z;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = v;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = posBR;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x = v.x;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].y = vector.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].z = vector.z;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x = posBR.x;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].y = pos.y;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].z = pos.z;
 		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 	}
 
 	public void Insert2DSprite32Center(Vector3 universePosition, Color32 c32, int spriteIndex)
 	{
-		Vector4 zero = Vector4.zero;
-		this.GetSpriteInfoSize(ref zero, spriteIndex);
-		universePosition.x -= zero.z * 0.5f;
-		universePosition.y -= zero.w * 0.5f;
+		Vector4 size = Vector4.zero;
+		this.GetSpriteInfoSize(ref size, spriteIndex);
+		universePosition.x -= size.z * 0.5f;
+		universePosition.y -= size.w * 0.5f;
 		this.Insert2DSprite32(universePosition, c32, spriteIndex);
 	}
 
@@ -301,30 +301,30 @@ public partial class SpriteRenderer : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = universePosition;
-		vector.x -= this.drawData[spriteIndex].sprInfo.referencePixel.x;
-		vector.y -= this.drawData[spriteIndex].sprInfo.referencePixel.y;
-		Vector3 v = vector;
-		v.x += this.drawData[spriteIndex].sprInfo.width;
-		v.y += this.drawData[spriteIndex].sprInfo.height;
+		Vector3 pos = universePosition;
+		pos.x -= this.drawData[spriteIndex].sprInfo.referencePixel.x;
+		pos.y -= this.drawData[spriteIndex].sprInfo.referencePixel.y;
+		Vector3 posBR = pos;
+		posBR.x += this.drawData[spriteIndex].sprInfo.width;
+		posBR.y += this.drawData[spriteIndex].sprInfo.height;
 		for (int i = 0; i < 4; i++)
 		{
 			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
 		}
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = vector;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = pos;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].x = vector.x;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y = v.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].z = vector.z;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].x = pos.x;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].y = posBR.y;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1].z = pos.z;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = v;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = posBR;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
 		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x = v.x;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].y = vector.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].z = vector.z;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].x = posBR.x;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].y = pos.y;
+		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2].z = pos.z;
 		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
 	}
 
