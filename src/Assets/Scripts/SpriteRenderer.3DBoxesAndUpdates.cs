@@ -148,9 +148,8 @@ public partial class SpriteRenderer: MonoBehaviour
 
     public void Update3DSprite32(int quadId, Vector3 universePosition, int spriteIndex)
     {
-        Vector3 cameraSpacePos = universePosition;
         Vector3 relativePos = universePosition - this.renderCamera.transform.position;
-        cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(relativePos);
+        Vector3 cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(relativePos);
         int vertexId = quadId * 4;
         this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x;
         this.boxCorners[0].y = this.drawData[spriteIndex].sprInfo.referencePixel.y;
@@ -175,9 +174,8 @@ public partial class SpriteRenderer: MonoBehaviour
     }
     public void Update3DSprite32(int quadId, Vector3 universePosition, float zRot, int spriteIndex)
     {
-        Vector3 cameraSpacePos = universePosition;
         Vector3 relativePosition = universePosition - this.renderCamera.transform.position;
-        cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(relativePosition);
+        Vector3 cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(relativePosition);
         int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
         int vertexId = quadId * 4;
         this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x;
@@ -224,9 +222,8 @@ public partial class SpriteRenderer: MonoBehaviour
     public void Update3DSprite32(int quadId, Vector3 universePosition, Color32 c32,
     int spriteIndex)
     {
-        Vector3 relativePosition = universePosition;
         Vector3 displace = universePosition - this.renderCamera.transform.position;
-        relativePosition = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
+        Vector3 relativePosition = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
         int vertexId = quadId * 4;
         this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x;
         this.boxCorners[0].y = this.drawData[spriteIndex].sprInfo.referencePixel.y;
@@ -281,9 +278,8 @@ public partial class SpriteRenderer: MonoBehaviour
     public void Update3DSprite32 (int quadId, Vector3 universePosition, Vector3 scale,
     int spriteIndex)
     {
-        Vector3 cameraSpacePos = universePosition;
         Vector3 displace =  universePosition - this.renderCamera.transform.position;
-        cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
+        Vector3 cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
         int spriteMeshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
         int vertexId = quadId * 4;
         this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x * scale.x;
@@ -322,9 +318,8 @@ public partial class SpriteRenderer: MonoBehaviour
     public void Update3DSprite32(int quadId, Vector3 universePosition, Vector3 scale,
         Color32 c32, int spriteIndex)
         {
-            Vector3 cameraSpacePos = universePosition;
             Vector3 displace = universePosition - this.renderCamera.transform.position;
-            cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
+            Vector3 cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
             int spriteMeshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
             int vertexId = quadId * 4;
             this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x * scale.x;
@@ -364,9 +359,8 @@ public partial class SpriteRenderer: MonoBehaviour
     public void Update3DSprite32 (int quadId, Vector3 universePosition, Vector3 scale,
         Color32 c32, float zRot, int spriteIndex)
     {
-        Vector3 cameraSpacePos = universePosition;
         Vector3 displace = universePosition - this.renderCamera.transform.position;
-        cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
+        Vector3 cameraSpacePos = this.renderCamera.transform.worldToLocalMatrix.MultiplyVector(displace);
         int spriteMeshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
         int vertexId = quadId * 4;
         this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x * scale.x;

@@ -3,8 +3,7 @@ using UnityEngine;
 public partial class SpriteRenderer : MonoBehaviour {
 
 	public bool Insert3DSprite32(Vector3 universePosition, int spriteIndex) {
-		Vector3 cameraRelPos = universePosition;
-		cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
+		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
 		if (cameraRelPos.z < 0)
 			return false;
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
@@ -40,8 +39,7 @@ public partial class SpriteRenderer : MonoBehaviour {
 	}
 
 	public bool Insert3DSprite32(Vector3 universePosition, float zRot, int spriteIndex) {
-		Vector3 cameraRelPos = universePosition;
-		cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
+		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
 		if (cameraRelPos.z < 0)
 			return false;
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
@@ -83,8 +81,7 @@ public partial class SpriteRenderer : MonoBehaviour {
 	}
 
 	public bool Insert3DSprite32(Vector3 universePosition, Color32 c32, int spriteIndex) {
-		Vector3 cameraRelPos = universePosition;
-		cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
+		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
 		if (cameraRelPos.z < 0)
 			return false;
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
@@ -219,8 +216,7 @@ public partial class SpriteRenderer : MonoBehaviour {
 	}
 
 	public bool Insert3DSprite32(Vector3 universePosition, Vector3 scale, int spriteIndex) {
-		Vector3 cameraRelPos = universePosition;
-		cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
+		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
 		if (cameraRelPos.z < 0)
 			return false;
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
@@ -257,8 +253,7 @@ public partial class SpriteRenderer : MonoBehaviour {
 
 
 	public bool Insert3DSprite32(Vector3 universePosition, Vector3 scale, Color32 c32, int spriteIndex) {
-		Vector3 cameraRelPos = universePosition;
-		cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
+		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
 		if (cameraRelPos.z < 0)
 			return false;
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
@@ -292,8 +287,7 @@ public partial class SpriteRenderer : MonoBehaviour {
 	}
 
 	public bool Insert3DSpriteFlipped32(Vector3 universePosition, Vector3 scale, Color32 c32, int spriteIndex) {
-		Vector3 cameraRelPos = universePosition;
-		cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
+		Vector3 cameraRelPos = cachedCameraMatrix.MultiplyVector(universePosition - cachedCameraPos);
 		if (cameraRelPos.z < 0)
 			return false;
 		int atlas = drawData[spriteIndex].meshIndex + drawData[spriteIndex].sprInfo.textureIndex;
