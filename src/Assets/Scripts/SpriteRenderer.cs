@@ -248,7 +248,7 @@ public partial class SpriteRenderer : MonoBehaviour
 	{
 		float X = n % 5;
 		float Y = n / 5;
-		float type = 0.1875f;
+		float cellSize = 0.1875f;
 
 		float HalfSide = 48 * scale;
 
@@ -257,10 +257,10 @@ public partial class SpriteRenderer : MonoBehaviour
 		HeatEngineVertices[NbHeatEngine + 2] = pos + new Vector3(-HalfSide, -HalfSide, 0);
 		HeatEngineVertices[NbHeatEngine + 3] = pos + new Vector3(HalfSide, -HalfSide, 0);
 
-		HeatEngineUV[NbHeatEngine] = new Vector2(X * type, Y * type + type);
-		HeatEngineUV[NbHeatEngine + 1] = new Vector2(X * type + type, Y * type + type);
-		HeatEngineUV[NbHeatEngine + 2] = new Vector2(X * type, Y * type);
-		HeatEngineUV[NbHeatEngine + 3] = new Vector2(X * type + type, Y * type);
+		HeatEngineUV[NbHeatEngine] = new Vector2(X * cellSize, Y * cellSize + cellSize);
+		HeatEngineUV[NbHeatEngine + 1] = new Vector2(X * cellSize + cellSize, Y * cellSize + cellSize);
+		HeatEngineUV[NbHeatEngine + 2] = new Vector2(X * cellSize, Y * cellSize);
+		HeatEngineUV[NbHeatEngine + 3] = new Vector2(X * cellSize + cellSize, Y * cellSize);
 
 		Color temp = new Color(1.0f, 1.0f, 1.0f, alpha);
 
@@ -661,7 +661,7 @@ public partial class SpriteRenderer : MonoBehaviour
 	{
 		if (NbHeatEngine < LastNbHeatEngine)
 			for (int i = NbHeatEngine; i < LastNbHeatEngine; i++) {
-				HeatEngineVertices[i] = new Vector3(0f, 0f, -1f);
+				HeatEngineVertices[i] = ClearVertex;
 			}
 
 		if (NbHeatEngine > 0) {
