@@ -85,8 +85,7 @@ public static class IconManagerPauseScript
 
                 if (applyratio)
                 {
-                    float r = 0.625f;
-                    float factor = r / GameController.OriginalScreenRatio;
+                    float factor = SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio;
                     scale.x = scale.x * factor;
                 }
 
@@ -292,7 +291,7 @@ public static class IconManagerPauseScript
                         
                         if(vv == 0)
                         {
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, 90 + 10);
+                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, (int)EnumSprite.SPR.SPR_font_plus);
                         }
                         else
                         {
@@ -302,10 +301,10 @@ public static class IconManagerPauseScript
                             if (f1 > 0)
                             {
                                 px -= 14;
-                                SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale*0.7f, col2, 90 + f1);
+                                SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale*0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + f1);
                                 px += 14 * 2;
                             }
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, 90 + vv);
+                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + vv);
                         }
 
                         SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);

@@ -93,8 +93,7 @@ public static class IconManagerScript
 
             if (applyratio)
             {
-                float r = 0.625f;
-                float factor = r / GameController.OriginalScreenRatio;
+                float factor = SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio;
                 scale.x = scale.x * factor;
             }
 
@@ -124,8 +123,7 @@ public static class IconManagerScript
 
                 if (applyratio)
                 {
-                    float r = 0.625f;
-                    float factor = r / GameController.OriginalScreenRatio;
+                    float factor = SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio;
                     scale.x = scale.x * factor;
                 }
 
@@ -207,8 +205,7 @@ public static class IconManagerScript
         {
             if (ListeIcon[handle].RingValue < 0)
             {
-                float r = 0.625f;
-                float factor = r / GameController.OriginalScreenRatio;
+                float factor = SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio;
 
                 //Init ring
                 for (int i = 0; i < 20; i++)
@@ -383,7 +380,7 @@ public static class IconManagerScript
             int cv = v / (divider);
             v = v - (cv * divider);
 
-            SR.Insert2DSprite32(pos, scale, 90 + cv);
+            SR.Insert2DSprite32(pos, scale, (int)EnumSprite.SPR.SPR_font_score + cv);
             divider = divider / 10;
             pos.x += 40 * scale.x;
         }
@@ -393,10 +390,10 @@ public static class IconManagerScript
         SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_FONT_LIGHT);
         AfficheNumber(new Vector3(x, y, 1), new Vector3(scalex, scaley, 1), nb, 1, SR);
         //mutiply sign
-        SR.Insert2DSprite32(new Vector3(x + 48 * scalex, y - 30 * scaley, 1), new Vector3(0.8f * scalex, 0.8f * scaley, 1), 20);
+        SR.Insert2DSprite32(new Vector3(x + 48 * scalex, y - 30 * scaley, 1), new Vector3(0.8f * scalex, 0.8f * scaley, 1), (int)EnumSprite.SPR.SPR_fois);
         //allumette
         SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_LIGHT);
-        SR.Insert2DSprite32CenterScale(new Vector3(x + 0 * scalex, y - 0 * scaley, 1), scalex, scaley, 41);
+        SR.Insert2DSprite32CenterScale(new Vector3(x + 0 * scalex, y - 0 * scaley, 1), scalex, scaley, (int)EnumSprite.SPR.SPR_allumette_rouge);
 
         SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
 
@@ -503,7 +500,7 @@ public static class IconManagerScript
 
                         if (vv == 0)
                         {
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, 90 + 10);
+                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, (int)EnumSprite.SPR.SPR_font_plus);
                         }
                         else
                         {
@@ -513,10 +510,10 @@ public static class IconManagerScript
                             if (f1 > 0)
                             {
                                 px -= 14;
-                                SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, 90 + f1);
+                                SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + f1);
                                 px += 14 * 2;
                             }
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, 90 + vv);
+                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + vv);
                         }
                         SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
                     }
