@@ -45,11 +45,11 @@ public class MyFireWorkScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        int num = p.GetParticles(m_Particles);
+        int nbParticles = p.GetParticles(m_Particles);
 
-        if(num > NbAlive)
+        if(nbParticles > NbAlive)
         {
-            NbAlive = num;
+            NbAlive = nbParticles;
 
             if (PauseScript.PauseStatus == 0)
             {
@@ -70,14 +70,14 @@ public class MyFireWorkScript : MonoBehaviour
             }
         }
 
-        if ( num < NbAlive)
+        if ( nbParticles < NbAlive)
         {
-            NbStillAlive = num;
+            NbStillAlive = nbParticles;
             NbAlive--;
         }
 
         bool todelete = false;
-        for (int n = 0; n < num;n++)
+        for (int n = 0; n < nbParticles;n++)
         {
             if (m_Particles[n].lifetime < 0.1f)
             {
@@ -94,7 +94,7 @@ public class MyFireWorkScript : MonoBehaviour
 
         if(todelete)
         {
-            p.SetParticles(m_Particles, num);
+            p.SetParticles(m_Particles, nbParticles);
         }
 
         if((NbAlive == 0) && (AutoDisable > 0))
