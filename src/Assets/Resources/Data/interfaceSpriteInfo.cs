@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// Clase interfaceSpriteInfo
-
 public class interfaceSpriteInfo
 {
     public static SPRSpriteInfo[] spriteInfo = new SPRSpriteInfo[]
