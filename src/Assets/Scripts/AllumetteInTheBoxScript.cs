@@ -118,8 +118,8 @@ public class AllumetteInTheBoxScript : MonoBehaviour {
             texture[ind_vertex + 1] = new Vector2(1, (float)i / (float)taille_bois);
 
 
-            TheVertex[ind_vertex] = new Vector3(-0.4f, 0.4f, start_x - (float)(i * division_segment));
-            TheVertex[ind_vertex + 1] = new Vector3(0.4f, 0.4f, start_x - (float)(i * division_segment));
+            TheVertex[ind_vertex] = new Vector3(-0.4f, 0.4f, start_x - i * division_segment);
+            TheVertex[ind_vertex + 1] = new Vector3(0.4f, 0.4f, start_x - i * division_segment);
 
             ind_vertex += 2;
 
@@ -151,8 +151,8 @@ public class AllumetteInTheBoxScript : MonoBehaviour {
             texture[ind_vertex + 1] = new Vector2(1, (float)i / (float)taille_bois);
 
 
-            TheVertex[ind_vertex] = new Vector3(0.4f, -0.4f, start_x - (float)(i * division_segment));
-            TheVertex[ind_vertex + 1] = new Vector3(-0.4f, -0.4f, start_x - (float)(i * division_segment));
+            TheVertex[ind_vertex] = new Vector3(0.4f, -0.4f, start_x - i * division_segment);
+            TheVertex[ind_vertex + 1] = new Vector3(-0.4f, -0.4f, start_x - i * division_segment);
 
             ind_vertex += 2;
 
@@ -182,8 +182,8 @@ public class AllumetteInTheBoxScript : MonoBehaviour {
             texture[ind_vertex + 1] = new Vector2(1, (float)i / (float)taille_bois);
 
 
-            TheVertex[ind_vertex] = new Vector3(-0.4f, -0.4f, start_x - (float)(i * division_segment));
-            TheVertex[ind_vertex + 1] = new Vector3(-0.4f, 0.4f, start_x - (float)(i * division_segment));
+            TheVertex[ind_vertex] = new Vector3(-0.4f, -0.4f, start_x - i * division_segment);
+            TheVertex[ind_vertex + 1] = new Vector3(-0.4f, 0.4f, start_x - i * division_segment);
 
             ind_vertex += 2;
 
@@ -213,8 +213,8 @@ public class AllumetteInTheBoxScript : MonoBehaviour {
             texture[ind_vertex + 1] = new Vector2(1, (float)i / (float)taille_bois);
 
 
-            TheVertex[ind_vertex] = new Vector3(0.4f, 0.4f, start_x - (float)(i * division_segment));
-            TheVertex[ind_vertex + 1] = new Vector3(0.4f, -0.4f, start_x - (float)(i * division_segment));
+            TheVertex[ind_vertex] = new Vector3(0.4f, 0.4f, start_x - i * division_segment);
+            TheVertex[ind_vertex + 1] = new Vector3(0.4f, -0.4f, start_x - i * division_segment);
 
             ind_vertex += 2;
 
@@ -247,10 +247,10 @@ public class AllumetteInTheBoxScript : MonoBehaviour {
         texture[ind_vertex + 3] = new Vector2(1, 1);
 
 
-        TheVertex[ind_vertex] = new Vector3(-0.4f, -0.4f, start_x - (float)((taille_bois - 1) * division_segment));
-        TheVertex[ind_vertex + 1] = new Vector3(-0.4f, 0.4f, start_x - (float)((taille_bois - 1) * division_segment));
-        TheVertex[ind_vertex + 2] = new Vector3(0.4f, -0.4f, start_x - (float)((taille_bois - 1) * division_segment));
-        TheVertex[ind_vertex + 3] = new Vector3(0.4f, 0.4f, start_x - (float)((taille_bois - 1) * division_segment));
+        TheVertex[ind_vertex] = new Vector3(-0.4f, -0.4f, start_x - (taille_bois - 1) * division_segment);
+        TheVertex[ind_vertex + 1] = new Vector3(-0.4f, 0.4f, start_x - (taille_bois - 1) * division_segment);
+        TheVertex[ind_vertex + 2] = new Vector3(0.4f, -0.4f, start_x - (taille_bois - 1) * division_segment);
+        TheVertex[ind_vertex + 3] = new Vector3(0.4f, 0.4f, start_x - (taille_bois - 1) * division_segment);
 
         ind_vertex += 4;
 
