@@ -4,15 +4,15 @@ public partial class SpriteRenderer : MonoBehaviour
 {
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Color32 c32, int spriteIndex)
 	{
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
 		}
 		for (int i = 0; i < 4; i++)
 		{
-			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
+			this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + i] = c32;
 		}
 		this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x;
 		this.boxCorners[0].y = this.drawData[spriteIndex].sprInfo.referencePixel.y;
@@ -29,24 +29,24 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[1] = this.rotationQuat * this.boxCorners[1];
 		this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
 		this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = universePosition + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = universePosition + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, float zRot, int spriteIndex)
 	{
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
@@ -71,28 +71,28 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[1] = this.rotationQuat * this.boxCorners[1];
 		this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
 		this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = universePosition + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = universePosition + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 1] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 3] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 2] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, int spriteIndex)
 	{
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
@@ -112,28 +112,28 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[1] = this.rotationQuat * this.boxCorners[1];
 		this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
 		this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = universePosition + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = universePosition + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 1] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 3] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 2] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Vector3 scale, int spriteIndex)
 	{
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
@@ -153,28 +153,28 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[1] = this.rotationQuat * this.boxCorners[1];
 		this.boxCorners[2] = this.rotationQuat * this.boxCorners[2];
 		this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = universePosition + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 1] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 3] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + 2] = this.whiteColor;
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = universePosition + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 1] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 3] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + 2] = this.whiteColor;
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 
 	public bool Insert3DSpriteCameraSpace32(Vector3 universePosition, Vector3 scale, Color32 c32, int spriteIndex)
 	{
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
@@ -196,25 +196,25 @@ public partial class SpriteRenderer : MonoBehaviour
 		this.boxCorners[3] = this.rotationQuat * this.boxCorners[3];
 		for (int i = 0; i < 4; i++)
 		{
-			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
+			this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + i] = c32;
 		}
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = universePosition + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = universePosition + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = universePosition + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = universePosition + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = universePosition + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 
 	public bool Update3DSpriteRelCameraStreched32(Vector3[] positionCameraSpaceList, Vector3 scale, Color32 c32, int spriteIndex, int vertexIndex, float zforw)
 	{
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
 		this.boxCorners[0].x = -this.drawData[spriteIndex].sprInfo.referencePixel.x * scale.x;
 		this.boxCorners[0].y = this.drawData[spriteIndex].sprInfo.referencePixel.y * scale.y;
 		this.boxCorners[0].z = 0f;
@@ -234,14 +234,14 @@ public partial class SpriteRenderer : MonoBehaviour
 				start.z += zforw;
 				end.z += zforw;
 			}
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = start + this.boxCorners[0];
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = start + this.boxCorners[1];
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = end + this.boxCorners[2];
-			this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = end + this.boxCorners[3];
+			this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = start + this.boxCorners[0];
+			this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = start + this.boxCorners[1];
+			this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = end + this.boxCorners[2];
+			this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = end + this.boxCorners[3];
 			vertexIndex += 4;
 		}
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
-		this.meshList[this.renderParamsIdx][num].currFrameQuadIndex = vertexIndex;
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].currFrameQuadIndex = vertexIndex;
 		return true;
 	}
 
@@ -252,8 +252,8 @@ public partial class SpriteRenderer : MonoBehaviour
 		{
 			return false;
 		}
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
@@ -278,19 +278,19 @@ public partial class SpriteRenderer : MonoBehaviour
 		}
 		for (int i = 0; i < 4; i++)
 		{
-			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
+			this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + i] = c32;
 		}
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = cameraRelPos + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = cameraRelPos + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = cameraRelPos + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = cameraRelPos + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = cameraRelPos + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = cameraRelPos + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = cameraRelPos + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = cameraRelPos + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 
@@ -301,8 +301,8 @@ public partial class SpriteRenderer : MonoBehaviour
 		{
 			return false;
 		}
-		int num = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
-		int vertexIndex = this.GetVertexIndex(num);
+		int meshIndex = this.drawData[spriteIndex].meshIndex + this.drawData[spriteIndex].sprInfo.textureIndex;
+		int vertexIndex = this.GetVertexIndex(meshIndex);
 		if (vertexIndex < 0)
 		{
 			return false;
@@ -327,19 +327,19 @@ public partial class SpriteRenderer : MonoBehaviour
 		}
 		for (int i = 0; i < 4; i++)
 		{
-			this.meshList[this.renderParamsIdx][num].colors32[vertexIndex + i] = c32;
+			this.meshList[this.renderParamsIdx][meshIndex].colors32[vertexIndex + i] = c32;
 		}
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex] = cameraRelPos + this.boxCorners[0];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 1] = cameraRelPos + this.boxCorners[1];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 3] = cameraRelPos + this.boxCorners[2];
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
-		this.meshList[this.renderParamsIdx][num].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
-		this.meshList[this.renderParamsIdx][num].verts[vertexIndex + 2] = cameraRelPos + this.boxCorners[3];
-		this.meshList[this.renderParamsIdx][num].vertexDataSet = false;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex] = this.drawData[spriteIndex].sprInfo.startUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex] = cameraRelPos + this.boxCorners[0];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].x = this.drawData[spriteIndex].sprInfo.startUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 1].y = this.drawData[spriteIndex].sprInfo.endUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 1] = cameraRelPos + this.boxCorners[1];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 3] = this.drawData[spriteIndex].sprInfo.endUV;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 3] = cameraRelPos + this.boxCorners[2];
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].x = this.drawData[spriteIndex].sprInfo.endUV.x;
+		this.meshList[this.renderParamsIdx][meshIndex].uv[vertexIndex + 2].y = this.drawData[spriteIndex].sprInfo.startUV.y;
+		this.meshList[this.renderParamsIdx][meshIndex].verts[vertexIndex + 2] = cameraRelPos + this.boxCorners[3];
+		this.meshList[this.renderParamsIdx][meshIndex].vertexDataSet = false;
 		return true;
 	}
 }
