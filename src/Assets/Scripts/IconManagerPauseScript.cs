@@ -206,8 +206,8 @@ public static class IconManagerPauseScript
 
         float t = GameController.DeltaTimeFloat;
 
-        SpriteRenderer SRShadow = GameScript.SpriteOverlay;
-        SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
+        SpriteRenderer SR = GameScript.SpriteOverlay;
+        SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
 
         bool hasshadow = false;
 
@@ -233,11 +233,11 @@ public static class IconManagerPauseScript
                 {
                     if (ListeIcon[n].Actif)
                     {
-                        SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cact, ListeIcon[n].Spr);
+                        SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cact, ListeIcon[n].Spr);
                     }
                     else
                     {
-                        SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cnoact, ListeIcon[n].Spr);
+                        SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cnoact, ListeIcon[n].Spr);
                     }
 
                     if (bTouch)
@@ -282,7 +282,7 @@ public static class IconManagerPauseScript
                             col2.a = 64;
                         }
 
-                        SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_LIGHT);
+                        SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_LIGHT);
                         int vv = ListeIcon[n].Value;
                         if (vv > 99)
                         {
@@ -291,7 +291,7 @@ public static class IconManagerPauseScript
                         
                         if(vv == 0)
                         {
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, (int)EnumSprite.SPR.SPR_font_plus);
+                            SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, (int)EnumSprite.SPR.SPR_font_plus);
                         }
                         else
                         {
@@ -301,13 +301,13 @@ public static class IconManagerPauseScript
                             if (f1 > 0)
                             {
                                 px -= 14;
-                                SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale*0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + f1);
+                                SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale*0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + f1);
                                 px += 14 * 2;
                             }
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + vv);
+                            SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + vv);
                         }
 
-                        SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
+                        SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
                     }
                 }
             }
@@ -317,7 +317,7 @@ public static class IconManagerPauseScript
         {
             Color32 cdark = new Color32(0, 0, 0, 64);
             Vector3 offset = new Vector3(12, 12, 0);
-            SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_SHADOW); //Dark render
+            SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_SHADOW); //Dark render
 
             for (int i = 0; i < 16; i++)
             {
@@ -329,7 +329,7 @@ public static class IconManagerPauseScript
                         {
                             if (ListeIcon[i].Visible)
                             {
-                                SRShadow.Insert2DSprite32(ListeIcon[i].Pos + offset, ListeIcon[i].Scale, cdark, ListeIcon[i].Spr);
+                                SR.Insert2DSprite32(ListeIcon[i].Pos + offset, ListeIcon[i].Scale, cdark, ListeIcon[i].Spr);
                             }
                         }
                     }

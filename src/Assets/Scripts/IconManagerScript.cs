@@ -415,8 +415,8 @@ public static class IconManagerScript
 
         float t = GameController.DeltaTimeFloat;
 
-        SpriteRenderer SRShadow = GameScript.SpriteOverlay;
-        SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
+        SpriteRenderer SR = GameScript.SpriteOverlay;
+        SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
 
         bool hasshadow = false;
 
@@ -442,11 +442,11 @@ public static class IconManagerScript
                 {
                     if (ListeIcon[n].Actif)
                     {
-                        SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cact, ListeIcon[n].Spr);
+                        SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cact, ListeIcon[n].Spr);
                     }
                     else
                     {
-                        SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cnoact, ListeIcon[n].Spr);
+                        SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, cnoact, ListeIcon[n].Spr);
                     }
 
                     if (bTouch)
@@ -491,7 +491,7 @@ public static class IconManagerScript
                             col2.a = 64;
                         }
 
-                        SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_LIGHT);
+                        SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_LIGHT);
                         int vv = ListeIcon[n].Value;
                         if (vv > 99)
                         {
@@ -500,7 +500,7 @@ public static class IconManagerScript
 
                         if (vv == 0)
                         {
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, (int)EnumSprite.SPR.SPR_font_plus);
+                            SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(96, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale, col2, (int)EnumSprite.SPR.SPR_font_plus);
                         }
                         else
                         {
@@ -510,18 +510,18 @@ public static class IconManagerScript
                             if (f1 > 0)
                             {
                                 px -= 14;
-                                SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + f1);
+                                SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + f1);
                                 px += 14 * 2;
                             }
-                            SRShadow.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + vv);
+                            SR.Insert2DSprite32(ListeIcon[n].Pos + new Vector3(px, 112, 0) + new Vector3(2, 4, 0) * ListeIcon[n].AnimationPush, ListeIcon[n].Scale * 0.7f, col2, (int)EnumSprite.SPR.SPR_font_score + vv);
                         }
-                        SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
+                        SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
                     }
 
 
                     if (ListeIcon[n].ValueTrade >= 0)
                     {
-                        AfficheNumberFoisAllumette(ListeIcon[n].Pos.x + 85 * ListeIcon[n].Scale.x + 2 * ListeIcon[n].AnimationPush, ListeIcon[n].Pos.y + 128 * ListeIcon[n].Scale.y + 4 * ListeIcon[n].AnimationPush, 0.6f * ListeIcon[n].Scale.x, 0.6f * ListeIcon[n].Scale.y, ListeIcon[n].ValueTrade, SRShadow);
+                        AfficheNumberFoisAllumette(ListeIcon[n].Pos.x + 85 * ListeIcon[n].Scale.x + 2 * ListeIcon[n].AnimationPush, ListeIcon[n].Pos.y + 128 * ListeIcon[n].Scale.y + 4 * ListeIcon[n].AnimationPush, 0.6f * ListeIcon[n].Scale.x, 0.6f * ListeIcon[n].Scale.y, ListeIcon[n].ValueTrade, SR);
                     }
 
                     if (ListeIcon[n].RingValue >= 0) //I use little ring as indicator ;
@@ -529,9 +529,9 @@ public static class IconManagerScript
 
                         if (ListeIcon[n].Actif)
                         {
-                            SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_DARK);
-                            SRShadow.Insert2DRing32(ListeIcon[n].CenterPos, ref OffsetRing, ref ColorRing, 19);
-                            SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
+                            SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_DARK);
+                            SR.Insert2DRing32(ListeIcon[n].CenterPos, ref OffsetRing, ref ColorRing, 19);
+                            SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_NORMAL);
                         }
 
                     }
@@ -544,7 +544,7 @@ public static class IconManagerScript
         {
             Color32 cdark = new Color32(0, 0, 0, 64);
             Vector3 offset = new Vector3(12, 12, 0);
-            SRShadow.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_SHADOW); //Dark render
+            SR.SetRenderingParametersIndex(RENDER_PARAM_SPRITE_ICON_SHADOW); //Dark render
 
             for (int i = 0; i < 16; i++)
             {
@@ -556,7 +556,7 @@ public static class IconManagerScript
                         {
                             if (ListeIcon[i].Visible)
                             {
-                                SRShadow.Insert2DSprite32(ListeIcon[i].Pos + offset, ListeIcon[i].Scale, cdark, ListeIcon[i].Spr);
+                                SR.Insert2DSprite32(ListeIcon[i].Pos + offset, ListeIcon[i].Scale, cdark, ListeIcon[i].Spr);
                             }
                         }
                     }
