@@ -1213,26 +1213,26 @@ if(MusicFadeOut){
 		//--------------
 		switch(CurrentMusic){
 				case MUSIC.MUSIC_level:
-					AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicLevel;
+					AudioSourceMusic.clip=GameController.GCO.MusicLevel;
 					AudioSourceMusic.loop=true;
 					AudioSourceMusic.volume=DataOption.MusicVolume;
 					OriginalVolume=1.0f;
 					break;
 
 				case MUSIC.MUSIC_phase1:
-					AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicPhase1;
+					AudioSourceMusic.clip=GameController.GCO.MusicPhase1;
 					AudioSourceMusic.loop=true;
 					AudioSourceMusic.volume=DataOption.MusicVolume;
 					OriginalVolume=1.0f;
 					break;
 				case MUSIC.MUSIC_jingleP:
-					AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicJingleP;
+					AudioSourceMusic.clip=GameController.GCO.MusicJingleP;
 					AudioSourceMusic.loop=false;
 					AudioSourceMusic.volume=DataOption.MusicVolume;
 					OriginalVolume=1.0f;
 					break;
 				case MUSIC.MUSIC_jingleN:
-					AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicJungleN;
+					AudioSourceMusic.clip=GameController.GCO.MusicJungleN;
 					AudioSourceMusic.loop=false;
 					AudioSourceMusic.volume=DataOption.MusicVolume;
 					OriginalVolume=1.0f;
@@ -1242,37 +1242,37 @@ if(MusicFadeOut){
 					OriginalVolume=0.0f;
 					break;
 				case MUSIC.MUSIC_title:
-						AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicTitle;
+						AudioSourceMusic.clip=GameController.GCO.MusicTitle;
 						AudioSourceMusic.loop=true;
 						AudioSourceMusic.volume=DataOption.MusicVolume;
 						OriginalVolume=1.0f;
 					break;
 				case MUSIC.MUSIC_title_low_volume:
-						AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicTitle;
+						AudioSourceMusic.clip=GameController.GCO.MusicTitle;
 						AudioSourceMusic.loop=true;
 						AudioSourceMusic.volume=0.5f*DataOption.MusicVolume;
 						OriginalVolume=0.5f;
 					break;
 				case MUSIC.MUSIC_fan:
-						AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicFan;
+						AudioSourceMusic.clip=GameController.GCO.MusicFan;
 						AudioSourceMusic.loop=true;
 						AudioSourceMusic.volume=DataOption.MusicVolume;
 						OriginalVolume=1.0f;
 					break;
 				case MUSIC.MUSIC_challenge:
-						AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicChallenge;
+						AudioSourceMusic.clip=GameController.GCO.MusicChallenge;
 						AudioSourceMusic.loop=true;
 						AudioSourceMusic.volume=DataOption.MusicVolume;
 						OriginalVolume=1f;
 					break;
 				case MUSIC.MUSIC_dare_me:
-						AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicDareMe;
+						AudioSourceMusic.clip=GameController.GCO.MusicDareMe;
 						AudioSourceMusic.loop=true;
 						AudioSourceMusic.volume=DataOption.MusicVolume;
 						OriginalVolume=1f;
 					break;
 				case MUSIC.MUSIC_golden_chest:
-						AudioSourceMusic.clip=(AudioClip)GameController.GCO.MusicGoldenChest;
+						AudioSourceMusic.clip=GameController.GCO.MusicGoldenChest;
 						AudioSourceMusic.loop=false;
 						AudioSourceMusic.volume=DataOption.MusicVolume;
 						OriginalVolume=1f;
@@ -1613,9 +1613,7 @@ NbDynamicObject=0;
 
 //----------------------------------------- ////////////// LIGHT
 public static GameObject GetLightFromPool(){
-GameObject light=GameController.FromDynamic(IndexLight,8);
-return light;
+return GameController.FromDynamic(IndexLight,8);
 }
 
-//------------------------------------ GameControler
 }
