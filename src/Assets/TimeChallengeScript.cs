@@ -573,7 +573,7 @@ public static class TimeChallengeScript {
 
   private static void AnimateStickMan()
   {
-      StickManDelay += GameController.DeltaTimeFloatReal * (float)(6.0f);
+      StickManDelay += GameController.DeltaTimeFloatReal * 6.0f;
       if (StickManDelay >= 360.0f)
       {
           StickManDelay -= 360.0f;

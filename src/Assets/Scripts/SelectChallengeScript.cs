@@ -92,9 +92,9 @@ public static void Begin(){
 	
 	SpeedScrolling = 4.0f;
 	SelectRoue = (GameObject)GameObject.Instantiate(Resources.Load("SelectRouePrefab"),new Vector3(0.0f,35.0f,3.5f),Quaternion.Euler(0,90,0));
-	TheRoueTourne = (GameObject)GameController.GetChild(SelectRoue,"rouetourne");
-	TheRoueBras = (GameObject)GameController.GetChild(SelectRoue,"bras");
-	TheRouePointe = (GameObject)GameController.GetChild(SelectRoue,"pointe");
+	TheRoueTourne = GameController.GetChild(SelectRoue,"rouetourne");
+	TheRoueBras = GameController.GetChild(SelectRoue,"bras");
+	TheRouePointe = GameController.GetChild(SelectRoue,"pointe");
 	SelectRoue.SetActive(false);
 	ChallengeChoice = -1;
 	
@@ -269,7 +269,7 @@ public static int Run(){
 	GameObject ClickTableGameObject = GameController.DynamicObject[GameScript.IndexDynamicTable];
 	ScrollMat.mainTextureOffset = OffsetScroll;
 	ClickTableGameObject.renderer.material = ScrollMat;		
-	float scrollspeed = SpeedScrolling*0.1f/(float)30;		
+	float scrollspeed = SpeedScrolling*0.1f/30;		
 	
 	OffsetScroll += new Vector2(scrollspeed,-scrollspeed);
 	if(OffsetScroll.x>1){
