@@ -343,7 +343,7 @@ public static class TimeChallengeScript {
 
     SpriteOverlay.SetRenderingParametersIndex(7);
     // title challenge
-    SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, (posy) - 24, 1), 1.0f, 0.9f, 160 + (CurrentChallenge - 1));
+    SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, (posy) - 24, 1), 1.0f, 0.9f, (int)EnumSprite.SPR.SPR_challenge_explain_time + (CurrentChallenge - 1));
 
 
     GameGameScript.AfficheNumberColor(new Vector3(400, (posy) + 90, 1), new Vector3(1, 1, 1), CounterHelp, 0, new Color32(255, 0, 0, 255));
@@ -410,7 +410,7 @@ public static class TimeChallengeScript {
     // si pas défi couleur on affiche le bouton allumette
     if (GAME_handle_button_scratchme < 0 && CurrentChallenge != 3)
     {
-      GAME_handle_button_scratchme = IconManagerScript.InsertIcon(new Vector3(550, 1200, 1), new Vector3(1, 1, 1), 103, true, ref GameScript.SpriteOverlay,true);
+      GAME_handle_button_scratchme = IconManagerScript.InsertIcon(new Vector3(550, 1200, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_scratchme1, true, ref GameScript.SpriteOverlay,true);
       IconManagerScript.SetActif(GAME_handle_button_scratchme, false);
     }
 
@@ -540,29 +540,29 @@ public static class TimeChallengeScript {
 
       GameGameScript.AfficheNumber(new Vector3(x, y, 1), new Vector3(1, 1, 1), nb, 1);
 
-      GameGameScript.SpriteOverlay.Insert2DSprite32(new Vector3(x + 64, y-30, 1), new Vector3(0.8f, 0.8f, 1), 20);
+      GameGameScript.SpriteOverlay.Insert2DSprite32(new Vector3(x + 64, y-30, 1), new Vector3(0.8f, 0.8f, 1), (int)EnumSprite.SPR.SPR_fois);
 
 
-    int ll = 41;
+    int sprite = (int)EnumSprite.SPR.SPR_allumette_rouge;
 
     if (type==1)
     {
-      ll = 43;
+      sprite = (int)EnumSprite.SPR.SPR_allumette_rose;
     }
     if (type == 2)
     {
-      ll = 42;
+      sprite = (int)EnumSprite.SPR.SPR_allumette_bleue;
     }
     if (type == 3)
     {
-      ll = 44;
+      sprite = (int)EnumSprite.SPR.SPR_allumette_verte;
     }
     if (type == 4)
     {
-      ll = 45;
+      sprite = (int)EnumSprite.SPR.SPR_allumette_orange;
     }
 
-    GameGameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3((x + 64)+100, y-30, 1), ll);
+    GameGameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3((x + 64)+100, y-30, 1), sprite);
 
   }
 
@@ -664,7 +664,7 @@ public static class TimeChallengeScript {
       // contre la montre
       case 1:
 
-        SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(680, 40, 1), ScaleSPRTIME.x, ScaleSPRTIME.y, 158);
+        SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(680, 40, 1), ScaleSPRTIME.x, ScaleSPRTIME.y, (int)EnumSprite.SPR.SPR_challenge_time);
         totalseconde = (int)TheTime;
         totalmin = totalseconde / 60;
         totalseconde -= (totalmin * 60);
@@ -675,10 +675,10 @@ public static class TimeChallengeScript {
         {
           col = new Color32(255, 0, 0, 255);
         }
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(610, 120, 1), new Vector3(0.8f, 0.8f, 1), col, 90 + totalmin / 10);
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(650, 120, 1), new Vector3(0.8f, 0.8f, 1), col, 90 + totalmin % 10);
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(710, 120, 1), new Vector3(0.8f, 0.8f, 1), col, 90 + totalheure / 10);
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(750, 120, 1), new Vector3(0.8f, 0.8f, 1), col, 90 + totalheure % 10);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(610, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalmin / 10);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(650, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalmin % 10);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(710, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalheure / 10);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(750, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalheure % 10);
 
         if ((GameController.VblCounter_Display & 31)>15 || ChannelTime<0)
         {
@@ -692,7 +692,7 @@ public static class TimeChallengeScript {
 
     Color32 pyrocol;
     pyrocol = new Color32(255, 255, 255, (byte)(255.0f * MainResultAlphaControl));
-    SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120, 70, 1), 0.625f / GameController.OriginalScreenRatio *StickManScale,StickManScale, pyrocol, 71 + (CurrentStickMan & 0x3F));
+    SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120, 70, 1), 0.625f / GameController.OriginalScreenRatio *StickManScale,StickManScale, pyrocol, (int)EnumSprite.SPR.SPR_challenge_stickman1 + (CurrentStickMan & 0x3F));
 	
     if (CurrentStickMan >= 64)
     {
@@ -705,21 +705,21 @@ public static class TimeChallengeScript {
 
     if (CurrentChallenge == 2 || CurrentChallenge == 4)
     {
-      SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(680, 40, 1), ScaleSPRTURN.x, ScaleSPRTURN.y, 159);
+      SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(680, 40, 1), ScaleSPRTURN.x, ScaleSPRTURN.y, (int)EnumSprite.SPR.SPR_challenge_turn);
       GameGameScript.AfficheNumberColor(new Vector3(680, 120, 1), new Vector3(0.9f, 0.9f, 1), TheTurn, 0, new Color32(0, 255, 0, 255));
 
     }
 
     if (CurrentChallenge == 4)
     {
-      SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 1150 + 20, 1), ScaleSPRMINIMUM.x, ScaleSPRMINIMUM.y, 110);
+      SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 1150 + 20, 1), ScaleSPRMINIMUM.x, ScaleSPRMINIMUM.y, (int)EnumSprite.SPR.SPR_minimum_goal);
       GameGameScript.AffichePercentage(168, 1220 + 20, 0.8f, TheMinimumGoal, true);
     }
 
    // on attend
    if  (nbloop>2 && (GameController.VblCounter_Display & 15)>=8)
    {
-       SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(680, 150+20, 1), 0.5f, 62);
+       SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(680, 150+20, 1), 0.5f, (int)EnumSprite.SPR.SPR_double_speed);
    }
 
 
@@ -728,7 +728,7 @@ public static class TimeChallengeScript {
         Color32 pyrocol2;
         pyrocol2 = new Color32(255, 255, 255, (byte)(255.0f * MainResultAlphaControl));
 
-       SpriteOverlay.Insert2DSprite32(new Vector3(400, 60 + ad, 1), pyrocol2, 88);
+       SpriteOverlay.Insert2DSprite32(new Vector3(400, 60 + ad, 1), pyrocol2, (int)EnumSprite.SPR.SPR_GOAL);
        GameGameScript.AffichePercentage(300, 120 + ad, 1, CurrentPercentage,false, pyrocol2);
    }
 
@@ -742,7 +742,7 @@ public static class TimeChallengeScript {
 
           if (GamePhase >= 6)
           {
-              SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, (HelpPosY) - 10, 1), 1.0f, 164);
+              SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, (HelpPosY) - 10, 1), 1.0f, (int)EnumSprite.SPR.SPR_challenge_now_find);
           }
         AfficheNumberFoisAllumette(300, HelpPosY+80, TotalToFind, ColorToFind);
       }
@@ -1272,12 +1272,12 @@ public static class TimeChallengeScript {
 					  PauseScript.LooseBet = false;
 					}
 					
-                  GAME_handle_button_continue = IconManagerScript.InsertIcon(new Vector3(650, 1200, 1), new Vector3(1, 1, 1), 36, true, ref GameScript.SpriteOverlay,true);
+                  GAME_handle_button_continue = IconManagerScript.InsertIcon(new Vector3(650, 1200, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay,true);
                   BigPersoX = 1200;
                 }
                 else
                 {
-                  GAME_handle_button_retry = IconManagerScript.InsertIcon(new Vector3(650, 1200, 1), new Vector3(1, 1, 1), 37,true, ref GameScript.SpriteOverlay,true);
+                  GAME_handle_button_retry = IconManagerScript.InsertIcon(new Vector3(650, 1200, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_retry,true, ref GameScript.SpriteOverlay,true);
                   
                   DelayRire = 0.5f;
                   if (CurrentChallenge == 1)
@@ -1324,20 +1324,20 @@ public static class TimeChallengeScript {
                 {
                   BigPersoX = Mathf.Lerp(BigPersoX, 400.0f, RealDeltaTime * 8.0f);
 				  
-	              int sss=73;
+	              int sprite=(int)EnumSprite.SPR.SPR_challenge_stickman3;
 				  
 				  CurrentStickMan = 2;
 				  
                   if (ChallengeIsOver)
                       {
-                          sss = 72;
+                          sprite = (int)EnumSprite.SPR.SPR_challenge_stickman2;
 						  CurrentStickMan=1;
                       }
 
 				  Color32 pyrocol;
 				  pyrocol = new Color32(255, 255, 255, (byte)(255.0f * MainResultAlphaControl));
 
-				  SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(BigPersoX, 640, 1), 0.625f / GameController.OriginalScreenRatio, 1.0f, pyrocol , sss);
+				  SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(BigPersoX, 640, 1), 0.625f / GameController.OriginalScreenRatio, 1.0f, pyrocol , sprite);
                 
                 }
               }

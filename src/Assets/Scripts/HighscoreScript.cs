@@ -144,7 +144,7 @@ public static class HighscoreScript
 			n=v/t;
 			v-=n*t;
 			
-			GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(pos, scale.x, scale.y, new Color32(255,255,255,(byte)(255.0f*alpha)), 22+n);
+			GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(pos, scale.x, scale.y, new Color32(255,255,255,(byte)(255.0f*alpha)), (int)EnumSprite.SPR.SPR_big_level_font+n);
 			
 			t/=10;
 			pos.x+=120*scale.x;
@@ -188,7 +188,7 @@ public static class HighscoreScript
 			n=v/t;
 			v-=n*t;
 			
-			GameScript.SpriteOverlay.Insert2DSprite32(pos, scale, col, 90+n);
+			GameScript.SpriteOverlay.Insert2DSprite32(pos, scale, col, (int)EnumSprite.SPR.SPR_font_score+n);
 
 			t/=10;
 			pos.x+=40*scale.x;
@@ -799,11 +799,11 @@ public static class HighscoreScript
 		// 0 = ALL , 1 = PLAYER
 		if (GameController.DataOption.ScoreCollection==0) // ALL
 		{
-			GAME_handle_button_collection=IconManagerScript.InsertIcon(new Vector3(700,50,1),new Vector3(1,1,1),64,true,ref GameScript.SpriteOverlay,true);
+			GAME_handle_button_collection=IconManagerScript.InsertIcon(new Vector3(700,50,1),new Vector3(1,1,1),(int)EnumSprite.SPR.SPR_BUTTON_score_public,true,ref GameScript.SpriteOverlay,true);
 		}
 		else
 		{
-			GAME_handle_button_collection=IconManagerScript.InsertIcon(new Vector3(700,50,1),new Vector3(1,1,1),63,true,ref GameScript.SpriteOverlay,true);
+			GAME_handle_button_collection=IconManagerScript.InsertIcon(new Vector3(700,50,1),new Vector3(1,1,1),(int)EnumSprite.SPR.SPR_BUTTON_score_social,true,ref GameScript.SpriteOverlay,true);
 			
 		}
 	}
@@ -837,14 +837,14 @@ public static class HighscoreScript
 		
 		PointLight=GameScript.InsertPointLight(new Vector3(0,10,0),new Color(1,1,1,1),30,8,0);
 	
-		GAME_handle_button_continue=IconManagerScript.InsertIcon(new Vector3(700,1200,1),new Vector3(1,1,1),36,true,ref GameScript.SpriteOverlay,true);
+		GAME_handle_button_continue=IconManagerScript.InsertIcon(new Vector3(700,1200,1),new Vector3(1,1,1),(int)EnumSprite.SPR.SPR_BUTTON_next_level,true,ref GameScript.SpriteOverlay,true);
 		IconManagerScript.SetActif(GAME_handle_button_continue,false);
 		
 		ButtonScoreCollection();
 		// 0 = ALL , 1 = PLAYER
 		IconManagerScript.SetActif(GAME_handle_button_collection,false);
 		
-		GAME_handle_button_leaderboard=IconManagerScript.InsertIcon(new Vector3(100,1200,1),new Vector3(1,1,1),19,true,ref GameScript.SpriteOverlay,true);
+		GAME_handle_button_leaderboard=IconManagerScript.InsertIcon(new Vector3(100,1200,1),new Vector3(1,1,1),(int)EnumSprite.SPR.SPR_BUTTON_leaderboard,true,ref GameScript.SpriteOverlay,true);
 		IconManagerScript.SetActif(GAME_handle_button_leaderboard,false);
 		
 		SoundChannel=-1;
@@ -966,7 +966,7 @@ public static class HighscoreScript
 			SpeedScrollX=Mathf.Lerp(SpeedScrollX,4,dt*4);
 			
 			GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-			GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(70,70,1),SpinnerAngle,2);
+			GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(70,70,1),SpinnerAngle,(int)EnumSprite.SPR.SPR_SPINNER);
 			SpinnerAngle+=360.0f*dt;
 			if (SpinnerAngle>=360)
 			{

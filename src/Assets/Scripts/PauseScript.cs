@@ -65,9 +65,9 @@ public static class PauseScript
         }
 
         if (GameController.DataOption.SfxVolume>0)
-            PAUSE_button_sfx = IconManagerPauseScript.InsertIcon(new Vector3(250, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), 17, true, ref GameScript.SpriteOverlay, true);
+            PAUSE_button_sfx = IconManagerPauseScript.InsertIcon(new Vector3(250, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_sfx_on, true, ref GameScript.SpriteOverlay, true);
         else
-            PAUSE_button_sfx = IconManagerPauseScript.InsertIcon(new Vector3(250, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), 16, true, ref GameScript.SpriteOverlay, true);
+            PAUSE_button_sfx = IconManagerPauseScript.InsertIcon(new Vector3(250, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_sfx_off, true, ref GameScript.SpriteOverlay, true);
     }
 
     static void ButtonMusic()
@@ -79,9 +79,9 @@ public static class PauseScript
         }
 
         if (GameController.DataOption.MusicVolume>0)
-            PAUSE_button_music = IconManagerPauseScript.InsertIcon(new Vector3(550, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), 15, true, ref GameScript.SpriteOverlay, true);
+            PAUSE_button_music = IconManagerPauseScript.InsertIcon(new Vector3(550, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_music_on, true, ref GameScript.SpriteOverlay, true);
         else
-            PAUSE_button_music = IconManagerPauseScript.InsertIcon(new Vector3(550, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), 14, true, ref GameScript.SpriteOverlay, true);
+            PAUSE_button_music = IconManagerPauseScript.InsertIcon(new Vector3(550, 780, 1.0f), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_music_off, true, ref GameScript.SpriteOverlay, true);
     }
 
     static void Bip()
@@ -211,8 +211,8 @@ public static class PauseScript
                     Alpha = 1;
                     PauseStatus = 2;            // pause state
 
-                    PAUSE_button_quit = IconManagerPauseScript.InsertIcon(new Vector3(200, 550,1), new Vector3(1, 1, 1), 173, true, ref GameScript.SpriteOverlay, true);
-                    PAUSE_button_back = IconManagerPauseScript.InsertIcon(new Vector3(600, 550,1), new Vector3(1, 1, 1), 37, true, ref GameScript.SpriteOverlay, true);
+                    PAUSE_button_quit = IconManagerPauseScript.InsertIcon(new Vector3(200, 550,1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_quit_to_title, true, ref GameScript.SpriteOverlay, true);
+                    PAUSE_button_back = IconManagerPauseScript.InsertIcon(new Vector3(600, 550,1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_retry, true, ref GameScript.SpriteOverlay, true);
 
                     ButtonSfx();
                     ButtonMusic();
@@ -226,7 +226,7 @@ public static class PauseScript
             case 2:
 
 
-                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400,400,1), 105);
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400,400,1), (int)EnumSprite.SPR.SPR_pause);
 
                 // sound
                 if (IconManagerPauseScript.GetPushed(PAUSE_button_sfx))
@@ -300,16 +300,16 @@ public static class PauseScript
             // quit question
             case 3:
 
-                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 400,1), 105);
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 400,1), (int)EnumSprite.SPR.SPR_pause);
 
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 490,1), 0.7f, 128);
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 540,1), 0.7f, 129);
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 600,1), 0.7f, 130);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 490,1), 0.7f, (int)EnumSprite.SPR.SPR_you_will_loose_your);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 540,1), 0.7f, (int)EnumSprite.SPR.SPR_bet_if_you_quit_now);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 600,1), 0.7f, (int)EnumSprite.SPR.SPR_ok_to_proceed);
 
                 if (PAUSE_button_yes<0)
                 {
-                    PAUSE_button_yes = IconManagerPauseScript.InsertIcon(new Vector3(200, 730,1), new Vector3(1, 1, 1), 170, true, ref GameScript.SpriteOverlay, true);
-                    PAUSE_button_no = IconManagerPauseScript.InsertIcon(new Vector3(600,730,1), new Vector3(1, 1, 1), 171, true, ref GameScript.SpriteOverlay, true);
+                    PAUSE_button_yes = IconManagerPauseScript.InsertIcon(new Vector3(200, 730,1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_yes, true, ref GameScript.SpriteOverlay, true);
+                    PAUSE_button_no = IconManagerPauseScript.InsertIcon(new Vector3(600,730,1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_no, true, ref GameScript.SpriteOverlay, true);
                 }
                 else
                 {

@@ -154,15 +154,15 @@ public static void End(){
 
 private static void affiche_cost_challenge(){
 	GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-	GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400,730,1),0.6f,0.8f,111);
+	GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400,730,1),0.6f,0.8f,(int)EnumSprite.SPR.SPR_cost_to_play);
 	GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
 	GameGameScript.AfficheNumberFoisAllumette(360,790,0.7f,CostChallenge);
 }
 
 private static void affiche_stock(float ystock){
-	GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220,ystock-32,1),0.28f,65);
+	GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220,ystock-32,1),0.28f,(int)EnumSprite.SPR.SPR_miniature_red);
 	GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-	GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310,ystock-32,1),new Vector3(0.7f,0.7f,0.7f),21);
+	GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310,ystock-32,1),new Vector3(0.7f,0.7f,0.7f),(int)EnumSprite.SPR.SPR_egal);
 	GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
 	GameGameScript.AfficheNumberFoisAllumette(450,ystock,0.7f,GameGameScript.MyTotalAllumette());
 }
@@ -177,7 +177,7 @@ private static void affiche_liste_choix(){
 			fcol = HIGH;
 			scaleLarge = 1.1f;
 		}
-		GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400,800+(100*f),1),scaleLarge,scaleLarge,fcol,154+f);		
+		GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400,800+(100*f),1),scaleLarge,scaleLarge,fcol,(int)EnumSprite.SPR.SPR_challenge_time_challenge+f);		
 	}
 }
 
@@ -331,16 +331,16 @@ public static int Run(){
 				if(GameController.Language == 4){
 				SCALE = 0.9f;
 				}
-				GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(400,1150,1),new Vector3(SCALE,SCALE,1),165,true,ref GameScript.SpriteOverlay,true);// 165 : store button
-				GAME_handle_button_no = IconManagerScript.InsertIcon(new Vector3(150,1150,1),new Vector3(1,1,1),171,true,ref GameScript.SpriteOverlay,true); // 171 : store no
-				GAME_handle_button_yes = IconManagerScript.InsertIcon(new Vector3(650,1150,1),new Vector3(1,1,1),170,true,ref GameScript.SpriteOverlay,true);// 170 : store yes
+				GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(400,1150,1),new Vector3(SCALE,SCALE,1),(int)EnumSprite.SPR.SPR_BUTTON_store,true,ref GameScript.SpriteOverlay,true);
+				GAME_handle_button_no = IconManagerScript.InsertIcon(new Vector3(150,1150,1),new Vector3(1,1,1),(int)EnumSprite.SPR.SPR_BUTTON_no,true,ref GameScript.SpriteOverlay,true);
+				GAME_handle_button_yes = IconManagerScript.InsertIcon(new Vector3(650,1150,1),new Vector3(1,1,1),(int)EnumSprite.SPR.SPR_BUTTON_yes,true,ref GameScript.SpriteOverlay,true);
 				ThePhase = 1;
 				GameController.PlayExtra3D(Vector3.zero,GameController.GCO.SOUND_gong,0.5f,1.0f);
 				GameScript.AllowShakingStore = true;
 			}
-				GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),0.625f/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),71);
+				GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),0.625f/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),(int)EnumSprite.SPR.SPR_challenge_stickman1);
 			
-			GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(PosPersoX,580,1),ScaleSPRDARE.x,ScaleSPRDARE.y,153);
+			GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(PosPersoX,580,1),ScaleSPRDARE.x,ScaleSPRDARE.y,(int)EnumSprite.SPR.SPR_challenge_dare);
 				
 			Vector3 PointLightPos = Get3DPos(new Vector3(PosPersoX,200,20-GameController.TheCamera.transform.position.y));
 			PointLightPos.y = 20.0f;
@@ -353,8 +353,8 @@ public static int Run(){
 		case 1 : // weiting...
 		{
 		
-			GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),0.625f/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),71);
-			GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(PosPersoX,580,1),ScaleSPRDARE.x,ScaleSPRDARE.y,153);
+			GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),0.625f/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),(int)EnumSprite.SPR.SPR_challenge_stickman1);
+			GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(PosPersoX,580,1),ScaleSPRDARE.x,ScaleSPRDARE.y,(int)EnumSprite.SPR.SPR_challenge_dare);
 
 			affiche_cost_challenge();
 			affiche_stock(900f);
@@ -557,7 +557,7 @@ public static int Run(){
 		case 5 : // l'affichage du challenge final a examiné attentivement
 		{
 			if((GameController.VblCounter_Display & 1) > 0){
-				GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400,640,1),1.1f,1.1f,154+ChallengeChoice-1);
+				GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400,640,1),1.1f,1.1f,(int)EnumSprite.SPR.SPR_challenge_time_challenge+ChallengeChoice-1);
 			}
 			CopyStartPaidAllumetteDelay += smallDT;
 			if(CopyStartPaidAllumetteDelay >= 1.5f)
@@ -571,7 +571,7 @@ public static int Run(){
 		{
 			affiche_bar_energy();
 			Vector3 PosFinger = new Vector3(MainX,900.0f,1.0f);
-            GameScript.SpriteOverlay.Insert2DSprite32(PosFinger,new Vector3(0.5f,0.5f,1.0f),new Color32(255,255,255,255),-90.0f,86,false);
+            GameScript.SpriteOverlay.Insert2DSprite32(PosFinger,new Vector3(0.5f,0.5f,1.0f),new Color32(255,255,255,255),-90.0f,(int)EnumSprite.SPR.SPR_main,false);
             
             MainX += DirectionMain*smallDT*1000f;
             if((MainX > 400.0f+360)&&(DirectionMain > 0.0f)){
@@ -614,7 +614,7 @@ public static int Run(){
 			Vector3 PosFinger = new Vector3(MainX,900.0f,1.0f);
 			
 			if(((GameController.VblCounter_Display & 1) == 0)){
-				GameScript.SpriteOverlay.Insert2DSprite32(PosFinger,new Vector3(0.5f,0.5f,1.0f),new Color32(255,255,255,255),-90.0f,86,false);
+				GameScript.SpriteOverlay.Insert2DSprite32(PosFinger,new Vector3(0.5f,0.5f,1.0f),new Color32(255,255,255,255),-90.0f,(int)EnumSprite.SPR.SPR_main,false);
 			}
 			DirectionMain += smallDT;
 			

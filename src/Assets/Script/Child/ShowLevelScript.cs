@@ -20,9 +20,9 @@ public static class ShowLevelScript
             jf = 0.9f;
         }
 
-        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), 165, true, ref GameScript.SpriteOverlay, true);
-        GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), 37, true, ref GameScript.SpriteOverlay, true);
-        GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), 36, true, ref GameScript.SpriteOverlay, true);
+        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay, true);
+        GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_retry, true, ref GameScript.SpriteOverlay, true);
+        GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay, true);
 
         GameGameScript.SpriteOverlay = GameScript.SpriteOverlay;
         Breaked = false;
@@ -74,31 +74,31 @@ public static class ShowLevelScript
 
             // LEVEL n
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 150, 1), 169);
+            GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 150, 1), (int)EnumSprite.SPR.SPR_big_level);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             string n = GameController.DataOption.Level.ToString();
             for (int i = 0; i < n.Length; i++)
             {
-                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400 + (120 * i) - (60 * (n.Length - 1)), 290, 1), 22 + (n[i] - '0'));
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400 + (120 * i) - (60 * (n.Length - 1)), 290, 1), (int)EnumSprite.SPR.SPR_big_level_font + (n[i] - '0'));
             }
 
             // goal
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 430, 1), 0.8f, 110);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 430, 1), 0.8f, (int)EnumSprite.SPR.SPR_minimum_goal);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             GameGameScript.AffichePercentage(400, 490, 1, GameController.DataOption.LevelMinimumToPass, true);
 
             // cost and maximum reward
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 600, 1), 0.6f, 0.8f, 111);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 600, 1), 0.6f, 0.8f, 126);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 600, 1), 0.6f, 0.8f, (int)EnumSprite.SPR.SPR_cost_to_play);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 600, 1), 0.6f, 0.8f, (int)EnumSprite.SPR.SPR_maximum_reward);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             GameGameScript.AfficheNumberFoisAllumette(160, 660, 0.7f, (GameController.DataOption.LevelValeurAllumette * ChoixBetMultiplicateur));
             GameGameScript.AfficheNumberFoisAllumette(560, 660, 0.7f, (GameGameScript.GetBonusLevelMaximum() * ChoixBetMultiplicateur));
 
             // bet
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 770, 1), 0.6f, 0.6f, 127);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 770, 1), 0.6f, 0.6f, (int)EnumSprite.SPR.SPR_choose_your_bet);
 
             float y2 = 870;
             for (int w = 0; w < 4; w++)
@@ -113,10 +113,10 @@ public static class ShowLevelScript
                 }
 
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c2, 61);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c2, (int)EnumSprite.SPR.SPR_multiplicateur_frame);
 
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c1, 57 + w);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c1, (int)EnumSprite.SPR.SPR_multiplicateur_1 + w);
 
                 if ((Rebond == false) && (ChoixBetMultiplicateur != (1 + w)) && (TheJoyScript.TouchZone(120 + (190 * w) - (180 / 2), ((int)y2) - (90 / 2), 180, 90) == true))
                 {
@@ -129,9 +129,9 @@ public static class ShowLevelScript
 
             // stock
             float y = 1030;
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220, y - 32, 1), 0.28f, 65);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220, y - 32, 1), 0.28f, (int)EnumSprite.SPR.SPR_miniature_red);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310, y - 32, 1), new Vector3(0.7f, 0.7f, 0.7f), 21);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310, y - 32, 1), new Vector3(0.7f, 0.7f, 0.7f), (int)EnumSprite.SPR.SPR_egal);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             GameGameScript.AfficheNumberFoisAllumette(450, y, 0.7f, GameGameScript.MyTotalAllumette());
 

@@ -38,11 +38,11 @@ public class TitleScript : MonoBehaviour
 
         if (GameController.DataOption.SfxVolume > 0.0f)
         {
-            Handle_button[3] = IconManagerScript.InsertIcon(new Vector3(150, 780, 1), new Vector3(1, 1, 1), 17, true, ref GameScript.SpriteOverlay);
+            Handle_button[3] = IconManagerScript.InsertIcon(new Vector3(150, 780, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_sfx_on, true, ref GameScript.SpriteOverlay);
         }
         else
         {
-            Handle_button[3] = IconManagerScript.InsertIcon(new Vector3(150, 780, 1), new Vector3(1, 1, 1), 16, true, ref GameScript.SpriteOverlay);
+            Handle_button[3] = IconManagerScript.InsertIcon(new Vector3(150, 780, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_sfx_off, true, ref GameScript.SpriteOverlay);
         }
     }
 
@@ -55,11 +55,11 @@ public class TitleScript : MonoBehaviour
 
         if (GameController.DataOption.MusicVolume > 0.0f)
         {
-            Handle_button[4] = IconManagerScript.InsertIcon(new Vector3(650, 780, 1), new Vector3(1, 1, 1), 15, true, ref GameScript.SpriteOverlay);
+            Handle_button[4] = IconManagerScript.InsertIcon(new Vector3(650, 780, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_music_on, true, ref GameScript.SpriteOverlay);
         }
         else
         {
-            Handle_button[4] = IconManagerScript.InsertIcon(new Vector3(650, 780, 1), new Vector3(1, 1, 1), 14, true, ref GameScript.SpriteOverlay);
+            Handle_button[4] = IconManagerScript.InsertIcon(new Vector3(650, 780, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_music_off, true, ref GameScript.SpriteOverlay);
         }
     }
 
@@ -115,8 +115,8 @@ public class TitleScript : MonoBehaviour
             Handle_button[i] = -1;
         }
 
-        Handle_button[0] = IconManagerScript.InsertIcon(new Vector3(400, 640, 1), new Vector3(1, 1, 1), 13, true, ref GameScript.SpriteOverlay);
-        Handle_button[1] = IconManagerScript.InsertIcon(new Vector3(400, 1180, 1), new Vector3(1, 1, 1), 33, true, ref GameScript.SpriteOverlay);
+        Handle_button[0] = IconManagerScript.InsertIcon(new Vector3(400, 640, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_play, true, ref GameScript.SpriteOverlay);
+        Handle_button[1] = IconManagerScript.InsertIcon(new Vector3(400, 1180, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_cloudsave, true, ref GameScript.SpriteOverlay);
 
         float jf = 1.0f;
         if (GameController.Language == 4)
@@ -124,22 +124,22 @@ public class TitleScript : MonoBehaviour
             jf = 0.85f;
         }
 
-        Handle_button[2] = IconManagerScript.InsertIcon(new Vector3(400, 920, 1), new Vector3(jf, jf, 1), 165, true, ref GameScript.SpriteOverlay);
+        Handle_button[2] = IconManagerScript.InsertIcon(new Vector3(400, 920, 1), new Vector3(jf, jf, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay);
 
         ButtonSfx();
         ButtonMusic();
 
-        Handle_button[5] = IconManagerScript.InsertIcon(new Vector3(200, 1060, 1), new Vector3(1, 1, 1), 18, true, ref GameScript.SpriteOverlay);
-        Handle_button[6] = IconManagerScript.InsertIcon(new Vector3(600, 1060, 1), new Vector3(1, 1, 1), 19, true, ref GameScript.SpriteOverlay);
+        Handle_button[5] = IconManagerScript.InsertIcon(new Vector3(200, 1060, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_achievement, true, ref GameScript.SpriteOverlay);
+        Handle_button[6] = IconManagerScript.InsertIcon(new Vector3(600, 1060, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_leaderboard, true, ref GameScript.SpriteOverlay);
 
         GooglePlayServices_status = 0;
-        Handle_button[7] = IconManagerScript.InsertIcon(new Vector3(110, 421, 1), new Vector3(1, 1, 1), 167, true, ref GameScript.SpriteOverlay);
+        Handle_button[7] = IconManagerScript.InsertIcon(new Vector3(110, 421, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_sign_in, true, ref GameScript.SpriteOverlay);
 
         IconManagerScript.SetActif(Handle_button[1], false);
         IconManagerScript.SetActif(Handle_button[5], false);
         IconManagerScript.SetActif(Handle_button[6], false);
 
-        Handle_button[8] = IconManagerScript.InsertIcon(new Vector3(690, 421, 1), new Vector3(1, 1, 1), 166, true, ref GameScript.SpriteOverlay);
+        Handle_button[8] = IconManagerScript.InsertIcon(new Vector3(690, 421, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_more_games, true, ref GameScript.SpriteOverlay);
 
         ChoixTitle = -1;
 
@@ -199,7 +199,7 @@ public class TitleScript : MonoBehaviour
             int digit = v / divider;
             v -= digit * divider;
 
-            GameScript.SpriteOverlay.Insert2DSprite32(pos, scale, col, 90 + digit);
+            GameScript.SpriteOverlay.Insert2DSprite32(pos, scale, col, (int)EnumSprite.SPR.SPR_font_score + digit);
 
             divider /= 10;
             pos.x += 40.0f * scale.x;
@@ -209,7 +209,7 @@ public class TitleScript : MonoBehaviour
     private void AfficheScore()
     {
         GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(400, 390, 1), new Vector3(0.7f, 0.7f, 1), new Color32(255, 255, 255, 255), 112);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(400, 390, 1), new Vector3(0.7f, 0.7f, 1), new Color32(255, 255, 255, 255), (int)EnumSprite.SPR.SPR_score);
         AfficheNumberColor(new Vector3(400, 450, 1), new Vector3(0.8f, 0.8f, 1), GameController.DataOption.Score, 0, new Color32(255, 255, 0, 255));
     }
 
@@ -246,13 +246,13 @@ public class TitleScript : MonoBehaviour
             if (GooglePlayServices_status == 0)
             {
                 IconManagerScript.RemoveIcon(Handle_button[7]);
-                Handle_button[7] = IconManagerScript.InsertIcon(new Vector3(110, 421, 1), new Vector3(1, 1, 1), 167, true, ref GameScript.SpriteOverlay);
+                Handle_button[7] = IconManagerScript.InsertIcon(new Vector3(110, 421, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_sign_in, true, ref GameScript.SpriteOverlay);
             }
 
             if (GooglePlayServices_status == 2)
             {
                 IconManagerScript.RemoveIcon(Handle_button[7]);
-                Handle_button[7] = IconManagerScript.InsertIcon(new Vector3(110, 421, 1), new Vector3(1, 1, 1), 168, true, ref GameScript.SpriteOverlay);
+                Handle_button[7] = IconManagerScript.InsertIcon(new Vector3(110, 421, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_sign_out, true, ref GameScript.SpriteOverlay);
             }
         }
 

@@ -20,9 +20,9 @@ public static class TooShortScript
             jf = 0.9f;
         }
 
-        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), 165, true, ref GameScript.SpriteOverlay);
-        GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), 37, true, ref GameScript.SpriteOverlay);
-        GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), 36, true, ref GameScript.SpriteOverlay);
+        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay);
+        GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_retry, true, ref GameScript.SpriteOverlay);
+        GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay);
         IconManagerScript.SetActif(GAME_handle_button_play, false);
 
         GameGameScript.SpriteOverlay = GameScript.SpriteOverlay;
@@ -69,40 +69,40 @@ public static class TooShortScript
                 c.a = 32;
             }
 
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 250, 1), 0.625f / GameController.OriginalScreenRatio, 1, c, 47);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 250, 1), 0.625f / GameController.OriginalScreenRatio, 1, c, (int)EnumSprite.SPR.SPR_panneau);
 
             if (tooshortnb > 0)
             {
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 420, 1), 114);
-                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 520, 1), 115);
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 420, 1), (int)EnumSprite.SPR.SPR_sorry);
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 520, 1), (int)EnumSprite.SPR.SPR_you_are_short);
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
                 GameGameScript.AfficheNumberFoisAllumette(330, 610, tooshortnb);
-                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 660, 1), 116);
+                GameScript.SpriteOverlay.Insert2DSprite32Center(new Vector3(400, 660, 1), (int)EnumSprite.SPR.SPR_to_play_this_level);
             }
 
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 730, 1), 0.6f, 0.8f, 111);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(200, 730, 1), 0.6f, 0.8f, (int)EnumSprite.SPR.SPR_cost_to_play);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             GameGameScript.AfficheNumberFoisAllumette(160, 790, 0.7f, (GameController.DataOption.LevelValeurAllumette * ChoixBetMultiplicateur));
 
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
             if (GameController.Language == 3)
             {
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 724, 1), 0.6f, 0.8f, 126);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 724, 1), 0.6f, 0.8f, (int)EnumSprite.SPR.SPR_maximum_reward);
             }
             else
             { 
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 730, 1), 0.6f, 0.8f, 126);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(600, 730, 1), 0.6f, 0.8f, (int)EnumSprite.SPR.SPR_maximum_reward);
             }
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             GameGameScript.AfficheNumberFoisAllumette(560, 790, 0.7f, (GameGameScript.GetBonusLevelMaximum() * ChoixBetMultiplicateur));
 
             float y = 1050;
 
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220, y - 32, 1), 0.28f, 65);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(220, y - 32, 1), 0.28f, (int)EnumSprite.SPR.SPR_miniature_red);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310, y - 32, 1), new Vector3(0.7f, 0.7f, 0.7f), 21);
+            GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(310, y - 32, 1), new Vector3(0.7f, 0.7f, 0.7f), (int)EnumSprite.SPR.SPR_egal);
             GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
             GameGameScript.AfficheNumberFoisAllumette(450, y, 0.7f, GameGameScript.MyTotalAllumette());
             
@@ -114,7 +114,7 @@ public static class TooShortScript
 
                 if ((GameController.VblCounter_Display & 0x3f) > 20)
                 {
-                    GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 850, 1), 0.6f, 0.6f, 127);
+                    GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(400, 850, 1), 0.6f, 0.6f, (int)EnumSprite.SPR.SPR_choose_your_bet);
                 }
             }
             
@@ -138,10 +138,10 @@ public static class TooShortScript
                 }
 
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(5);
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c2, 61);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c2, (int)EnumSprite.SPR.SPR_multiplicateur_frame);
 
                 GameScript.SpriteOverlay.SetRenderingParametersIndex(0);
-                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c1, 57 + w);
+                GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120 + (190 * w), y2, 1), 0.9f, c1, (int)EnumSprite.SPR.SPR_multiplicateur_1 + w);
 
                 if ((Rebond == false) && (ChoixBetMultiplicateur != (1 + w)) && ((1 + w) <= OriginalChoixBetMultiplicateur) && (TheJoyScript.TouchZone(120 + (190 * w) - (180 / 2), ((int)y2) - (90 / 2), 180, 90) == true))
                 {
