@@ -605,7 +605,7 @@ public static class TimeChallengeScript {
 
     SpriteOverlay.Insert2DBox(Spos, Scol);
 
-    float aaa;
+    float bandAlpha;
     if (GamePhase >= 3 && GamePhase < 6 && CurrentChallenge != 3)
     {
       AlphaBand += GameController.DeltaTimeFloat;
@@ -615,16 +615,16 @@ public static class TimeChallengeScript {
         AlphaBand -= 1.0f;
       }
 
-      aaa = AlphaBand;
-      if (aaa > 0.5f)
+      bandAlpha = AlphaBand;
+      if (bandAlpha > 0.5f)
       {
-        aaa = (1.0f - aaa);
+        bandAlpha = (1.0f - bandAlpha);
       }
-      aaa = aaa * 2.0f;
-      aaa = 0.0f;
+      bandAlpha = bandAlpha * 2.0f;
+      bandAlpha = 0.0f;
       if (GamePhase == 4)
       {
-        aaa = 0.5f;
+        bandAlpha = 0.5f;
       }
 
 
@@ -634,9 +634,9 @@ public static class TimeChallengeScript {
       Spos[3] = new Vector3(400, 130 + ad, 1);
 
       Scol[0] = new Vector4(1, 0, 0, 0);
-      Scol[1] = new Vector4(1, 0, 0, (aaa * MainResultAlphaControl));
+      Scol[1] = new Vector4(1, 0, 0, (bandAlpha * MainResultAlphaControl));
       Scol[2] = new Vector4(1, 0, 0, 0);
-      Scol[3] = new Vector4(1, 0, 0, (aaa * MainResultAlphaControl));
+      Scol[3] = new Vector4(1, 0, 0, (bandAlpha * MainResultAlphaControl));
 
       SpriteOverlay.Insert2DBox(Spos, Scol);
 
@@ -646,9 +646,9 @@ public static class TimeChallengeScript {
       Spos[3] = new Vector3(400, 130 + ad, 1);
 
       Scol[0] = new Vector4(1, 0, 0, 0);
-      Scol[1] = new Vector4(1, 0, 0, (aaa * MainResultAlphaControl));
+      Scol[1] = new Vector4(1, 0, 0, (bandAlpha * MainResultAlphaControl));
       Scol[2] = new Vector4(1, 0, 0, 0);
-      Scol[3] = new Vector4(1, 0, 0, (aaa * MainResultAlphaControl));
+      Scol[3] = new Vector4(1, 0, 0, (bandAlpha * MainResultAlphaControl));
 
       SpriteOverlay.Insert2DBox(Spos, Scol);
 
@@ -656,7 +656,7 @@ public static class TimeChallengeScript {
 
     SpriteOverlay.SetRenderingParametersIndex(0);
 
-    int totalseconde, totalmin, totalheure;
+    int totalseconde, totalmin, secondes;
     Color32 col;
 
     switch (CurrentChallenge)
@@ -668,7 +668,7 @@ public static class TimeChallengeScript {
         totalseconde = (int)TheTime;
         totalmin = totalseconde / 60;
         totalseconde -= (totalmin * 60);
-        totalheure = totalseconde;
+        secondes = totalseconde;
 
         col = new Color32(0, 255, 0, 255);
         if (TheTime < 20.0f)
@@ -677,8 +677,8 @@ public static class TimeChallengeScript {
         }
         GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(610, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalmin / 10);
         GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(650, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalmin % 10);
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(710, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalheure / 10);
-        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(750, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + totalheure % 10);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(710, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + secondes / 10);
+        GameScript.SpriteOverlay.Insert2DSprite32(new Vector3(750, 120, 1), new Vector3(0.8f, 0.8f, 1), col, (int)EnumSprite.SPR.SPR_font_score + secondes % 10);
 
         if ((GameController.VblCounter_Display & 31)>15 || ChannelTime<0)
         {

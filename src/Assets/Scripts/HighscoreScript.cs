@@ -815,9 +815,9 @@ public static class HighscoreScript
 		
 		GameScript.SpriteOverlay.BuildIcon2D();
 		
-		GameObject Object;
-		Object=GameController.DynamicObject[GameScript.IndexDynamicTable];
-		ScrollMat=(Object.renderer).material;
+		GameObject table;
+		table=GameController.DynamicObject[GameScript.IndexDynamicTable];
+		ScrollMat=table.renderer.material;
 		
 			
 		GAME_handle_button_continue=-1;
@@ -947,8 +947,8 @@ public static class HighscoreScript
 		float dt;
 		dt=GameController.DeltaTimeFloatReal;
 
-		GameObject Object;
-		Object=GameController.DynamicObject[GameScript.IndexDynamicTable];
+		GameObject table;
+		table=GameController.DynamicObject[GameScript.IndexDynamicTable];
 		
 		// Set the rolling Config floor texture
 		OffsetScroll=new Vector2(OffsetScrollX,-OffsetScrollY/1024.0f);
@@ -959,7 +959,7 @@ public static class HighscoreScript
 		}
 		
 		ScrollMat.mainTextureOffset=OffsetScroll;
-		Object.renderer.material=ScrollMat;
+		table.renderer.material=ScrollMat;
 		
 		if (StatusLoadTopLeaderBoard<5)
 		{
