@@ -4,15 +4,15 @@ using System;
 
 public static class SaveDataScript {
 
-	static int Vtoto = 0;
-	static byte[] MyTotoBuf = new byte[512];
+	static int SaveBufferPos = 0;
+	static byte[] SaveBuffer = new byte[512];
 	static byte[] tempobuff = new byte[512];
 
 	private static void writerWrite(int a){
 		byte[] temp = System.BitConverter.GetBytes(a);
 
 		for (int i = 0; i < temp.Length; i++) {
-			MyTotoBuf[Vtoto++] = temp [i];
+			SaveBuffer[SaveBufferPos++] = temp [i];
 		}
 
 	}
@@ -21,7 +21,7 @@ public static class SaveDataScript {
 		byte[] temp = System.BitConverter.GetBytes(a);
 		
 		for (int i = 0; i < temp.Length; i++) {
-			MyTotoBuf[Vtoto++] = temp [i];
+			SaveBuffer[SaveBufferPos++] = temp [i];
 		}
 		
 	}
@@ -31,7 +31,7 @@ public static class SaveDataScript {
 		byte[] temp = System.BitConverter.GetBytes(a);
 		
 		for (int i = 0; i < temp.Length; i++) {
-			MyTotoBuf[Vtoto++] = temp [i];
+			SaveBuffer[SaveBufferPos++] = temp [i];
 		}
 
 	}
@@ -41,7 +41,7 @@ public static class SaveDataScript {
 		byte[] temp = System.BitConverter.GetBytes(a);
 		
 		for (int i = 0; i < temp.Length; i++) {
-			MyTotoBuf[Vtoto++] = temp [i];
+			SaveBuffer[SaveBufferPos++] = temp [i];
 		}
 		
 	}
@@ -49,7 +49,7 @@ public static class SaveDataScript {
 
 	private static void writerWrite(byte a){
 		
-		MyTotoBuf[Vtoto++] = a;
+		SaveBuffer[SaveBufferPos++] = a;
 		
 		
 	}
@@ -57,7 +57,7 @@ public static class SaveDataScript {
 	private static void writerWrite(byte[] a,int start,int nb){
 		
 		for (int i = 0; i < nb; i++) {
-			MyTotoBuf[Vtoto++] = a [start+i];
+			SaveBuffer[SaveBufferPos++] = a [start+i];
 		}
 		
 	}
@@ -65,59 +65,59 @@ public static class SaveDataScript {
 
 	private static void writerWriteR(ref int a){
 		
-		a = System.BitConverter.ToInt32(MyTotoBuf, Vtoto);
+		a = System.BitConverter.ToInt32(SaveBuffer, SaveBufferPos);
 		
-		Vtoto += 4;
+		SaveBufferPos += 4;
 	}
 
 
 	private static void writerWriteR(ref uint a){
 		
-		a = System.BitConverter.ToUInt32(MyTotoBuf, Vtoto);
+		a = System.BitConverter.ToUInt32(SaveBuffer, SaveBufferPos);
 		
-		Vtoto += 4;
+		SaveBufferPos += 4;
 	}
 
 	private static void writerWriteR(ref double a){
 		
-		a = System.BitConverter.ToDouble(MyTotoBuf, Vtoto);
+		a = System.BitConverter.ToDouble(SaveBuffer, SaveBufferPos);
 		
-		Vtoto += 8;
+		SaveBufferPos += 8;
 	}
 
 
 	private static void writerWriteR(ref float a){
 		
-		a = System.BitConverter.ToSingle(MyTotoBuf, Vtoto);
+		a = System.BitConverter.ToSingle(SaveBuffer, SaveBufferPos);
 		
-		Vtoto += 4;
+		SaveBufferPos += 4;
 	}
 
 
 	private static void writerWriteR(ref byte[] a, int nb){
 		
 		for (int i = 0; i < nb; i++) {
-			a [i] = MyTotoBuf [Vtoto++];
+			a [i] = SaveBuffer [SaveBufferPos++];
 		}
 		
 	}
 
 	private static void writerWriteR(ref byte a){
 		
-		a = MyTotoBuf [Vtoto++];
+		a = SaveBuffer [SaveBufferPos++];
 		
 		
 	}
 
 	
 	
-	private static void ResetVtoto() {
+	private static void ResetSaveBuffer() {
 		int i;
-		Vtoto = 0;
-		for (i = 0; i < MyTotoBuf.Length; i++) { MyTotoBuf [i] = 0; }
+		SaveBufferPos = 0;
+		for (i = 0; i < SaveBuffer.Length; i++) { SaveBuffer [i] = 0; }
 	}
 	
-	private static void DataVtoto() {
+	private static void OptionsToBuffer() {
 		int version =5;
 		int i, j, k;
 		byte hours, minutes;
@@ -241,7 +241,7 @@ public static class SaveDataScript {
 
 
 
-	private static void VtotoData() {
+	private static void BufferToOptions() {
 		int version =0;
 		int i, j, k;
 		byte hours = 0, minutes = 0;
@@ -369,48 +369,48 @@ public static class SaveDataScript {
 	private static void ApplyC(int start, bool useid) {
 		int somme = 0;
 		int temp;
-		for (int i = start; i < Vtoto; i++) {
+		for (int i = start; i < SaveBufferPos; i++) {
 			somme += 7;
-			somme += MyTotoBuf [i];
+			somme += SaveBuffer [i];
 			somme &= 0x0fffffff;
 
-			temp = MyTotoBuf[i];
+			temp = SaveBuffer[i];
 			temp += somme & 0xFF;
 			if (temp >= 256) temp -= 256;
 			if (useid) {
 				temp += GooglePlayDownloader.UserID[i%48];
 				if (temp >= 256) temp -= 256;
 			}
-			MyTotoBuf[i] = (byte)temp;
+			SaveBuffer[i] = (byte)temp;
 		}
 
-		MyTotoBuf [Vtoto++] = (byte)(0xFF & somme);
+		SaveBuffer [SaveBufferPos++] = (byte)(0xFF & somme);
 		somme >>= 8;
-		MyTotoBuf [Vtoto++] = (byte)(0xFF & somme);
+		SaveBuffer [SaveBufferPos++] = (byte)(0xFF & somme);
 		somme >>= 8;
-		MyTotoBuf [Vtoto++] = (byte)(0xFF & somme);
+		SaveBuffer [SaveBufferPos++] = (byte)(0xFF & somme);
 	}
 
 	private static  bool RemoveC(int size, int until, bool usid) {
 		int somme = 0;
 		size -= 3;
-		somme = MyTotoBuf [size+2];
+		somme = SaveBuffer [size+2];
 		somme <<= 8;
-		somme |= MyTotoBuf [size+1];
+		somme |= SaveBuffer [size+1];
 		somme <<= 8;
-		somme |= MyTotoBuf [size];
+		somme |= SaveBuffer [size];
 		size--;
 
 		int temp;
 		for (; size >= until; size--) {
-			temp = MyTotoBuf[size];
+			temp = SaveBuffer[size];
 			temp -= (somme & 0xFF);
 			if (temp < 0) temp += 256;
 			if (usid) {
 				temp -= GooglePlayDownloader.UserID[size%48];
 				if (temp < 0) temp += 256;
 			}
-			MyTotoBuf[size] = (byte)temp;
+			SaveBuffer[size] = (byte)temp;
 
 			somme -= temp;
 			somme -= 7;
@@ -432,11 +432,11 @@ public static class SaveDataScript {
 			if (File.Exists(savePath)) File.Delete(savePath);
 			FileStream streamWriter = File.Create(savePath);
 			BinaryWriter writer = new BinaryWriter(streamWriter);
-			ResetVtoto();
-			DataVtoto ();
+			ResetSaveBuffer();
+			OptionsToBuffer ();
 			ApplyC(0,true);
-			writer.Write(Vtoto); 
-			writer.Write (MyTotoBuf,0,Vtoto);
+			writer.Write(SaveBufferPos); 
+			writer.Write (SaveBuffer,0,SaveBufferPos);
 			writer.Flush();
 			writer.Close();
 			streamWriter.Close();
@@ -456,12 +456,12 @@ public static class SaveDataScript {
 			using (FileStream streamReader = File.OpenRead(savePath)) {
 			BinaryReader reader = new BinaryReader(streamReader);
 			int Nelement = reader.ReadInt32();
-			reader.Read(MyTotoBuf,0,Nelement);
+			reader.Read(SaveBuffer,0,Nelement);
 			
 			if (RemoveC(Nelement,0,true)) {
 			
-				Vtoto = 0;
-				VtotoData();
+				SaveBufferPos = 0;
+				BufferToOptions();
 				HighscoreScript.PreviousScore = GameController.DataOption.Score;
 				HighscoreScript.PreviousRanking = -1;
 			}
@@ -484,7 +484,7 @@ public static class SaveDataScript {
 		case 0: 
 			string Vmessage = "Matchiiz Level:" + GameController.DataOption.Level + " (" + GameController.DataOption.CompletetedGame +")";
 			
-			ResetVtoto();
+			ResetSaveBuffer();
 			int mylevel = GameController.DataOption.CompletetedGame*250 + GameController.DataOption.Level;
 			tempobuff[3] = (byte)(0xFF & mylevel);
 			mylevel >>= 8;
@@ -493,24 +493,24 @@ public static class SaveDataScript {
 			tempobuff[1] = (byte)(0xFF & mylevel);
 			mylevel >>= 8;
 			tempobuff[0] = (byte)(0xFF & mylevel);
-			DataVtoto ();
+			OptionsToBuffer ();
 			ApplyC(0,false);
-			int Ntoto = Vtoto;
-			tempobuff[7] = (byte)(0xFF & Ntoto);
-			Ntoto >>= 8;
-			tempobuff[6] = (byte)(0xFF & Ntoto);
-			Ntoto >>= 8;
-			tempobuff[5] = (byte)(0xFF & Ntoto);
-			Ntoto >>= 8;
-			tempobuff[4] = (byte)(0xFF & Ntoto);
-			for (int i = 0; i < Vtoto; i++)  tempobuff[8+i]= MyTotoBuf[i];
+			int size = SaveBufferPos;
+			tempobuff[7] = (byte)(0xFF & size);
+			size >>= 8;
+			tempobuff[6] = (byte)(0xFF & size);
+			size >>= 8;
+			tempobuff[5] = (byte)(0xFF & size);
+			size >>= 8;
+			tempobuff[4] = (byte)(0xFF & size);
+			for (int i = 0; i < SaveBufferPos; i++)  tempobuff[8+i]= SaveBuffer[i];
 			
 			GooglePlayDownloader.saveGame(tempobuff,Vmessage);
 			break;
 		case 3:
-			int markettransaction = GooglePlayDownloader.manageSave();
-			if (markettransaction == 1) break;
-			else if (markettransaction == -1) {	}
+			int state = GooglePlayDownloader.manageSave();
+			if (state == 1) break;
+			else if (state == -1) {	}
 			retour = 0;
 			break;
 		}
@@ -520,7 +520,7 @@ public static class SaveDataScript {
 	
 	public static int GetFromCloud(int mode) {
 		int retour = 2;
-		int markettransaction = 0;
+		int state = 0;
 		
 		
 		switch (mode) {
@@ -528,11 +528,11 @@ public static class SaveDataScript {
 			GooglePlayDownloader.loadFromSnapshot();
 			break;
 		case 2:
-			if ((markettransaction = GooglePlayDownloader.getLoadState()) != 1)  {
-				if (markettransaction == 2) {
+			if ((state = GooglePlayDownloader.getLoadState()) != 1)  {
+				if (state == 2) {
 					
-					byte[] Etoto  = GooglePlayDownloader.getCloudSaveData();
-					for (int i = 0; i < Etoto.Length; i++)  tempobuff[i] = Etoto[i];
+					byte[] cloudData  = GooglePlayDownloader.getCloudSaveData();
+					for (int i = 0; i < cloudData.Length; i++)  tempobuff[i] = cloudData[i];
 					
 					int mylevel = tempobuff[0];
 					mylevel <<= 8;
@@ -541,24 +541,24 @@ public static class SaveDataScript {
 					mylevel |= tempobuff[2];
 					mylevel <<= 8;
 					mylevel |= tempobuff[3];
-					int Ntoto = tempobuff[4];
-					Ntoto <<= 8;
-					Ntoto |= tempobuff[5];
-					Ntoto <<= 8;
-					Ntoto |= tempobuff[6];
-					Ntoto <<= 8;
-					Ntoto |= tempobuff[7];
+					int size = tempobuff[4];
+					size <<= 8;
+					size |= tempobuff[5];
+					size <<= 8;
+					size |= tempobuff[6];
+					size <<= 8;
+					size |= tempobuff[7];
 					
-					Vtoto = 0;
-					for (int i = 0; i < Ntoto; i++)  MyTotoBuf[i]= tempobuff[8+i];
+					SaveBufferPos = 0;
+					for (int i = 0; i < size; i++)  SaveBuffer[i]= tempobuff[8+i];
 					
 					int subvalue = GameController.DataOption.CompletetedGame*250 + GameController.DataOption.Level;
 
 					bool sup = (mylevel > subvalue);
-					bool dechrypt = RemoveC(Ntoto,0,false);
+					bool dechrypt = RemoveC(size,0,false);
 					if (sup && dechrypt != false) {
 						
-						VtotoData ();
+						BufferToOptions ();
 						SaveOption ();
 						GameController.PlayExtra3D (Vector3.zero, GameController.GCO.SOUND_message, 1.0f, 1.0f);
 						HighscoreScript.PreviousScore = GameController.DataOption.Score;
