@@ -4,7 +4,6 @@ public static class AchievementManagerScript
 {
     public static int StackIndex = 0; // pop-ups on screen: IconManagerScript stands still while >0
 
-    // the original thresholds are unknown: plain round numbers
     const int PERFECT_IN_A_ROW = 5;
     const int LEVEL_REACHED = 100;    // progress CompletetedGame*250+Level
     const int SCORE_REACHED = 100000;
@@ -43,7 +42,7 @@ public static class AchievementManagerScript
         return CheckNewAchievement(a, false);
     }
 
-    // what the two flags chose is lost: every figure is checked at every call. True while a pop-up is shown.
+    // the two flags are not used: every achievement is checked at every call. True while a pop-up is shown.
     public static bool CheckNewAchievement(bool a, bool b)
     {
         for (int i = 0; i < 8; i++) if (Met(i)) Unlock(i);
