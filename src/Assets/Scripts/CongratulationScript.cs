@@ -33,8 +33,6 @@ public static class CongratulationScript
     public static bool Run()
     {
 
-        Color32 col = new Color32(0, 0, 0, 64);
-
         if (TheJoyScript.TotalTouchFinger == 0)
             Rebond = false;
         if (IconManagerScript.GetPushed(Handle_button)==true || PauseScript.BackHasBeenPressed==true)

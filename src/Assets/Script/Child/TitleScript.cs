@@ -17,8 +17,6 @@ public class TitleScript : MonoBehaviour
 
     void Awake()
     {
-        float width = GameController.TheCamera.camera.pixelWidth;
-        float height = GameController.TheCamera.camera.pixelHeight;
         Vector3 corner = GameController.TheCamera.camera.ScreenToWorldPoint(new Vector3(-5, -5, -50));
 
         transform.localScale = new Vector3(corner.x * 0.101f * 2.0f, 1.0f, corner.z * 0.101f * 2.0f);
