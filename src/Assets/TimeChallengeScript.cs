@@ -692,7 +692,7 @@ public static class TimeChallengeScript {
 
     Color32 pyrocol;
     pyrocol = new Color32(255, 255, 255, (byte)(255.0f * MainResultAlphaControl));
-    SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120, 70, 1), 0.625f / GameController.OriginalScreenRatio *StickManScale,StickManScale, pyrocol, (int)EnumSprite.SPR.SPR_challenge_stickman1 + (CurrentStickMan & 0x3F));
+    SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(120, 70, 1), SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio *StickManScale,StickManScale, pyrocol, (int)EnumSprite.SPR.SPR_challenge_stickman1 + (CurrentStickMan & 0x3F));
 	
     if (CurrentStickMan >= 64)
     {
@@ -1337,7 +1337,7 @@ public static class TimeChallengeScript {
 				  Color32 pyrocol;
 				  pyrocol = new Color32(255, 255, 255, (byte)(255.0f * MainResultAlphaControl));
 
-				  SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(BigPersoX, 640, 1), 0.625f / GameController.OriginalScreenRatio, 1.0f, pyrocol , sprite);
+				  SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(BigPersoX, 640, 1), SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio, 1.0f, pyrocol , sprite);
                 
                 }
               }

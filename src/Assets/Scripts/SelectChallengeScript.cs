@@ -47,8 +47,8 @@ private static Color[] Scol = new Color[4];
 private static Vector2 ScaleSPRDARE = new Vector2(1f,1f);
 
 private static Vector3 Get3DPos(Vector3 pos2d){
-	pos2d.y = pos2d.y / 1280.0f;
-	pos2d.x = pos2d.x / 800.0f;
+	pos2d.y = pos2d.y / SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT;
+	pos2d.x = pos2d.x / SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH;
 	pos2d.x = pos2d.x * GameController.TheCamera.camera.pixelWidth;
 	pos2d.y = pos2d.y * GameController.TheCamera.camera.pixelHeight;
 	return(GameController.TheCamera.camera.ScreenToWorldPoint(pos2d));
@@ -338,7 +338,7 @@ public static int Run(){
 				GameController.PlayExtra3D(Vector3.zero,GameController.GCO.SOUND_gong,0.5f,1.0f);
 				GameScript.AllowShakingStore = true;
 			}
-				GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),0.625f/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),(int)EnumSprite.SPR.SPR_challenge_stickman1);
+				GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),(int)EnumSprite.SPR.SPR_challenge_stickman1);
 			
 			GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(PosPersoX,580,1),ScaleSPRDARE.x,ScaleSPRDARE.y,(int)EnumSprite.SPR.SPR_challenge_dare);
 				
@@ -353,7 +353,7 @@ public static int Run(){
 		case 1 : // weiting...
 		{
 		
-			GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),0.625f/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),(int)EnumSprite.SPR.SPR_challenge_stickman1);
+			GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(PosPersoX,320,1),SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO/GameController.OriginalScreenRatio,1,new Color32(255,255,255,255),(int)EnumSprite.SPR.SPR_challenge_stickman1);
 			GameScript.SpriteOverlay.Insert2DSprite32CenterScale(new Vector3(PosPersoX,580,1),ScaleSPRDARE.x,ScaleSPRDARE.y,(int)EnumSprite.SPR.SPR_challenge_dare);
 
 			affiche_cost_challenge();

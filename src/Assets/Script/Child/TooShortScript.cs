@@ -69,7 +69,7 @@ public static class TooShortScript
                 c.a = 32;
             }
 
-            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 250, 1), 0.625f / GameController.OriginalScreenRatio, 1, c, (int)EnumSprite.SPR.SPR_panneau);
+            GameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(400, 250, 1), SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO / GameController.OriginalScreenRatio, 1, c, (int)EnumSprite.SPR.SPR_panneau);
 
             if (tooshortnb > 0)
             {
