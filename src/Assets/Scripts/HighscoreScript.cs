@@ -768,7 +768,7 @@ public static class HighscoreScript
 						va=0;
 					}
 					
-					OffsetCursorScore=StartOffsetCursorScore=+160.0f*va;;
+					OffsetCursorScore=StartOffsetCursorScore=160.0f*va;
 					
 				}
 				
@@ -984,7 +984,7 @@ public static class HighscoreScript
 		case 0: //  === BEGIN ===
 			if (StatusLoadTopLeaderBoard==0)
 			{
-				StatusLoadTopLeaderBoard=1;;
+				StatusLoadTopLeaderBoard=1;
 			}
 			ThePhase=1;
 			break;

@@ -245,7 +245,6 @@ public static class SaveDataScript {
 		int version =0;
 		int i, j, k;
 		byte hours = 0, minutes = 0;
-		DateTime Vdate;
 
 		writerWriteR (ref version);
 		

@@ -622,7 +622,7 @@ public static int Run(){
 				ThePhase = 4;
 				float delta = Mathf.Abs(MainX-400.0f);
 				delta /= 400.0f;
-				Mathf.Clamp01(delta);
+				delta = Mathf.Clamp01(delta);
 				SpeedRoueFortune = Mathf.Lerp(500f,250,delta);
 			}
 				
