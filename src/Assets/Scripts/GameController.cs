@@ -947,15 +947,15 @@ IEnumerator GooglePlusManager(){
 					}
 					break;
 
-			case 2:int ss=GooglePlayDownloader.getSavedGameUiState();
-					if(ss!=1){
+			case 2:int state=GooglePlayDownloader.getSavedGameUiState();
+					if(state!=1){
 						GooglePlusSubTask=3;
-						if(ss==2) // open 
+						if(state==2) // open 
 						{
 							SaveDataScript.GetFromCloud(0);
 							GooglePlusSubTask=4;						
 						}
-						if(ss==3) // SAVE
+						if(state==3) // SAVE
 						{
 							SaveDataScript.SaveToCloud(0);
 							GooglePlusSubTask=5;
