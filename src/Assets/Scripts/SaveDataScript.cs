@@ -63,7 +63,7 @@ public static class SaveDataScript {
 	}
 
 
-	private static void writerWriteR(ref int a){
+	private static void readerRead(ref int a){
 		
 		a = System.BitConverter.ToInt32(SaveBuffer, SaveBufferPos);
 		
@@ -71,14 +71,14 @@ public static class SaveDataScript {
 	}
 
 
-	private static void writerWriteR(ref uint a){
+	private static void readerRead(ref uint a){
 		
 		a = System.BitConverter.ToUInt32(SaveBuffer, SaveBufferPos);
 		
 		SaveBufferPos += 4;
 	}
 
-	private static void writerWriteR(ref double a){
+	private static void readerRead(ref double a){
 		
 		a = System.BitConverter.ToDouble(SaveBuffer, SaveBufferPos);
 		
@@ -86,7 +86,7 @@ public static class SaveDataScript {
 	}
 
 
-	private static void writerWriteR(ref float a){
+	private static void readerRead(ref float a){
 		
 		a = System.BitConverter.ToSingle(SaveBuffer, SaveBufferPos);
 		
@@ -94,7 +94,7 @@ public static class SaveDataScript {
 	}
 
 
-	private static void writerWriteR(ref byte[] a, int nb){
+	private static void readerRead(ref byte[] a, int nb){
 		
 		for (int i = 0; i < nb; i++) {
 			a [i] = SaveBuffer [SaveBufferPos++];
@@ -102,7 +102,7 @@ public static class SaveDataScript {
 		
 	}
 
-	private static void writerWriteR(ref byte a){
+	private static void readerRead(ref byte a){
 		
 		a = SaveBuffer [SaveBufferPos++];
 		
@@ -246,117 +246,117 @@ public static class SaveDataScript {
 		int i, j, k;
 		byte hours = 0, minutes = 0;
 
-		writerWriteR (ref version);
+		readerRead (ref version);
 		
-		writerWriteR (ref hours);
-		writerWriteR (ref minutes);
+		readerRead (ref hours);
+		readerRead (ref minutes);
 		
-		writerWriteR (ref GameController.DataOption.LevelLoaded);
-		writerWriteR (ref GameController.DataOption.Level);
-		writerWriteR (ref GameController.DataOption.SfxVolume);
-		writerWriteR (ref GameController.DataOption.MusicVolume);
-		writerWriteR (ref GameController.DataOption.TopPercentageLevel);
-		writerWriteR (ref GameController.DataOption.NbHint);
-		writerWriteR (ref GameController.DataOption.NbVentilo);
-		writerWriteR (ref GameController.DataOption.HintUsedMode);
-		writerWriteR (ref GameController.DataOption.HintPosDisplay);
+		readerRead (ref GameController.DataOption.LevelLoaded);
+		readerRead (ref GameController.DataOption.Level);
+		readerRead (ref GameController.DataOption.SfxVolume);
+		readerRead (ref GameController.DataOption.MusicVolume);
+		readerRead (ref GameController.DataOption.TopPercentageLevel);
+		readerRead (ref GameController.DataOption.NbHint);
+		readerRead (ref GameController.DataOption.NbVentilo);
+		readerRead (ref GameController.DataOption.HintUsedMode);
+		readerRead (ref GameController.DataOption.HintPosDisplay);
 		
 		for (i = 0; i < 3; i++) {
-			writerWriteR (ref GameController.DataOption.HintPosBrule [i].x);
-			writerWriteR (ref GameController.DataOption.HintPosBrule [i].y);
-			writerWriteR (ref GameController.DataOption.HintPosBrule [i].z);
+			readerRead (ref GameController.DataOption.HintPosBrule [i].x);
+			readerRead (ref GameController.DataOption.HintPosBrule [i].y);
+			readerRead (ref GameController.DataOption.HintPosBrule [i].z);
 		}
 		
 		
-		writerWriteR (ref GameController.DataOption.BonusLevel);
-		writerWriteR (ref GameController.DataOption.BonusLevelExtra);
-		writerWriteR (ref GameController.DataOption.CoffreTotalBonus);
-		writerWriteR (ref GameController.DataOption.RoueTotalBonus);
+		readerRead (ref GameController.DataOption.BonusLevel);
+		readerRead (ref GameController.DataOption.BonusLevelExtra);
+		readerRead (ref GameController.DataOption.CoffreTotalBonus);
+		readerRead (ref GameController.DataOption.RoueTotalBonus);
 		
-		writerWriteR (ref GameController.DataOption.ScoreMultiplicateur);
-		writerWriteR (ref GameController.DataOption.BetMultiplicateur);
-		writerWriteR (ref GameController.DataOption.CoffreAlreadyBurned);
-		writerWriteR (ref GameController.DataOption.RoueAlreadyBurned);
-		writerWriteR (ref GameController.DataOption.RocketAlreadyBurned);
-		writerWriteR (ref GameController.DataOption.WePaidForTheLevel);
-		writerWriteR (ref GameController.DataOption.WeAlreadyPassedTheLevel);
-		writerWriteR (ref GameController.DataOption.NumeroTentative);
+		readerRead (ref GameController.DataOption.ScoreMultiplicateur);
+		readerRead (ref GameController.DataOption.BetMultiplicateur);
+		readerRead (ref GameController.DataOption.CoffreAlreadyBurned);
+		readerRead (ref GameController.DataOption.RoueAlreadyBurned);
+		readerRead (ref GameController.DataOption.RocketAlreadyBurned);
+		readerRead (ref GameController.DataOption.WePaidForTheLevel);
+		readerRead (ref GameController.DataOption.WeAlreadyPassedTheLevel);
+		readerRead (ref GameController.DataOption.NumeroTentative);
 		
-		writerWriteR (ref GameController.DataOption.LevelValeurAllumette);
-		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteRed);
-		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumettePink);
-		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteBlue);
-		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteGreen);
-		writerWriteR (ref GameController.DataOption.MiseEnJeuAllumetteOrange);
-		writerWriteR (ref GameController.DataOption.TotalAllumetteRed);
-		writerWriteR (ref GameController.DataOption.TotalAllumettePink);
-		writerWriteR (ref GameController.DataOption.TotalAllumetteBlue);
-		writerWriteR (ref GameController.DataOption.TotalAllumetteGreen);
-		writerWriteR (ref GameController.DataOption.TotalAllumetteOrange);
-		
-		
-		writerWriteR (ref GameController.DataOption.Sticker1);
-		writerWriteR (ref GameController.DataOption.Sticker2);
-		writerWriteR (ref GameController.DataOption.Sticker3);
-		writerWriteR (ref GameController.DataOption.Sticker4);
-		writerWriteR (ref GameController.DataOption.Sticker5);
-		writerWriteR (ref GameController.DataOption.Sticker6);
-		writerWriteR (ref GameController.DataOption.Sticker7);
-		writerWriteR (ref GameController.DataOption.Sticker8);
-		writerWriteR (ref GameController.DataOption.Sticker9);
-		writerWriteR (ref GameController.DataOption.Sticker10);
-		writerWriteR (ref GameController.DataOption.Sticker11);
-		writerWriteR (ref GameController.DataOption.Sticker12);
-		writerWriteR (ref GameController.DataOption.CurrentSticker);
-		writerWriteR (ref GameController.DataOption.CurrentAB);
+		readerRead (ref GameController.DataOption.LevelValeurAllumette);
+		readerRead (ref GameController.DataOption.MiseEnJeuAllumetteRed);
+		readerRead (ref GameController.DataOption.MiseEnJeuAllumettePink);
+		readerRead (ref GameController.DataOption.MiseEnJeuAllumetteBlue);
+		readerRead (ref GameController.DataOption.MiseEnJeuAllumetteGreen);
+		readerRead (ref GameController.DataOption.MiseEnJeuAllumetteOrange);
+		readerRead (ref GameController.DataOption.TotalAllumetteRed);
+		readerRead (ref GameController.DataOption.TotalAllumettePink);
+		readerRead (ref GameController.DataOption.TotalAllumetteBlue);
+		readerRead (ref GameController.DataOption.TotalAllumetteGreen);
+		readerRead (ref GameController.DataOption.TotalAllumetteOrange);
 		
 		
-		writerWriteR (ref GameController.DataOption.TimeOutCadeaux);
-		writerWriteR (ref GameController.DataOption.LevelMinimumToPass);
-		writerWriteR (ref GameController.DataOption.Score);
+		readerRead (ref GameController.DataOption.Sticker1);
+		readerRead (ref GameController.DataOption.Sticker2);
+		readerRead (ref GameController.DataOption.Sticker3);
+		readerRead (ref GameController.DataOption.Sticker4);
+		readerRead (ref GameController.DataOption.Sticker5);
+		readerRead (ref GameController.DataOption.Sticker6);
+		readerRead (ref GameController.DataOption.Sticker7);
+		readerRead (ref GameController.DataOption.Sticker8);
+		readerRead (ref GameController.DataOption.Sticker9);
+		readerRead (ref GameController.DataOption.Sticker10);
+		readerRead (ref GameController.DataOption.Sticker11);
+		readerRead (ref GameController.DataOption.Sticker12);
+		readerRead (ref GameController.DataOption.CurrentSticker);
+		readerRead (ref GameController.DataOption.CurrentAB);
+		
+		
+		readerRead (ref GameController.DataOption.TimeOutCadeaux);
+		readerRead (ref GameController.DataOption.LevelMinimumToPass);
+		readerRead (ref GameController.DataOption.Score);
 		
 		for (k = 0; k < 64; k++) {
-			writerWriteR (ref GameController.DataOption.LastConfiguration [k]);
+			readerRead (ref GameController.DataOption.LastConfiguration [k]);
 		}
 		
 		for (j = 0; j < 56; j++) {
-			writerWriteR (ref GameController.DataOption.AchievementList [j]);
+			readerRead (ref GameController.DataOption.AchievementList [j]);
 		}
 		
-		writerWriteR (ref GameController.DataOption.TotalPerfectInARaw);
-		writerWriteR (ref GameController.DataOption.TotalPerfect);
+		readerRead (ref GameController.DataOption.TotalPerfectInARaw);
+		readerRead (ref GameController.DataOption.TotalPerfect);
 		
 		
-		writerWriteR (ref GameController.DataOption.CompletetedGame);
+		readerRead (ref GameController.DataOption.CompletetedGame);
 		
 		
-		writerWriteR (ref GameController.DataOption.Par1);
-		writerWriteR (ref GameController.DataOption.Par2);
-		writerWriteR (ref GameController.DataOption.Par3);
-		writerWriteR (ref GameController.DataOption.Par4);
-		writerWriteR (ref GameController.DataOption.Par5);
-		writerWriteR (ref GameController.DataOption.Par6);
-		writerWriteR (ref GameController.DataOption.Par7);
+		readerRead (ref GameController.DataOption.Par1);
+		readerRead (ref GameController.DataOption.Par2);
+		readerRead (ref GameController.DataOption.Par3);
+		readerRead (ref GameController.DataOption.Par4);
+		readerRead (ref GameController.DataOption.Par5);
+		readerRead (ref GameController.DataOption.Par6);
+		readerRead (ref GameController.DataOption.Par7);
 		
-		for (k = 0; k < GameController.DataOption.BitPlayed.Length ; k++) {	writerWriteR (ref GameController.DataOption.BitPlayed[k]); }
+		for (k = 0; k < GameController.DataOption.BitPlayed.Length ; k++) {	readerRead (ref GameController.DataOption.BitPlayed[k]); }
 		
-		writerWriteR (ref GameController.DataOption.BoughtMatchiizColor);
+		readerRead (ref GameController.DataOption.BoughtMatchiizColor);
 
 		if (version >= 2) {
-			writerWriteR (ref GameController.DataOption.ChallengeLevel);
+			readerRead (ref GameController.DataOption.ChallengeLevel);
 		}
 		
 		if (version >= 3) {
-			writerWriteR (ref GameController.DataOption.ChallengeCounter);
+			readerRead (ref GameController.DataOption.ChallengeCounter);
 		}
 
 		if (version >= 4) {
-			writerWriteR (ref GameController.DataOption.FanPowerUpTime);
-			writerWriteR (ref GameController.DataOption.FanPowerUpValue);
+			readerRead (ref GameController.DataOption.FanPowerUpTime);
+			readerRead (ref GameController.DataOption.FanPowerUpValue);
 		}
 		
 		if (version >= 5) {
-			writerWriteR (ref GameController.DataOption.ScoreCollection);
+			readerRead (ref GameController.DataOption.ScoreCollection);
 		}
 
 
