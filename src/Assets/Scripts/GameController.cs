@@ -1017,8 +1017,8 @@ IEnumerator GooglePlusManager(){
 							int index=0;
 							Color32[] pixel=new Color32[512*512];
 							
-							for (int y=0;y<512*512;y++){
-							pixel[y]=new Color32(image[index+1],image[index+2],image[index+3],255);
+							for (int i=0;i<512*512;i++){
+							pixel[i]=new Color32(image[index+1],image[index+2],image[index+3],255);
 							index+=4;
 							}
 

@@ -14,13 +14,13 @@ public static class ShowLevelScript
 
     public static void Begin()
     {
-        float jf = 1.0f;
+        float storeScale = 1.0f;
         if (GameController.Language == 4)
         {
-            jf = 0.9f;
+            storeScale = 0.9f;
         }
 
-        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay, true);
+        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(storeScale, storeScale, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay, true);
         GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_retry, true, ref GameScript.SpriteOverlay, true);
         GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay, true);
 
@@ -30,11 +30,11 @@ public static class ShowLevelScript
 
         // the design of the level, read as GameScript.CanPlay reads it (LevelValeurAllumette still holds the previous level's)
         MemoryStream stream = new MemoryStream(GameGameScript.GetLdata());
-        BinaryReader dd = new BinaryReader(stream);
-        int I = GameController.DataOption.Level;
-        int II = dd.ReadInt32();
-        if (I > II) I = II;
-        for (int i = 0; i < I; i++) PlayFieldScript.LoadDesignBinary(ref dd);
+        BinaryReader reader = new BinaryReader(stream);
+        int level = GameController.DataOption.Level;
+        int totalLevel = reader.ReadInt32();
+        if (level > totalLevel) level = totalLevel;
+        for (int i = 0; i < level; i++) PlayFieldScript.LoadDesignBinary(ref reader);
         GameController.DataOption.LevelValeurAllumette = 0;
         for (int i = 0; i < PlayFieldScript.TheLevelDesign.TotalObject; i++)
         {

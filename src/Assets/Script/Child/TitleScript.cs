@@ -116,13 +116,13 @@ public class TitleScript : MonoBehaviour
         Handle_button[0] = IconManagerScript.InsertIcon(new Vector3(400, 640, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_play, true, ref GameScript.SpriteOverlay);
         Handle_button[1] = IconManagerScript.InsertIcon(new Vector3(400, 1180, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_cloudsave, true, ref GameScript.SpriteOverlay);
 
-        float jf = 1.0f;
+        float storeScale = 1.0f;
         if (GameController.Language == 4)
         {
-            jf = 0.85f;
+            storeScale = 0.85f;
         }
 
-        Handle_button[2] = IconManagerScript.InsertIcon(new Vector3(400, 920, 1), new Vector3(jf, jf, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay);
+        Handle_button[2] = IconManagerScript.InsertIcon(new Vector3(400, 920, 1), new Vector3(storeScale, storeScale, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay);
 
         ButtonSfx();
         ButtonMusic();

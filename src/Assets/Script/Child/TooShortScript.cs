@@ -14,13 +14,13 @@ public static class TooShortScript
     static int test = 1;
 	public static void Begin() 
     {
-        float jf = 1.0f;
+        float storeScale = 1.0f;
         if (GameController.Language == 4)
         {
-            jf = 0.9f;
+            storeScale = 0.9f;
         }
 
-        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(jf, jf, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay);
+        GAME_handle_button_store = IconManagerScript.InsertIcon(new Vector3(150, 1150, 1), new Vector3(storeScale, storeScale, 1), (int)EnumSprite.SPR.SPR_BUTTON_store, true, ref GameScript.SpriteOverlay);
         GAME_handle_button_return = IconManagerScript.InsertIcon(new Vector3(650, 1150, 1), new Vector3(1, 1, 1), (int)EnumSprite.SPR.SPR_BUTTON_retry, true, ref GameScript.SpriteOverlay);
         GAME_handle_button_play = IconManagerScript.InsertIcon(new Vector3(400, 1185, 1), new Vector3(0.9f, 0.9f, 1), (int)EnumSprite.SPR.SPR_BUTTON_next_level, true, ref GameScript.SpriteOverlay);
         IconManagerScript.SetActif(GAME_handle_button_play, false);
