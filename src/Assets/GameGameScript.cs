@@ -506,9 +506,9 @@ public static class GameGameScript
 
 	public static void MoveNextLevel()
 	{
-		bool chelou = false;
+		bool foundspecial = false;
 		GameController.DataOption.Par5 = 2;
-		while (chelou == false)
+		while (foundspecial == false)
 		{
 			GameController.DataOption.Level++;
 			if (GameController.DataOption.Level > 250) GameController.DataOption.Level = 1;
@@ -547,27 +547,27 @@ public static class GameGameScript
 					if ((currentloopbis == 1) && (ok2 == false))
 					{
 						ok2 = true;
-						chelou = true;
+						foundspecial = true;
 					}
 					else if ((currentloopbis == 5) && (ok3 == false))
 					{
 						ok3 = true;
-						chelou = true;
+						foundspecial = true;
 					}
 					else if ((currentloopbis%2 == 1) && (ok == false))
 					{
 						ok = true;
-						chelou = true;
+						foundspecial = true;
 					}
 					else if ((ok4 == true) && (ok5 == false))  
 					{
 						ok5 = true;
-						chelou = true;
+						foundspecial = true;
 					}
 					else
 					{
 						ok4 = true;						
-						chelou = true;
+						foundspecial = true;
 					}
 				}
 			}
@@ -576,7 +576,7 @@ public static class GameGameScript
 
 	public static int CalculMaximumPoint(int difficulty)
 	{
-		int zou = 0;
+		int points = 0;
 		int ck1 = 0;
 		int ck2 = 0;
 		int ck3 = 0;
@@ -659,18 +659,18 @@ public static class GameGameScript
 			int base1 = 5;
 			int scoremult = 4;
 
-			zou += (xx + yy + local) * base1 * scoremult * (1 + currentloop / 10);
-			if (ok == true) zou += 400 * scoremult;
-			if (ok4 == true) zou += 250 * scoremult;
-			if (ok5 == true) zou += 2000 * scoremult;
+			points += (xx + yy + local) * base1 * scoremult * (1 + currentloop / 10);
+			if (ok == true) points += 400 * scoremult;
+			if (ok4 == true) points += 250 * scoremult;
+			if (ok5 == true) points += 2000 * scoremult;
 		}
 
 		GameController.DataOption.Par5 = oldpar5;
 
-		return zou;
+		return points;
 	}
 	
-	public static void CalculAllumetteToPlay(ref int totalchat, ref int totalallumette, ref int totallevelstopped, int joueurcapacity)
+	public static void CalculAllumetteToPlay(ref int totalachat, ref int totalallumette, ref int totallevelstopped, int joueurcapacity)
 	{
 		int stopped = -1;
 		int p1 = 20;
@@ -783,7 +783,7 @@ public static class GameGameScript
 		}
 		
 		if (stopped >= 0) totallevelstopped += stopped;
-		totalchat += p3;
+		totalachat += p3;
 		totalallumette += p1;
 	}
 
@@ -1695,10 +1695,10 @@ public static class GameGameScript
 	
 	private static void StartVentilo()
 	{
-		GameObject aa = GameController.FromDynamic(GameScript.IndexDynamicVentilo);
-		VentiloScript bb = aa.GetComponent<VentiloScript>();
-		aa.SetActive(true);
-		bb.Init(new Vector3(30f, 12f, 0f), Quaternion.identity);
+		GameObject ventilo = GameController.FromDynamic(GameScript.IndexDynamicVentilo);
+		VentiloScript vscript = ventilo.GetComponent<VentiloScript>();
+		ventilo.SetActive(true);
+		vscript.Init(new Vector3(30f, 12f, 0f), Quaternion.identity);
 		VentiloInProgress = true;
 		PlayFieldScript.TimeOut = 1.5f;
 		
@@ -2175,11 +2175,11 @@ public static class GameGameScript
 					
 				if ((CamJumpEnable == true) && (VentiloInProgress == false))
 				{
-					Vector3 toto = CheckSafeZoneZ(CamJumpTargetPosition);
-					TheCamPos = Vector3.Lerp(TheCamPos, toto, DeltaTime*2f);
+					Vector3 camtarget = CheckSafeZoneZ(CamJumpTargetPosition);
+					TheCamPos = Vector3.Lerp(TheCamPos, camtarget, DeltaTime*2f);
 					if (CamJumpEnableLookTarget == true)
 					{
-						TheCamRot = Quaternion.Lerp(TheCamRot, Quaternion.LookRotation(CamjumpTargetLookPosition - toto, CamJumpTargetUpVector), DeltaTime*4f);
+						TheCamRot = Quaternion.Lerp(TheCamRot, Quaternion.LookRotation(CamjumpTargetLookPosition - camtarget, CamJumpTargetUpVector), DeltaTime*4f);
 					}
 					else
 					{
