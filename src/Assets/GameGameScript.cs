@@ -427,7 +427,7 @@ public static class GameGameScript
 		{
 			Vector3 sca = new Vector3(1f, 1f, 1f);
 			Color32 col = new Color32(255, 255, 255, 144);
-			float vs = 0.625f;
+			float vs = SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO;
 			float vv = vs / GameController.OriginalScreenRatio;
 
 			sca.x = vv;
@@ -1542,8 +1542,8 @@ public static class GameGameScript
 
 	private static Vector3 Get3DPos(Vector3 pos2d)
 	{
-		pos2d.y /= 1280f;
-		pos2d.x /= 800f;
+		pos2d.y /= SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT;
+		pos2d.x /= SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH;
 		
 		pos2d.x *= GameController.TheCamera.camera.pixelWidth;
 		pos2d.y *= GameController.TheCamera.camera.pixelHeight;
@@ -1758,8 +1758,8 @@ public static class GameGameScript
 		retr.x /= width2;
 		retr.y /= height2;
 		retr.y = 1f - retr.y;
-		retr.x *= 800f;
-		retr.y *= 1280f;
+		retr.x *= SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH;
+		retr.y *= SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT;
 		retr.z = 0f;
 		
 		bool ok = true;
@@ -1771,8 +1771,8 @@ public static class GameGameScript
 		retr.x /= width2;
 		retr.y /= height2;
 		retr.y = 1f - retr.y;
-		retr.x *= 800f;
-		retr.y *= 1280f;
+		retr.x *= SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH;
+		retr.y *= SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT;
 		retr.z = 0f;
 
 		if (retr.y < 20f) ok = false;

@@ -214,7 +214,7 @@ public static class PlayFieldScript
 	{
 		Camera cam = GameController.TheCamera.camera;
 		Vector3 r = cam.WorldToScreenPoint(p);
-		return new Vector3(r.x / cam.pixelWidth * 800f, (1f - r.y / cam.pixelHeight) * 1280f, 1f);
+		return new Vector3(r.x / cam.pixelWidth * SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH, (1f - r.y / cam.pixelHeight) * SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT, 1f);
 	}
 
 	// the touched piece: nearest segment on screen, among flippable matches (mode 0), pieces with an unburnt head (1), matches (2)

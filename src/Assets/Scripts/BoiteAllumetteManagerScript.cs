@@ -529,9 +529,9 @@ public static class BoiteAllumetteManagerScript
         Alpha=0.0f;
         AlphaItem=0.0f;
         #if UNITY_WP8
-        float b=0.625f*0.95f; 
+        float b=SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO*0.95f; 
         #else
-        float b=0.625f; 
+        float b=SpriteRenderer.PROJECTION_SCREEN_ASPECT_RATIO; 
         #endif
         ScaleX=b/GameController.OriginalScreenRatio;    
         PopulateMatchiiz();

@@ -48,8 +48,8 @@ public static class TheJoyScript
 
     static void AddFinger(float px, float py)
     {
-        ListTouchFinger[TotalTouchFinger].x = (int)(px * 800f / ScreenX);
-        ListTouchFinger[TotalTouchFinger].y = (int)((ScreenY - py) * 1280f / ScreenY);
+        ListTouchFinger[TotalTouchFinger].x = (int)(px * SpriteRenderer.PROJECTION_SCREEN_SIZE_WIDTH / ScreenX);
+        ListTouchFinger[TotalTouchFinger].y = (int)((ScreenY - py) * SpriteRenderer.PROJECTION_SCREEN_SIZE_HEIGHT / ScreenY);
         TotalTouchFinger++;
     }
 
