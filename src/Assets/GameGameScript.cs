@@ -237,7 +237,6 @@ public static class GameGameScript
 
 	public static void AfficheNumber(Vector3 pos, Vector3 scale, int v, int justification)
 	{
-		bool sw = false;
 		float totalstep = 0f;
 		int hundred = 1;
 		int total = 1;
@@ -265,7 +264,6 @@ public static class GameGameScript
 
 	public static void AfficheNumberColor(Vector3 pos, Vector3 scale, int v, int justification, Color32 col)
 	{
-		bool sw = false;
 		float totalstep = 0f;
 		int hundred = 1;
 		int total = 1;
@@ -382,8 +380,6 @@ public static class GameGameScript
 			GameGameScript.SpriteOverlay.SetRenderingParametersIndex(0);
 		}
 		
-		int[] sc = new int[4];
-
 		AfficheNumber(new Vector3(120f, 112f, 1f), new Vector3(0.8f, 0.8f, 1f), GameController.DataOption.Level, 0);
 		
 		if ((GamePhase >= 4) && (GamePhase < 6))

@@ -1512,7 +1512,7 @@ public class AllumetteScript : MonoBehaviour {
 						RocketIsActive=false;
 						GameController.PlayExtra3D( TheRocket.transform.position, GameController.GCO.SOUND_explo, 1f, 0.8f);
 						GameScript.AutoCameraChoc=1;
-						GameScript.InsertPointLight(TheRocket.transform.position+TheRocket.transform.rotation*new Vector3(0,0,0) ,new Color(1.0f,0.6f,0,1),100,2,1f);
+						GameScript.InsertPointLight(TheRocket.transform.position,new Color(1.0f,0.6f,0,1),100,2,1f);
 
 						ExtraScorePoint+=400*GameController.DataOption.BetMultiplicateur/GameController.DataOption.NumeroTentative;
 					}

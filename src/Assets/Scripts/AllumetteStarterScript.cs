@@ -464,8 +464,7 @@ public class AllumetteStarterScript : MonoBehaviour {
 			TheLerp=dt*4;
 			
 		{
-			float position=(PosDest-Pos).magnitude;
-			float a=position;
+			float a=(PosDest-Pos).magnitude;
 			if (a>16) {
 				a=16;
 			}

@@ -109,8 +109,8 @@ public class AllumetteClockScript : MonoBehaviour
 			TheNormals[Cpt+1] = new Vector3(0,1,0);
 			TheUv[Cpt+0] = new Vector2(0,((float)i)/((float)TotSeg));
 			TheUv[Cpt+1] = new Vector2(1,((float)i)/((float)TotSeg));
-			TheVertex[Cpt+0] = new Vector3(-0.4f,+0.4f,Off-((float)(i*SizeSeg)));
-			TheVertex[Cpt+1] = new Vector3(+0.4f,+0.4f,Off-((float)(i*SizeSeg)));
+			TheVertex[Cpt+0] = new Vector3(-0.4f,+0.4f,Off-(i*SizeSeg));
+			TheVertex[Cpt+1] = new Vector3(+0.4f,+0.4f,Off-(i*SizeSeg));
 			Cpt += 2;
 		}
 		
@@ -132,8 +132,8 @@ public class AllumetteClockScript : MonoBehaviour
 			TheNormals[Cpt+1] = new Vector3(0,-1,0);
 			TheUv[Cpt+0] = new Vector2(0,((float)i)/((float)TotSeg));
 			TheUv[Cpt+1] = new Vector2(1,((float)i)/((float)TotSeg));
-			TheVertex[Cpt+0] = new Vector3(+0.4f,-0.4f,Off-((float)(i*SizeSeg)));
-			TheVertex[Cpt+1] = new Vector3(-0.4f,-0.4f,Off-((float)(i*SizeSeg)));
+			TheVertex[Cpt+0] = new Vector3(+0.4f,-0.4f,Off-(i*SizeSeg));
+			TheVertex[Cpt+1] = new Vector3(-0.4f,-0.4f,Off-(i*SizeSeg));
 			Cpt += 2;
 		}
 		
@@ -155,8 +155,8 @@ public class AllumetteClockScript : MonoBehaviour
 			TheNormals[Cpt+1] = new Vector3(-1,0,0);
 			TheUv[Cpt+0] = new Vector2(0,((float)i)/((float)TotSeg));
 			TheUv[Cpt+1] = new Vector2(1,((float)i)/((float)TotSeg));
-			TheVertex[Cpt+0] = new Vector3(-0.4f,-0.4f,Off-((float)(i*SizeSeg)));
-			TheVertex[Cpt+1] = new Vector3(-0.4f,+0.4f,Off-((float)(i*SizeSeg)));
+			TheVertex[Cpt+0] = new Vector3(-0.4f,-0.4f,Off-(i*SizeSeg));
+			TheVertex[Cpt+1] = new Vector3(-0.4f,+0.4f,Off-(i*SizeSeg));
 			Cpt += 2;
 		}
 		
@@ -178,8 +178,8 @@ public class AllumetteClockScript : MonoBehaviour
 			TheNormals[Cpt+1] = new Vector3(+1,0,0);
 			TheUv[Cpt+0] = new Vector2(0,((float)i)/((float)TotSeg));
 			TheUv[Cpt+1] = new Vector2(1,((float)i)/((float)TotSeg));
-			TheVertex[Cpt+0] = new Vector3(0.4f,+0.4f,Off-((float)(i*SizeSeg)));
-			TheVertex[Cpt+1] = new Vector3(0.4f,-0.4f,Off-((float)(i*SizeSeg)));
+			TheVertex[Cpt+0] = new Vector3(0.4f,+0.4f,Off-(i*SizeSeg));
+			TheVertex[Cpt+1] = new Vector3(0.4f,-0.4f,Off-(i*SizeSeg));
 			Cpt += 2;
 		}
 		
@@ -202,10 +202,10 @@ public class AllumetteClockScript : MonoBehaviour
 		TheUv[Cpt+1] = new Vector2(0,1);
 		TheUv[Cpt+2] = new Vector2(1,1);
 		TheUv[Cpt+3] = new Vector2(1,1);
-		TheVertex[Cpt+0] = new Vector3( -0.4f,-0.4f, Off-((float)(TotSeg-1)*SizeSeg));
-		TheVertex[Cpt+1] = new Vector3( -0.4f,+0.4f, Off-((float)(TotSeg-1)*SizeSeg));
-		TheVertex[Cpt+2] = new Vector3( +0.4f,-0.4f, Off-((float)(TotSeg-1)*SizeSeg));
-		TheVertex[Cpt+3] = new Vector3( +0.4f,+0.4f, Off-((float)(TotSeg-1)*SizeSeg));
+		TheVertex[Cpt+0] = new Vector3( -0.4f,-0.4f, Off-((TotSeg-1)*SizeSeg));
+		TheVertex[Cpt+1] = new Vector3( -0.4f,+0.4f, Off-((TotSeg-1)*SizeSeg));
+		TheVertex[Cpt+2] = new Vector3( +0.4f,-0.4f, Off-((TotSeg-1)*SizeSeg));
+		TheVertex[Cpt+3] = new Vector3( +0.4f,+0.4f, Off-((TotSeg-1)*SizeSeg));
 		Cpt += 4;
 		
 		
