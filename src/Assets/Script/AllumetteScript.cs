@@ -101,7 +101,7 @@ public class AllumetteScript : MonoBehaviour {
 	Vector3  DirectionCoffre;
 	Vector3  DirectionDoor;
 	float SpeedRoueFortune;
-	float SoundRoueFortune;
+	float AngleRoueFortune;
 	int RoueFortuneSegment;
 	float RouePointeAngle;
 	byte RoueClignoteMode;
@@ -731,8 +731,8 @@ public class AllumetteScript : MonoBehaviour {
 	
 			TheBase=GameController.GetChild(this.gameObject,"Base");		
 
-			SoundRoueFortune=7f;
-			TheRoueTourne.transform.rotation=Quaternion.Euler(-90,SoundRoueFortune,0);
+			AngleRoueFortune=7f;
+			TheRoueTourne.transform.rotation=Quaternion.Euler(-90,AngleRoueFortune,0);
 
 			RoueClignoteCpt=RoueClignoteDelay=0;
 			RoueClignoteMode=0;
@@ -1135,11 +1135,11 @@ public class AllumetteScript : MonoBehaviour {
 
 	bool GetCheckpointBonus( float tp, ref Vector3 post )
 	{
-		bool mabon=false;
+		bool reached=false;
 
 		if ( tp>=6.6f && tp<8.1f && tp-6.6f>0.75f && NextTrainBonus==0 )
 		{
-			mabon=true;
+			reached=true;
 			NextTrainBonus=1;
 			post=Vector3.Lerp(new Vector3(-2.4f,1.2f,3.3f),new Vector3(-1.3f,1.2f,4.4f),0.5f);
 			Etoile1.SetActive(false);
@@ -1153,7 +1153,7 @@ public class AllumetteScript : MonoBehaviour {
 
 		if ( tp>=10.7f && tp<12.2f && tp-10.7f>0.75f && NextTrainBonus==1 )
 		{
-			mabon=true;
+			reached=true;
 			NextTrainBonus=2;
 			post=Vector3.Lerp(new Vector3(1.3f,1.2f,4.4f),new Vector3(2.4f,1.2f,3.3f),0.5f);
 			Etoile1.SetActive(false);
@@ -1170,7 +1170,7 @@ public class AllumetteScript : MonoBehaviour {
 
 		if ( tp>=18.8f && tp<20.3f && tp-18.8f>0.75f && NextTrainBonus==2 )
 		{
-			mabon=true;
+			reached=true;
 			NextTrainBonus=3;
 			post=Vector3.Lerp(new Vector3(2.4f,1.2f,-3.3f),new Vector3(1.3f,1.2f,-4.4f),0.5f);
 			Etoile1.SetActive(true);
@@ -1184,7 +1184,7 @@ public class AllumetteScript : MonoBehaviour {
 
 		if ( tp>=22.9f && tp<24.4f && tp-22.9f>0.75f && NextTrainBonus==3 )
 		{
-			mabon=true;
+			reached=true;
 			NextTrainBonus=0;
 			post=Vector3.Lerp(new Vector3(-1.3f,1.2f,-4.4f),new Vector3(-2.4f,1.2f,-3.3f),0.5f);
 			Etoile1.SetActive(true);
@@ -1200,7 +1200,7 @@ public class AllumetteScript : MonoBehaviour {
 		}
 
 
-		return mabon;
+		return reached;
 	}
 
 	void GetPositionRotationTrain( float tp, ref Vector3 post, ref Quaternion rott )
@@ -1351,7 +1351,7 @@ public class AllumetteScript : MonoBehaviour {
 			}
 		}
 
-		Quaternion qplatform;
+		Quaternion qrocket;
 
 		if ( Type==4 )
 		{
@@ -1436,15 +1436,15 @@ public class AllumetteScript : MonoBehaviour {
 				RocketIsActive=true;
 				
 				
-				qplatform=TheRocket.transform.rotation;
+				qrocket=TheRocket.transform.rotation;
 				
 				Vector3 v = TheRocket.transform.position;				
 				
 				Quaternion qR=Quaternion.LookRotation(NextTargetFuse-v,FuseeUpward);
 				
-				qplatform=Quaternion.Lerp(qplatform,qR,dt*SpeedFusee*0.1f);	
+				qrocket=Quaternion.Lerp(qrocket,qR,dt*SpeedFusee*0.1f);	
 				
-				Vector3 direction=qplatform*new Vector3(0,0,dt*SpeedFusee);
+				Vector3 direction=qrocket*new Vector3(0,0,dt*SpeedFusee);
 				v+=direction;
 				
 				if ( v.y<8 && direction.y<0 )
@@ -1455,7 +1455,7 @@ public class AllumetteScript : MonoBehaviour {
 				if ( DelayTakeOff<3.0f && SpeedFusee>16 )
 					SpeedFusee=16;
 				
-				TheRocket.transform.rotation=qplatform;
+				TheRocket.transform.rotation=qrocket;
 				TheRocket.transform.position=v;
 				
 				
@@ -1491,8 +1491,8 @@ public class AllumetteScript : MonoBehaviour {
 					
 				}
 				
-				Vector3 piiii=(v-GameController.TheCamera.transform.position);			
-				float ClocheDist=piiii.magnitude;
+				Vector3 tocamera=(v-GameController.TheCamera.transform.position);			
+				float ClocheDist=tocamera.magnitude;
 				ClocheDist*=0.0125f;				
 				
 				if ( ClocheDist<0.5f )
@@ -1895,11 +1895,11 @@ public class AllumetteScript : MonoBehaviour {
 
 				DelayTakeOff+=dt;
 
-				if ( SoundRoueFortune>=360 )
-					SoundRoueFortune-=360;
+				if ( AngleRoueFortune>=360 )
+					AngleRoueFortune-=360;
 
-				int spot=(int)(SoundRoueFortune/15);
-				int sspot=((int)SoundRoueFortune)%15;
+				int spot=(int)(AngleRoueFortune/15);
+				int sspot=((int)AngleRoueFortune)%15;
 
 
 				if ( spot>=24 )
@@ -1910,7 +1910,7 @@ public class AllumetteScript : MonoBehaviour {
 				float inccpt=0;
 				
 				if (  sspot<5 || sspot>10 || SpeedRoueFortune>30 ) // si la vitesse est supérieur ne pas la changer
-					SoundRoueFortune+=SpeedRoueFortune*dt;
+					AngleRoueFortune+=SpeedRoueFortune*dt;
 
 
 				
@@ -1944,7 +1944,7 @@ public class AllumetteScript : MonoBehaviour {
 					SpeedRoueFortune=0;
 
 
-				TheRoueTourne.transform.rotation=Quaternion.Euler(-90,SoundRoueFortune,0);
+				TheRoueTourne.transform.rotation=Quaternion.Euler(-90,AngleRoueFortune,0);
 				TheRouePointe.transform.localRotation=Quaternion.Euler(0,0,-RouePointeAngle);
 
 				if ( Mathf.Abs(SpeedRoueFortune)<=4f)
@@ -1958,7 +1958,7 @@ public class AllumetteScript : MonoBehaviour {
 					TheRouePointe.transform.localRotation=Quaternion.Euler(0,0,0);
 
 					// test sur rouge ou noir
-					if ( ( SoundRoueFortune>=0 && SoundRoueFortune<=90 ) || ( SoundRoueFortune>=180  && SoundRoueFortune<=270 ) )
+					if ( ( AngleRoueFortune>=0 && AngleRoueFortune<=90 ) || ( AngleRoueFortune>=180  && AngleRoueFortune<=270 ) )
 					{
 						GameController.PlayExtra3D(TheRoueTourne.transform.position, GameController.GCO.SOUND_message, 1f, 1f);
 						GameScript.InsertExplosion(TheRoueTourne.transform.position-new Vector3(0,0.5f,0));
@@ -2115,14 +2115,14 @@ public class AllumetteScript : MonoBehaviour {
 			
 
 				TrainIsActive=true;
-				int cnnt=1;
+				int loops=1;
 				if ( GameGameScript.NbLoopGame>2 )
-					cnnt=2;
+					loops=2;
 
 
-				bool sond=false;
+				bool soundplayed=false;
 
-				for ( ;cnnt>0;cnnt--  )
+				for ( ;loops>0;loops--  )
 				{
 
 
@@ -2184,9 +2184,9 @@ public class AllumetteScript : MonoBehaviour {
 						{
 							TrainVapeur=0;
 
-							if ( !sond )
+							if ( !soundplayed )
 								GameController.PlayExtra3D(TheTrain.transform.position, GameController.GCO.SOUND_trainvapeur, (0.5f+SpeedFusee*0.5f)*0.75f, 1+SpeedFusee*0.25f);
-							sond=true;
+							soundplayed=true;
 						}
 					}
 					
