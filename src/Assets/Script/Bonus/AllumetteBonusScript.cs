@@ -221,15 +221,15 @@ public class AllumetteBonusScript : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
-	public void Init(Vector3 p,Quaternion r,int t,int ct,Vector3 mov,Vector3 poscofiot,Vector3 directioncoffio,bool useit)
+	public void Init(Vector3 p,Quaternion r,int t,int ct,Vector3 mov,Vector3 poscoffre,Vector3 directioncoffre,bool useejector)
 	{
 		Type = t;
 		TheColorType = ct;
 		transform.position = Pos = p;
 		transform.rotation = Rot = r;
-		PosCoffre = poscofiot;
-		DirectionCoffre = directioncoffio;
-		UseEjector = useit;
+		PosCoffre = poscoffre;
+		DirectionCoffre = directioncoffre;
+		UseEjector = useejector;
 
 
 		RougeIncandescence = 0.0f;

@@ -3,12 +3,12 @@ using UnityEngine;
 public class WheelScript : MonoBehaviour
 {
     GameObject TheLight;
-    bool lighte;
+    bool LightOn;
 
     void Awake()
     {
         TheLight = GameController.GetChild(gameObject, "PointLight");
-        TheLight.light.enabled = lighte = false;
+        TheLight.light.enabled = LightOn = false;
     }
 
     // Update is called once per frame
@@ -16,10 +16,10 @@ public class WheelScript : MonoBehaviour
     {
         float dt = GameController.DeltaTimeFloatAverage;
 
-        if (lighte == true)
+        if (LightOn == true)
         {
-            lighte = false;
-            TheLight.light.enabled = lighte = false;
+            LightOn = false;
+            TheLight.light.enabled = LightOn = false;
         }
 
 
