@@ -20,7 +20,7 @@ public static class BoiteAllumetteManagerScript
     static int GAME_handle_button_trade=-1;
 
 
-    static SpriteRenderer copy=null;
+    static SpriteRenderer SpriteOverlayCopy=null;
     static float Alpha=0.0f;
     static float AlphaItem=0.0f;
 
@@ -389,31 +389,31 @@ public static class BoiteAllumetteManagerScript
         int nb=-1;
         if (CurrentItem>=0 && CurrentItem<=14)
         {
-            int castes=CurrentItem/3;
-            if (castes==0)
+            int color=CurrentItem/3;
+            if (color==0)
             {
                 sprite=117;
                 pw=65;
             }
-            if (castes==1)
+            if (color==1)
             {
                 sprite=118;
                 pb=66;
                 pw=65;
             }
-            if (castes==2)
+            if (color==2)
             {
                 sprite=120;
                 pb=67;
                 pw=65;
             }
-            if (castes==3)
+            if (color==3)
             {
                 sprite=119;
                 pb=69;
                 pw=65;
             }
-            if (castes==4)
+            if (color==4)
             {
                 sprite=121;
                 pb=68;
@@ -524,7 +524,7 @@ public static class BoiteAllumetteManagerScript
         IconManagerScript.SetActif(GAME_handle_button_buy,false);
         IconManagerScript.SetActif(GAME_handle_button_left,false);
         IconManagerScript.SetActif(GAME_handle_button_right,false);
-        copy=GameGameScript.SpriteOverlay;
+        SpriteOverlayCopy=GameGameScript.SpriteOverlay;
         GameGameScript.SpriteOverlay=GameScript.SpriteOverlay;
         Alpha=0.0f;
         AlphaItem=0.0f;
@@ -580,8 +580,8 @@ public static class BoiteAllumetteManagerScript
         bas=null;
         Active=false;
         IconManagerScript.PopVisibility();
-        GameGameScript.SpriteOverlay=copy;
-        copy=null;
+        GameGameScript.SpriteOverlay=SpriteOverlayCopy;
+        SpriteOverlayCopy=null;
         DeleteMatchiiz();
         GameController.SetNormalMusicVolume();
         PauseScript.CanPause=PauseScript.CanPauseCopy;
@@ -959,20 +959,20 @@ public static class BoiteAllumetteManagerScript
         
         if (GAME_handle_button_back>=0)
         {
-            bool bFunnyPhase5=false;
+            bool bAutoLeave=false;
             if (BoiteAllumetteScript.Phase==5)
             {
                 if (GameController.DataOption.NbHint>0 && HintOnlyMode)
                 {
-                    bFunnyPhase5=true;
+                    bAutoLeave=true;
                 }
                 if (GameController.DataOption.NbVentilo>0 && VentiloOnlyMode)
                 {   
-                    bFunnyPhase5=true;
+                    bAutoLeave=true;
                 }
             }
             if (IconManagerScript.GetPushed(GAME_handle_button_back) || PauseScript.BackHasBeenPressed
-                || bFunnyPhase5)
+                || bAutoLeave)
             {
                 PauseScript.BackHasBeenPressed=false;
                 PauseScript.BackRebond=true;
