@@ -283,25 +283,25 @@ public class AllumetteStarterScript : MonoBehaviour {
 		BuildBoisBody();
 
 		if (Type<4) {
-			GameObject BVert=GameController.GetChild(gameObject,"Souffre");
+			GameObject SouffreMeche=GameController.GetChild(gameObject,"Souffre");
 			if (TheColorType==0) {
-				BVert.renderer.material=GameController.GCO.SouffreRedMat;
+				SouffreMeche.renderer.material=GameController.GCO.SouffreRedMat;
 				TheBoisMat=GameController.GCO.BoisMat;
 			}
 			if (TheColorType==1) {
-				BVert.renderer.material=GameController.GCO.SouffrePinkMat;
+				SouffreMeche.renderer.material=GameController.GCO.SouffrePinkMat;
 				TheBoisMat=GameController.GCO.BoisYellowMat;
 			}
 			if (TheColorType==2) {
-				BVert.renderer.material=GameController.GCO.SouffreBlueMat;
+				SouffreMeche.renderer.material=GameController.GCO.SouffreBlueMat;
 				TheBoisMat=GameController.GCO.BoisRedMat;
 			}
 			if (TheColorType==3) {
-				BVert.renderer.material=GameController.GCO.SouffreGreenMat;
+				SouffreMeche.renderer.material=GameController.GCO.SouffreGreenMat;
 				TheBoisMat=GameController.GCO.BoisVioletMat;
 			}
 			if (TheColorType==4) {
-				BVert.renderer.material=GameController.GCO.SouffreOrangeMat;
+				SouffreMeche.renderer.material=GameController.GCO.SouffreOrangeMat;
 				TheBoisMat=GameController.GCO.BoisYellowMat;
 			}
 		}
@@ -318,8 +318,8 @@ public class AllumetteStarterScript : MonoBehaviour {
 		bool OkDone=false;
 
 		if (segment==0 && SegmentColorInt[segment]>=10000) {
-			GameObject BVert=GameController.GetChild(gameObject,"Souffre");
-			BVert.renderer.material=GameController.GCO.SoufreBrulerMat;
+			GameObject SouffreMeche=GameController.GetChild(gameObject,"Souffre");
+			SouffreMeche.renderer.material=GameController.GCO.SoufreBrulerMat;
 		}
 		SegmentColorInt[segment]-=value;
 		if (SegmentColorInt[segment]<=5000) {
