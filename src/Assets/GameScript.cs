@@ -12,7 +12,7 @@ public static class GameScript
 	public static SpriteRenderer SpriteEffect;
 	public static float DeltaTime;
 
-	//Un dynamic est Object de mesh,il sont d√©sactiv√©e au d√©but pour √©viter les mises a jour,mais doivent etre instancier au d√©but pour eviter les latences.
+	//Un dynamic est Object de mesh,il sont désactivée au début pour éviter les mises a jour,mais doivent etre instancier au début pour eviter les latences.
 
 	public static int IndexDynamicFlamme;//debut alumette
 	public static int IndexDynamicTitle;
@@ -862,7 +862,7 @@ public static class GameScript
 		}
 		//=================================================================================================================
 
-		AdManager();//g√©rer l'√©tat des pubs a l'√©cran adapter au slider
+		AdManager();//gérer l'état des pubs a l'écran adapter au slider
 
 		HighscoreScript.LoadLeaderboardManager(DeltaTime);
 
