@@ -42,8 +42,8 @@ public static class GameGameScript
 
 	private static float ResultAjoutY = 0f;
 	
-	private static float[] StartBase = new float[5];
-	private static float[] StartArrive = new float[5];
+	private static float[] StarBase = new float[5];
+	private static float[] StarArrive = new float[5];
 	private static float[] StarZoom = new float[5];
 	private static float PerfectZoom = 0f;
 	private static float PerfectZoomCpt = 0f;
@@ -1437,20 +1437,20 @@ public static class GameGameScript
 		{
 			bool sw = false;
 			
-			if (StartBase[q] > 0.1f) sw = true;
+			if (StarBase[q] > 0.1f) sw = true;
 			
-			StartBase[q] -= dt*3f;
+			StarBase[q] -= dt*3f;
 
-			if (StartBase[q] <= 0.1f)
+			if (StarBase[q] <= 0.1f)
 			{
 				if (sw == true) GameController.PlayExtra2D(GameController.GCO.SOUND_fouit, 1f, 1f);
 			}
 
-			if (StartBase[q] <= 0f) StartBase[q] = 0f;
-			GameGameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(-1000f*StartBase[q]+100f + 150f*q, 330f, 1f), StarZoom[q], col, 39);
+			if (StarBase[q] <= 0f) StarBase[q] = 0f;
+			GameGameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(-1000f*StarBase[q]+100f + 150f*q, 330f, 1f), StarZoom[q], col, 39);
 		}
 		
-		if (StartBase[4] <= 0f)return true;
+		if (StarBase[4] <= 0f)return true;
 		return false;
 	}
 	
@@ -1471,15 +1471,15 @@ public static class GameGameScript
 		
 		for (int q = 0; q < 5; q++)
 		{
-			if (StartArrive[q] > -1000f)
+			if (StarArrive[q] > -1000f)
 			{
 				bool sw = false;
 				
-				if (StartArrive[q] > 0f) sw = true;
+				if (StarArrive[q] > 0f) sw = true;
 				
-				StartArrive[q] -= dt*4f;
+				StarArrive[q] -= dt*4f;
 
-				if (StartArrive[q] < 0f)
+				if (StarArrive[q] < 0f)
 				{
 					if (sw == true)
 					{
@@ -1489,11 +1489,11 @@ public static class GameGameScript
 						float vx = (float)(q-2);
 						GameScript.InsertPointLight(CompensateCamPos(new Vector3(vx*10f, 10f, 15f)), new Color(1f, 1f, 0.5f), 100f, 2f, 2f);
 					}
-					StartArrive[q] = 0f;
+					StarArrive[q] = 0f;
 					finish++;
 				}
 
-				GameGameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(100f + 150f*q, 330f + 1000f * StartArrive[q], 1f), StarZoom[q], col, 38);
+				GameGameScript.SpriteOverlay.Insert2DSprite32CenterScaleColor(new Vector3(100f + 150f*q, 330f + 1000f * StarArrive[q], 1f), StarZoom[q], col, 38);
 				StarZoom[q] = Mathf.Lerp(StarZoom[q], 1f, dt*3f);
 			}
 			else finish++;
@@ -2234,18 +2234,18 @@ public static class GameGameScript
 					
 					for (int q = 0; q < 5; q++)
 					{
-						StartBase[q] = 1f + 0.5f * q;
+						StarBase[q] = 1f + 0.5f * q;
 						
 						if (WeHavePerfect == false)
 						{
 							if (q < WeHaveStar)
 							{
-								StartArrive[q] = 1f + 3f * q;
-								if (WeFinishLevel == true) StartArrive[q] *= 0.5f;
+								StarArrive[q] = 1f + 3f * q;
+								if (WeFinishLevel == true) StarArrive[q] *= 0.5f;
 							}
-							else StartArrive[q] = -1000f;
+							else StarArrive[q] = -1000f;
 						}
-						else StartArrive[q] = 1f;
+						else StarArrive[q] = 1f;
 						
 						StarZoom[q] = 1f;
 					}
