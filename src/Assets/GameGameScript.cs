@@ -1561,13 +1561,13 @@ public static class GameGameScript
 			bool ok = false;
 			if ((GameController.VblCounter_Display & 3) == 0)
 			{
-				int x99 = GameController.DataOption.BonusLevel;
-				int xx99 = x99 / 10;
-				if ((xx99 == 0) && (x99 > 0)) xx99 = 1;
-				if ((xx99 > 0) && (GameController.DataOption.BonusLevel > 0))
+				int left = GameController.DataOption.BonusLevel;
+				int step = left / 10;
+				if ((step == 0) && (left > 0)) step = 1;
+				if ((step > 0) && (GameController.DataOption.BonusLevel > 0))
 				{
 					ok = true;
-					int curr = xx99;
+					int curr = step;
 					
 					if (curr > GameController.DataOption.BonusLevel) curr = GameController.DataOption.BonusLevel;
 					
@@ -1577,12 +1577,12 @@ public static class GameGameScript
 					DistribueBonus(curr);
 				}
 
-				x99 = GameController.DataOption.BonusLevelExtra;
-				xx99 = x99 / 10;
-				if ((xx99 == 0) && (x99 > 0)) xx99 = 1;
-				if ((xx99 > 0) && (GameController.DataOption.BonusLevel == 0))
+				left = GameController.DataOption.BonusLevelExtra;
+				step = left / 10;
+				if ((step == 0) && (left > 0)) step = 1;
+				if ((step > 0) && (GameController.DataOption.BonusLevel == 0))
 				{
-					int curr2 = xx99;
+					int curr2 = step;
 					ok = true;
 					
 					if (curr2 > GameController.DataOption.BonusLevelExtra) curr2 = GameController.DataOption.BonusLevelExtra;
@@ -2295,14 +2295,14 @@ public static class GameGameScript
 									counterchannel = GameController.PlayExtra2DLocked(GameController.GCO.SOUND_slotpay, 0.2f, 1f, true);
 								}
 								
-								int xv = (PlayFieldScript.NbSegmentBurned * 1000) / PlayFieldScript.TotalGameSegment;
-								int xv2 = xv - CurrentPercentage;
-								xv2 >>= 3;
-								if (xv2 < 8) xv2 = 8;
-								if (((CurrentPercentage + xv2) > xv) || (WeGot100 == true)) xv2 = xv - CurrentPercentage;
-								CurrentPercentage += xv2;
+								int burnt = (PlayFieldScript.NbSegmentBurned * 1000) / PlayFieldScript.TotalGameSegment;
+								int step = burnt - CurrentPercentage;
+								step >>= 3;
+								if (step < 8) step = 8;
+								if (((CurrentPercentage + step) > burnt) || (WeGot100 == true)) step = burnt - CurrentPercentage;
+								CurrentPercentage += step;
 								
-								if (CurrentPercentage == xv)
+								if (CurrentPercentage == burnt)
 								{
 									if (counterchannel >= 0) GameController.Stop3DLocked(counterchannel);
 									counterchannel = -1;
