@@ -31,7 +31,7 @@ private static GameObject TheRoueTourne = null;
 private static GameObject TheRoueBras = null;
 private static GameObject TheRouePointe = null;
 
-private static float SoundRoueFortune = 0f;
+private static float AngleRoueFortune = 0f;
 private static float SpeedRoueFortune = 0f;
 
 private static int RoueFortuneSegment = 0;
@@ -431,8 +431,8 @@ public static int Run(){
 					SelectRoue.SetActive(true);
 					GameController.PlayExtra2D(GameController.GCO.SOUND_fouit,1.0f,1.0f);
 
-					SoundRoueFortune = 7f;
-					TheRoueTourne.transform.rotation = Quaternion.Euler(-90,SoundRoueFortune,0);
+					AngleRoueFortune = 7f;
+					TheRoueTourne.transform.rotation = Quaternion.Euler(-90,AngleRoueFortune,0);
 					CopyStartPaidAllumetteDelay = 0;
 					
 					 PauseScript.CanPause = true;
@@ -474,11 +474,11 @@ public static int Run(){
 		
 		case 4 : // c'est parti pour la roue de la fortune
 		{
-			if(SoundRoueFortune >= 360){
-				SoundRoueFortune -= 360;
+			if(AngleRoueFortune >= 360){
+				AngleRoueFortune -= 360;
 			}
-			int div = (int)(SoundRoueFortune/15);
-			int div2 = (int)(SoundRoueFortune);
+			int div = (int)(AngleRoueFortune/15);
+			int div2 = (int)(AngleRoueFortune);
 			div2 %= 15;
 			if(div >= 24){
 				div-=24; // faut pas déconner quand même
@@ -492,7 +492,7 @@ public static int Run(){
 			
 			if((div2 < 5)||(div2 > 10)||(SpeedRoueFortune > 30))
 			{
-				SoundRoueFortune += SpeedRoueFortune*smallDT;
+				AngleRoueFortune += SpeedRoueFortune*smallDT;
 			}
 			RouePointeAngle -= smallDT*180;
 			if(RouePointeAngle < 0){
@@ -518,19 +518,19 @@ public static int Run(){
 			if(SpeedRoueFortune < 0){
 				SpeedRoueFortune = 0;
 			}
-			TheRoueTourne.transform.rotation = Quaternion.Euler(-90,SoundRoueFortune,0);
+			TheRoueTourne.transform.rotation = Quaternion.Euler(-90,AngleRoueFortune,0);
 			TheRouePointe.transform.localRotation = Quaternion.Euler(0f,0f,-RouePointeAngle);
 			int newcho = -1;
-			if((SoundRoueFortune >= 0)&& (SoundRoueFortune < 90)){
+			if((AngleRoueFortune >= 0)&& (AngleRoueFortune < 90)){
 				newcho = 1;
 			}
-			if((SoundRoueFortune >= 90)&& (SoundRoueFortune < 180)){
+			if((AngleRoueFortune >= 90)&& (AngleRoueFortune < 180)){
 				newcho = 2;
 			}
-			if((SoundRoueFortune >= 180)&& (SoundRoueFortune < 270)){
+			if((AngleRoueFortune >= 180)&& (AngleRoueFortune < 270)){
 				newcho = 3;
 			}
-			if((SoundRoueFortune >= 270)&& (SoundRoueFortune < 360)){
+			if((AngleRoueFortune >= 270)&& (AngleRoueFortune < 360)){
 				newcho = 4;
 			}
 			if((newcho > 0)&&(newcho!=ChallengeChoice)){
